@@ -1,0 +1,12 @@
+namespace JalleRio.Windows.Common.Logging.Models.Enums
+{
+    /// <summary>
+    /// Features a context menu click on a presentation is logged for.
+    /// </summary>
+    public enum LorvinoFeatureName
+    {
+        AddToMyPrezis,
+        MoveToDevice,
+        Pez
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Globalization;
+
+namespace JalleRio.Windows.Common.Services.Models
+{
+    /// <summary>
+    /// State of one license of an account.
+    /// </summary>
+    public class LicenseInformation
+    {
+        public bool IsEnabled { get; set; }
+
+        public bool IsInTrial { get; set; }
+
+        public bool IsExpired { get; set; }
+
+        public bool IsUploadBlocked { get; set; }
+
+        /// <summary>
+        /// End of the license as the server sends it.
+        /// </summary>
+        public string ValidUntil { get; set; }
+
+        public Features Features { get; set; }
+
+        /// <summary>
+        /// ValidUntil as a date, or null when it is missing or cannot be read.
+        /// </summary>
+        public DateTime? ValidUntilDateTime()
+        {
+            if (string.IsNullOrWhiteSpace(ValidUntil))
+            {
+                return null;
+            }
+
+            DateTime result;
+            if (DateTime.TryParse(ValidUntil, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out result))
+            {
+                return result;
+            }
+
+            return null;
+        }
+    }
+}

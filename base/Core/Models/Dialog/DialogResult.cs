@@ -1,0 +1,9 @@
+namespace JalleRio.Windows.Core.Models.Dialog
+{
+    /// <summary>
+    /// What a dialog ended with.
+    /// </summary>
+    public class DialogResult
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace JalleRio.Windows.Core.Models.Dialog
+{
+    public class PezImportConflictDialogResult : DialogResult
+    {
+        public PezImportConflictAction SelectedAction { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace JalleRio.Windows.Core.Models.Dialog
+{
+    public enum PezImportFailureAction
+    {
+        Cancel,
+        ImportAnyway,
+        ImportWithoutLocalFiles
+    }
+}

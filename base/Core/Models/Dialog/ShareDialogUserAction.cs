@@ -1,0 +1,11 @@
+namespace JalleRio.Windows.Core.Models.Dialog
+{
+    public enum ShareDialogUserAction
+    {
+        Close,
+        SharePublic,
+        OpenInPresenter,
+        CloseInPresentAndReturnHome,
+        MovedToTrash
+    }
+}
