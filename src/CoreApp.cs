@@ -20,7 +20,7 @@ namespace Lorvino.Desktop
 
     public override string Title => CoreAppTitle;
 
-    protected override ApplicationSettingsBase Settings => Properties.Settings.Default;
+    protected override ApplicationSettingsBase Settings => Lorvino.Desktop.Properties.Settings.Default;
 
     public override ImageSource AppIcon => BitmapFrame.Create(CoreResources.LorvinoAppIco);
 

@@ -9,7 +9,6 @@ using JalleRio.Windows.Core.Events;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Desktop.Utils;
 using JalleRio.Windows.Desktop.Utils.CEF;
-using JalleRio.Windows.Services.ReporterService;
 using RaygunErrorReporting;
 using Xilium.CefGlue;
 using Application = System.Windows.Forms.Application;

@@ -1,4 +1,6 @@
 // Stand-in for the WPF platform part of Caliburn.Micro; the rest is the served Caliburn.Micro.Core.
+using System.Collections.Generic;
+
 namespace Caliburn.Micro
 {
     /// <summary>
@@ -6,5 +8,8 @@ namespace Caliburn.Micro
     /// </summary>
     public interface IWindowManager
     {
+        void ShowWindow(object rootModel, object context = null, IDictionary<string, object> settings = null);
+
+        bool? ShowDialog(object rootModel, object context = null, IDictionary<string, object> settings = null);
     }
 }

@@ -8,5 +8,9 @@ namespace JalleRio.Windows.Common.Interfaces
     [InheritedExport]
     public interface IUserStoragePathProvider
     {
+        /// <summary>
+        /// The folder all of the program's data on this machine is kept under.
+        /// </summary>
+        string LorvinoStorageRoot { get; }
     }
 }

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Core.Utils;
 
 namespace JalleRio.Windows.Core.Interfaces
 {
@@ -8,5 +9,9 @@ namespace JalleRio.Windows.Core.Interfaces
     [InheritedExport]
     public interface IGlobalCancellationCoordinator
     {
+        /// <summary>
+        /// Cancels everything running under the local coordinators made for this reason.
+        /// </summary>
+        void Cancel(CancellationReason reason);
     }
 }

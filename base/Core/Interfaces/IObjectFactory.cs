@@ -1,4 +1,7 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Core.Interfaces
 {
@@ -8,5 +11,11 @@ namespace JalleRio.Windows.Core.Interfaces
     [InheritedExport]
     public interface IObjectFactory
     {
+        ILorvinoCardViewModel CreateLorvinoCard(LorvinoDescriptor lorvinoDescriptor);
+
+        /// <summary>
+        /// The licence dialog for the account; hasOnlyOtherLicense tells that the account holds a licence for the other app only.
+        /// </summary>
+        ILicenseExpirationDialogViewModel CreateLicenseExpirationDialogViewModel(UserAccount userAccount, bool hasOnlyOtherLicense);
     }
 }

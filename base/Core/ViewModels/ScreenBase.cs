@@ -1,3 +1,5 @@
+using System.Threading;
+using System.Threading.Tasks;
 using Caliburn.Micro;
 
 namespace JalleRio.Windows.Core.ViewModels
@@ -10,6 +12,20 @@ namespace JalleRio.Windows.Core.ViewModels
         public void TryClose(bool? dialogResult = null)
         {
             TryCloseAsync(dialogResult);
+        }
+
+        /// <summary>
+        /// Called when the screen is deactivated; close tells that it is also being closed.
+        /// </summary>
+        protected virtual void OnDeactivate(bool close)
+        {
+        }
+
+        protected override async Task OnDeactivateAsync(bool close, CancellationToken cancellationToken)
+        {
+            OnDeactivate(close);
+
+            await base.OnDeactivateAsync(close, cancellationToken);
         }
     }
 }

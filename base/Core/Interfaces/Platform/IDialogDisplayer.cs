@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Core.Interfaces.Localization;
 
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
@@ -8,5 +9,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
     [InheritedExport]
     public interface IDialogDisplayer
     {
+        /// <summary>
+        /// Sets up a message box; it shows when the returned box is awaited.
+        /// </summary>
+        IFluentMessageBox ShowMessageBoxAsync(I18nString message, I18nString title);
     }
 }

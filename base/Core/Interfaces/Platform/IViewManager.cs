@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
@@ -8,5 +9,9 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
     [InheritedExport]
     public interface IViewManager
     {
+        /// <summary>
+        /// Shows the splash screen in a window of its own; closing the view model closes the window.
+        /// </summary>
+        void ShowSplashScreen(ISplashScreenViewModel splashScreenViewModel);
     }
 }

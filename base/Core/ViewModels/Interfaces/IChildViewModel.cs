@@ -1,4 +1,5 @@
 using Caliburn.Micro;
+using JalleRio.Windows.Core.Models.Platform;
 
 namespace JalleRio.Windows.Core.ViewModels.Interfaces
 {
@@ -7,5 +8,9 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     /// </summary>
     public interface IChildViewModel : IScreen
     {
+        /// <summary>
+        /// Names the window the view model is shown in.
+        /// </summary>
+        WindowId WindowId { get; }
     }
 }

@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 namespace JalleRio.Windows.Core.ViewModels.Interfaces
 {
     /// <summary>
@@ -5,5 +7,16 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     /// </summary>
     public interface ILicenseExpirationDialogViewModel
     {
+        /// <summary>
+        /// The e-mail address of the account the dialog is about.
+        /// </summary>
+        string Email { get; set; }
+
+        /// <summary>
+        /// True when the account holds a licence for the other app only.
+        /// </summary>
+        bool HasOnlyOtherLicense { get; set; }
+
+        Task ShowDialogAsync();
     }
 }

@@ -1,0 +1,14 @@
+using System;
+
+namespace JalleRio.Windows.Core
+{
+    /// <summary>
+    /// Addresses of the images the framework's dialogs show.
+    /// </summary>
+    public static class CommonResources
+    {
+        private const string ComponentRoot = "pack://application:,,,/JalleRio.Windows.Desktop.Base;component/";
+
+        public static Uri DialogExportWarningIcon => new Uri(ComponentRoot + "Assets/Dialogs/DialogExportWarningIcon.png");
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.Utils;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
+
+namespace JalleRio.Windows.Desktop.Utils.App
+{
+    /// <summary>
+    /// Builds the objects that take arguments besides their dependencies, from the container.
+    /// </summary>
+    public abstract class ObjectFactory : IObjectFactory
+    {
+        private readonly IDependencyContainer container;
+
+        protected ObjectFactory(IDependencyContainer container)
+        {
+            if (container == null)
+            {
+                throw new ArgumentNullException(nameof(container));
+            }
+
+            this.container = container;
+        }
+
+        /// <summary>
+        /// The card of the presentation; its downloads stop when the program exits.
+        /// </summary>
+        public virtual ILorvinoCardViewModel CreateLorvinoCard(LorvinoDescriptor lorvinoDescriptor)
+        {
+            var cancellationCoordinatorForExit = Get<ILocalCancellationCoordinatorFactory>().GetLocalCancellationCoordinator(CancellationReason.ApplicationExit);
+
+            return this.container.Get<ILorvinoCardViewModel, LorvinoDescriptor, ILocalCancellationCoordinator>(lorvinoDescriptor, cancellationCoordinatorForExit);
+        }
+
+        public virtual ILicenseExpirationDialogViewModel CreateLicenseExpirationDialogViewModel(UserAccount userAccount, bool hasOnlyOtherLicense)
+        {
+            var viewModel = Get<ILicenseExpirationDialogViewModel>();
+            SetupLicenseExpirationDialogViewModel(viewModel, userAccount, hasOnlyOtherLicense);
+            return viewModel;
+        }
+
+        protected T Get<T>()
+        {
+            return this.container.Get<T>();
+        }
+
+        /// <summary>
+        /// Gives the dialog the account it is about: its user name, which is the account's e-mail
+        /// address, and whether it holds a licence for the other app only.
+        /// </summary>
+        protected virtual void SetupLicenseExpirationDialogViewModel(ILicenseExpirationDialogViewModel viewModel, UserAccount userAccount, bool hasOnlyOtherLicense)
+        {
+            if (viewModel == null)
+            {
+                throw new ArgumentNullException(nameof(viewModel));
+            }
+
+            if (userAccount == null)
+            {
+                throw new ArgumentNullException(nameof(userAccount));
+            }
+
+            viewModel.Email = userAccount.UserName;
+            viewModel.HasOnlyOtherLicense = hasOnlyOtherLicense;
+        }
+    }
+}

@@ -1,0 +1,77 @@
+// Stand-in for Xilium.CefGlue (the Chromium Embedded Framework binding): no rendering, plain managed objects.
+using System;
+using System.Collections.Generic;
+
+namespace Xilium.CefGlue
+{
+    /// <summary>
+    /// The switches of a process's command line (`--name` or `--name=value`; a bare `--` ends the switches).
+    /// </summary>
+    public sealed class CefCommandLine
+    {
+        private const string SwitchPrefix = "--";
+
+        private readonly Dictionary<string, string> switches = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+
+        internal CefCommandLine(string[] args)
+        {
+            foreach (string arg in args)
+            {
+                if (arg == SwitchPrefix)
+                {
+                    break;
+                }
+
+                if (arg == null || arg.Length <= SwitchPrefix.Length || !arg.StartsWith(SwitchPrefix, StringComparison.Ordinal))
+                {
+                    continue;
+                }
+
+                string body = arg.Substring(SwitchPrefix.Length);
+                int equals = body.IndexOf('=');
+                if (equals < 0)
+                {
+                    this.switches[body] = string.Empty;
+                }
+                else if (equals > 0)
+                {
+                    this.switches[body.Substring(0, equals)] = body.Substring(equals + 1);
+                }
+            }
+        }
+
+        public bool HasSwitch(string name)
+        {
+            return name != null && this.switches.ContainsKey(name);
+        }
+
+        /// <summary>
+        /// The switch's value, or an empty string when the switch is absent or has no value.
+        /// </summary>
+        public string GetSwitchValue(string name)
+        {
+            string value;
+            if (name != null && this.switches.TryGetValue(name, out value))
+            {
+                return value;
+            }
+
+            return string.Empty;
+        }
+
+        public void AppendSwitch(string name)
+        {
+            this.AppendSwitch(name, string.Empty);
+        }
+
+        public void AppendSwitch(string name, string value)
+        {
+            if (string.IsNullOrEmpty(name))
+            {
+                throw new ArgumentNullException("name");
+            }
+
+            this.switches[name] = value ?? string.Empty;
+        }
+    }
+}

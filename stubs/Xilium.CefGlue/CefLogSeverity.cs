@@ -1,0 +1,16 @@
+// Stand-in for Xilium.CefGlue (the Chromium Embedded Framework binding): no rendering, plain managed objects.
+namespace Xilium.CefGlue
+{
+    /// <summary>
+    /// How much the engine writes to its log file.
+    /// </summary>
+    public enum CefLogSeverity
+    {
+        Default = 0,
+        Verbose = 1,
+        Info = 2,
+        Warning = 3,
+        Error = 4,
+        Disable = 99
+    }
+}
