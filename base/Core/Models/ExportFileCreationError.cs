@@ -8,6 +8,9 @@ namespace JalleRio.Windows.Core.Models
         Unknown,
         MissingAssets,
         TargetFolderAccessViolation,
-        NoSpaceOnDisk
+        NoSpaceOnDisk,
+        NoPermissionToWriteFile,
+        NoAvailableStorageSpace,
+        AssetNotFoundInRepo
     }
 }

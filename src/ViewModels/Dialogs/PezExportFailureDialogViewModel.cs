@@ -1,8 +1,6 @@
 using System;
-using MahApps.Metro.Controls.Dialogs;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Models;
-using JalleRio.Windows.Core.Models.CommandArguments;
 using JalleRio.Windows.Core.Models.Dialog;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Platform;

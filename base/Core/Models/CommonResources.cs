@@ -1,6 +1,6 @@
 using System;
 
-namespace JalleRio.Windows.Core
+namespace JalleRio.Windows.Core.Models
 {
     /// <summary>
     /// Addresses of the images the framework's dialogs show.
@@ -10,5 +10,9 @@ namespace JalleRio.Windows.Core
         private const string ComponentRoot = "pack://application:,,,/JalleRio.Windows.Desktop.Base;component/";
 
         public static Uri DialogExportWarningIcon => new Uri(ComponentRoot + "Assets/Dialogs/DialogExportWarningIcon.png");
+
+        public static Uri DialogImportWarningIcon => new Uri(ComponentRoot + "Assets/Dialogs/DialogImportWarningIcon.png");
+
+        public static Uri DialogWarningIcon => new Uri(ComponentRoot + "Assets/Dialogs/DialogWarningIcon.png");
     }
 }

@@ -1,0 +1,37 @@
+using System;
+using System.ComponentModel.Composition;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Utils;
+
+namespace JalleRio.Windows.Desktop.Utils
+{
+    /// <summary>
+    /// Hands out local cancellation coordinators and registers them with the global coordinator that cancels them.
+    /// </summary>
+    [PartCreationPolicy(CreationPolicy.Shared)]
+    public class LocalCancellationCoordinatorFactory : ILocalCancellationCoordinatorFactory
+    {
+        private readonly GlobalCancellationCoordinator globalCancellationCoordinator;
+
+        public LocalCancellationCoordinatorFactory(IGlobalCancellationCoordinator globalCancellationCoordinator)
+        {
+            if (globalCancellationCoordinator == null)
+            {
+                throw new ArgumentNullException(nameof(globalCancellationCoordinator));
+            }
+
+            this.globalCancellationCoordinator = globalCancellationCoordinator as GlobalCancellationCoordinator;
+            if (this.globalCancellationCoordinator == null)
+            {
+                throw new ArgumentException("The global cancellation coordinator must derive from GlobalCancellationCoordinator.", nameof(globalCancellationCoordinator));
+            }
+        }
+
+        public ILocalCancellationCoordinator GetLocalCancellationCoordinator(CancellationReason reason)
+        {
+            var coordinator = new LocalCancellationCoordinator(reason);
+            this.globalCancellationCoordinator.Register(coordinator);
+            return coordinator;
+        }
+    }
+}
