@@ -57,8 +57,8 @@ namespace Lorvino.Desktop.ViewModels
         public override bool IsDiscoverableLabelVisible { get { return false; } }
 
         /// <summary>
-        /// Each true increments and each false decrements; the menu counts as visible while the
-        /// count is above zero.
+        /// Each true increments and each false decrements, not below zero; the menu counts as
+        /// visible while the count is above zero.
         /// </summary>
         public override bool IsContextMenuVisible
         {
@@ -69,7 +69,7 @@ namespace Lorvino.Desktop.ViewModels
                 {
                     contextMenuVisibleCount++;
                 }
-                else
+                else if (contextMenuVisibleCount > 0)
                 {
                     contextMenuVisibleCount--;
                 }

@@ -13,5 +13,25 @@ namespace JalleRio.Windows.Common.Interfaces
         /// Reads the account stored by an earlier run; null when none is stored.
         /// </summary>
         UserAccount InitializeUserAccount();
+
+        /// <summary>
+        /// The signed-in user's account; null while nobody is signed in.
+        /// </summary>
+        UserAccount UserAccount { get; set; }
+
+        /// <summary>
+        /// Whether the user has accepted the terms of use.
+        /// </summary>
+        bool IsTermsOfUseAccepted { get; set; }
+
+        /// <summary>
+        /// Saves the account for the next run, or removes the saved one when no valid account is set.
+        /// </summary>
+        void SaveUserAccount();
+
+        /// <summary>
+        /// The licence of the account that decides what this program lets it do.
+        /// </summary>
+        LicenseInformation GetEffectiveLicenseInformation(UserAccount userAccount);
     }
 }

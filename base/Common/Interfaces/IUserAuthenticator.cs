@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models;
 
 namespace JalleRio.Windows.Common.Interfaces
@@ -38,5 +39,20 @@ namespace JalleRio.Windows.Common.Interfaces
         /// the program.
         /// </summary>
         Task<bool> AuthenticateAtStartupAsync(UserAccount storedUserAccount);
+
+        /// <summary>
+        /// How each sign-in ended; failures are reported here rather than thrown.
+        /// </summary>
+        IObservable<AuthenticationResult> AuthenticationResults { get; }
+
+        /// <summary>
+        /// Signs in with the e-mail address and password; the end comes through AuthenticationResults.
+        /// </summary>
+        Task LoginAsync(string email, string password);
+
+        /// <summary>
+        /// Ends the session and forgets the stored account.
+        /// </summary>
+        Task LogoutAsync();
     }
 }

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Common.Models;
 
 namespace JalleRio.Windows.Common.Interfaces
 {
@@ -12,5 +13,20 @@ namespace JalleRio.Windows.Common.Interfaces
         /// The folder all of the program's data on this machine is kept under.
         /// </summary>
         string LorvinoStorageRoot { get; }
+
+        /// <summary>
+        /// The folder that holds one folder per presentation of the signed-in user.
+        /// </summary>
+        string GetLorvinosRootPath();
+
+        /// <summary>
+        /// The folder of one presentation of the signed-in user: its content, descriptor and media.
+        /// </summary>
+        string GetLorvinoFilesRootPath(Lid lid);
+
+        /// <summary>
+        /// The signed-in user's cache folder (thumbnails, downloads).
+        /// </summary>
+        string GetCachePath();
     }
 }

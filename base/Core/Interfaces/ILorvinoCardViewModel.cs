@@ -1,3 +1,5 @@
+using JalleRio.Windows.Core.Models.Lorvino;
+
 namespace JalleRio.Windows.Core.Interfaces
 {
     /// <summary>
@@ -5,5 +7,13 @@ namespace JalleRio.Windows.Core.Interfaces
     /// </summary>
     public interface ILorvinoCardViewModel
     {
+        LorvinoDescriptor LorvinoDescriptor { get; }
+
+        bool IsSelected { get; set; }
+
+        /// <summary>
+        /// Tells the card that its context menu opened (true) or closed (false).
+        /// </summary>
+        void SetContextMenuVisible(bool isVisible);
     }
 }

@@ -17,5 +17,7 @@ namespace JalleRio.Windows.Core.Interfaces
         /// The licence dialog for the account; hasOnlyOtherLicense tells that the account holds a licence for the other app only.
         /// </summary>
         ILicenseExpirationDialogViewModel CreateLicenseExpirationDialogViewModel(UserAccount userAccount, bool hasOnlyOtherLicense);
+
+        ITermsOfUseViewModel CreateTermsOfUseViewModel();
     }
 }

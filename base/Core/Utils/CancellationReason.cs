@@ -9,6 +9,7 @@ namespace JalleRio.Windows.Core.Utils
         AppClosing,
         Migration,
         MigrationFailed,
-        DownloadToPrezcon
+        DownloadToPrezcon,
+        Logout
     }
 }

@@ -36,13 +36,14 @@ namespace JalleRio.Windows.Core.ViewModels
         private readonly IStructuredLogging structuredLogging;
         private readonly ISchedulerHelper schedulerHelper;
         private readonly IObjectFactory objectFactory;
+        private readonly IPreferencesDataStorage preferencesDataStorage;
         private readonly CompositeDisposable subscriptions;
 
         private bool isLoggedIn;
 
         /// <summary>
-        /// The connection checker, dialog displayer, editor loading time monitoring and preferences are
-        /// taken for the products' shells; the framework's part of the main window needs none of them.
+        /// The connection checker, dialog displayer and editor loading time monitoring are taken for the
+        /// products' shells; the framework's part of the main window needs none of them.
         /// </summary>
         protected MainShellViewModel(ISplashScreenViewModel splashScreenViewModel,
                                      IStartViewModel startViewModel,
@@ -75,6 +76,7 @@ namespace JalleRio.Windows.Core.ViewModels
             this.structuredLogging = structuredLogging ?? throw new ArgumentNullException(nameof(structuredLogging));
             this.schedulerHelper = schedulerHelper ?? throw new ArgumentNullException(nameof(schedulerHelper));
             this.objectFactory = objectFactory ?? throw new ArgumentNullException(nameof(objectFactory));
+            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
             this.subscriptions = new CompositeDisposable();
         }
 
@@ -210,6 +212,7 @@ namespace JalleRio.Windows.Core.ViewModels
                 await this.splashScreenViewModel.TryCloseAsync();
             }
 
+            await ShowTermsOfUseUntilAcceptedAsync();
             await ShowContentAsync(isUserValid);
 
             FollowAuthentication();
@@ -234,6 +237,22 @@ namespace JalleRio.Windows.Core.ViewModels
             if (!ReferenceEquals(ActiveItem, content))
             {
                 await ChangeActiveItemAsync(content, false, CancellationToken.None);
+            }
+        }
+
+        /// <summary>
+        /// Asks for the terms of use at each start until the user has accepted them once.
+        /// </summary>
+        private async Task ShowTermsOfUseUntilAcceptedAsync()
+        {
+            if (this.preferencesDataStorage.IsTermsOfUseAccepted)
+            {
+                return;
+            }
+
+            if (await this.objectFactory.CreateTermsOfUseViewModel().ShowDialogAsync())
+            {
+                this.preferencesDataStorage.IsTermsOfUseAccepted = true;
             }
         }
 

@@ -97,7 +97,7 @@ namespace Lorvino.Desktop.Utils.Lorvino
                 if (lorvinoDescriptorJson != null)
                 {
                     await robustFileManager.WriteTextFileExclusivelyAsync(
-                        Path.Combine(lorvinoFullPath, "prezidescriptor"), lorvinoDescriptorJson);
+                        Path.Combine(lorvinoFullPath, LorvinoDescriptorFileName), lorvinoDescriptorJson);
                 }
             }
         }

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Common.Models;
 
 namespace JalleRio.Windows.Common.Interfaces.Platform
 {
@@ -8,5 +9,9 @@ namespace JalleRio.Windows.Common.Interfaces.Platform
     [InheritedExport]
     public interface ILorvinoXmlProcessor
     {
+        /// <summary>
+        /// Reads stored content: a big-endian 4-byte revision followed by the zlib-compressed XML.
+        /// </summary>
+        LorvinoXml ExtractCompressedLorvinoXmlWithExceptions(byte[] byteArrayContent);
     }
 }

@@ -1,4 +1,6 @@
+using System;
 using System.ComponentModel.Composition;
+using System.Threading.Tasks;
 
 namespace JalleRio.Windows.Common.Interfaces.Threading
 {
@@ -8,5 +10,11 @@ namespace JalleRio.Windows.Common.Interfaces.Threading
     [InheritedExport]
     public interface ISingleExecutor
     {
+        /// <summary>
+        /// Runs the operation once the operations given before have ended.
+        /// </summary>
+        Task ExecuteAsync(Func<Task> operation);
+
+        Task<T> ExecuteAsync<T>(Func<Task<T>> operation);
     }
 }

@@ -24,6 +24,11 @@ namespace JalleRio.Windows.Common.Services.Models
         public Features Features { get; set; }
 
         /// <summary>
+        /// The organization the license belongs to; null for a personal license.
+        /// </summary>
+        public string OrganizationId { get; set; }
+
+        /// <summary>
         /// ValidUntil as a date, or null when it is missing or cannot be read.
         /// </summary>
         public DateTime? ValidUntilDateTime()

@@ -53,9 +53,13 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
                 { nameof(LicenseExpirationTitle), "Your {0} license for {1} has expired" },
                 { nameof(LicenseExpirationTitleMigrationNeeded), "Your {0} license for {1} has expired and your presentations need to be moved" },
                 { nameof(LicenseExpirationUpgrade), "Upgrade" },
+                { nameof(LicenseChangeTier), "Use Lorvino Business" },
                 { nameof(LicenseMismatchGetTheRightApp), "Get the right app" },
                 { nameof(LicenseMismatchOtherAppNeededDescription), "Your license is for {0}. Use {0} to open and edit your presentations." },
                 { nameof(LicenseMismatchOtherAppNeededTitle), "Your license is for another app" },
+                { nameof(LoginEmptyFields), "Enter your email address and password." },
+                { nameof(LoginFailed), "Could not log in. Check your email address and password, and try again." },
+                { nameof(LoginOffline), "You're offline. Connect to the internet to log in." },
                 { nameof(MigrationDiskFullDescription), "There is not enough disk space to move your presentations. Free up some space and start the app again." },
                 { nameof(MigrationDiskFullTitle), "Not enough disk space" },
                 { nameof(MigrationInProgress), "Moving presentation {0} of {1}..." },
@@ -72,9 +76,25 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
                 { nameof(PezImportAssetNotFoundInRepoErrorMessage), "Some media files of this presentation could not be found. You can import it without them." },
                 { nameof(PezImportAssetNotFoundInRepoErrorTitle), "Missing media files" },
                 { nameof(SyncedPrezis), "Synced presentations" },
+                { nameof(TermsOfUseAccept), "Accept" },
+                { nameof(TermsOfUseRead), "Read the terms of use" },
+                { nameof(TermsOfUseText), "To use Lorvino, please read and accept the terms of use." },
+                { nameof(TermsOfUseTitle), "Terms of use" },
                 { nameof(TryingToOpenOrImportPezFileWithoutHavingLoggedInViewModelDescriptionLine1), "Log in to open or import a .pez file." },
                 { nameof(TryingToOpenOrImportPezFileWithoutHavingLoggedInViewModelTitle), "Please log in first" },
                 { nameof(UseShareInsteadOfPezImport), "Your license doesn't allow importing .pez files. Ask the owner to share the presentation with you instead." },
+                { nameof(AllPrezis), "All presentations" },
+                { nameof(LocalPrezis), "On this computer" },
+                { nameof(OwnedByMeFilterName), "Owned by me" },
+                { nameof(SharedWithMeFilterName), "Shared with me" },
+                { nameof(NewFolder), "New folder" },
+                { nameof(NoLorvinoInList), "There are no presentations here yet." },
+                { nameof(NoSearchResult), "No presentation matches \"{0}\"." },
+                { nameof(IntervalJustNow), "Just now" },
+                { nameof(IntervalMinutesAgo), "{0} min ago" },
+                { nameof(IntervalHoursAgo), "{0} h ago" },
+                { nameof(IntervalYesterday), "Yesterday" },
+                { nameof(IntervalDaysAgo), "{0} days ago" },
 
                 { AllFilesFilterDescription, "All files" },
                 { SingleExtensionFilterDescription, "{0} files" },
@@ -146,9 +166,17 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
 
         public I18nString LicenseExpirationUpgrade => this.Get(nameof(LicenseExpirationUpgrade));
 
+        public I18nString LicenseChangeTier => this.Get(nameof(LicenseChangeTier));
+
         public I18nString LicenseMismatchGetTheRightApp => this.Get(nameof(LicenseMismatchGetTheRightApp));
 
         public I18nString LicenseMismatchOtherAppNeededTitle => this.Get(nameof(LicenseMismatchOtherAppNeededTitle));
+
+        public I18nString LoginEmptyFields => this.Get(nameof(LoginEmptyFields));
+
+        public I18nString LoginFailed => this.Get(nameof(LoginFailed));
+
+        public I18nString LoginOffline => this.Get(nameof(LoginOffline));
 
         public I18nString MigrationDiskFullDescription => this.Get(nameof(MigrationDiskFullDescription));
 
@@ -178,6 +206,14 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
 
         public I18nString SyncedPrezis => this.Get(nameof(SyncedPrezis));
 
+        public I18nString TermsOfUseAccept => this.Get(nameof(TermsOfUseAccept));
+
+        public I18nString TermsOfUseRead => this.Get(nameof(TermsOfUseRead));
+
+        public I18nString TermsOfUseText => this.Get(nameof(TermsOfUseText));
+
+        public I18nString TermsOfUseTitle => this.Get(nameof(TermsOfUseTitle));
+
         public I18nString TryingToOpenOrImportPezFileWithoutHavingLoggedInViewModelDescriptionLine1 =>
             this.Get(nameof(TryingToOpenOrImportPezFileWithoutHavingLoggedInViewModelDescriptionLine1));
 
@@ -185,6 +221,22 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
             this.Get(nameof(TryingToOpenOrImportPezFileWithoutHavingLoggedInViewModelTitle));
 
         public I18nString UseShareInsteadOfPezImport => this.Get(nameof(UseShareInsteadOfPezImport));
+
+        public I18nString AllPrezis => this.Get(nameof(AllPrezis));
+
+        public I18nString LocalPrezis => this.Get(nameof(LocalPrezis));
+
+        public I18nString OwnedByMeFilterName => this.Get(nameof(OwnedByMeFilterName));
+
+        public I18nString SharedWithMeFilterName => this.Get(nameof(SharedWithMeFilterName));
+
+        public I18nString NewFolder => this.Get(nameof(NewFolder));
+
+        public I18nString NoLorvinoInList => this.Get(nameof(NoLorvinoInList));
+
+        public I18nString IntervalJustNow => this.Get(nameof(IntervalJustNow));
+
+        public I18nString IntervalYesterday => this.Get(nameof(IntervalYesterday));
 
         public I18nString ConflictModifiedLabel(string modifiedInterval)
         {
@@ -224,6 +276,26 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
         public I18nString MigrationInProgress(int current, int total)
         {
             return this.Format(nameof(MigrationInProgress), current, total);
+        }
+
+        public I18nString NoSearchResult(string searchText)
+        {
+            return this.Format(nameof(NoSearchResult), searchText);
+        }
+
+        public I18nString IntervalMinutesAgo(int minutes)
+        {
+            return this.Format(nameof(IntervalMinutesAgo), minutes);
+        }
+
+        public I18nString IntervalHoursAgo(int hours)
+        {
+            return this.Format(nameof(IntervalHoursAgo), hours);
+        }
+
+        public I18nString IntervalDaysAgo(int days)
+        {
+            return this.Format(nameof(IntervalDaysAgo), days);
         }
 
         /// <summary>

@@ -1,5 +1,8 @@
 using System.ComponentModel.Composition;
+using System.Threading.Tasks;
 using JalleRio.Windows.Core.Interfaces.Localization;
+using JalleRio.Windows.Core.Models.Dialog;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
@@ -13,5 +16,10 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
         /// Sets up a message box; it shows when the returned box is awaited.
         /// </summary>
         IFluentMessageBox ShowMessageBoxAsync(I18nString message, I18nString title);
+
+        /// <summary>
+        /// Shows the dialog in the main window until it closes, and gives what it ended with.
+        /// </summary>
+        Task<TResult> DisplayDialogAsync<TResult>(IDialogViewModelBaseWithResult<TResult> dialogViewModel) where TResult : DialogResult;
     }
 }

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Core.Interfaces.Platform
@@ -13,5 +14,22 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
         /// Shows the splash screen in a window of its own; closing the view model closes the window.
         /// </summary>
         void ShowSplashScreen(ISplashScreenViewModel splashScreenViewModel);
+
+        /// <summary>
+        /// Shows the editor window full screen, without its frame; RestoreLorvinoEditorWindow undoes it.
+        /// </summary>
+        void ShowLorvinoEditorWindowInFullScreen(WindowId windowId);
+
+        void RestoreLorvinoEditorWindow(WindowId windowId);
+
+        /// <summary>
+        /// Activates the editor window and gives its content the keyboard focus.
+        /// </summary>
+        void FocusOnEditor(WindowId windowId);
+
+        /// <summary>
+        /// Asks over the window where to save a file; null when the user cancels.
+        /// </summary>
+        string PromptUserFileSaveSelection(WindowId windowId, string filter, string fileName);
     }
 }

@@ -6,6 +6,8 @@ namespace JalleRio.Windows.Core.Models.Enums
     public enum ShareSection
     {
         Invite,
-        Link
+        Link,
+        Collaborators,
+        Privacy
     }
 }

@@ -41,6 +41,7 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         private bool forceSynchronization;
         private bool isLorvinoDescriptorDownloadedFromServer;
         private bool isTemplateChooserVisible;
+        private string fid;
 
         public LorvinoDescriptor()
         {
@@ -279,6 +280,16 @@ namespace JalleRio.Windows.Core.Models.Lorvino
         {
             get { return isTemplateChooserVisible; }
             set { Set(ref isTemplateChooserVisible, value); }
+        }
+
+        /// <summary>
+        /// The id of the folder the presentation is filed in; null when it is in none.
+        /// </summary>
+        [JsonProperty]
+        public string Fid
+        {
+            get { return fid; }
+            set { Set(ref fid, value); }
         }
 
         public LorvinoState LorvinoState { get; }

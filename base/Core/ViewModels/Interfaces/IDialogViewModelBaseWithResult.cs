@@ -5,5 +5,9 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     /// </summary>
     public interface IDialogViewModelBaseWithResult<TResult>
     {
+        /// <summary>
+        /// What the dialog ended with; null while it is still open.
+        /// </summary>
+        TResult Result { get; }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.Composition;
 using Caliburn.Micro;
 
@@ -9,5 +10,11 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     [InheritedExport]
     public interface IHomeViewModel : IScreen
     {
+        /// <summary>
+        /// Whether the sidebar is open, each time it opens or closes.
+        /// </summary>
+        IObservable<bool> IsSidebarOpenObservable { get; }
+
+        void CloseSidebar();
     }
 }

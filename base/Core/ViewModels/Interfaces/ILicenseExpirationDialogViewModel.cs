@@ -1,3 +1,4 @@
+using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 
 namespace JalleRio.Windows.Core.ViewModels.Interfaces
@@ -5,6 +6,7 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     /// <summary>
     /// The dialog shown when the user's licence has expired.
     /// </summary>
+    [InheritedExport]
     public interface ILicenseExpirationDialogViewModel
     {
         /// <summary>

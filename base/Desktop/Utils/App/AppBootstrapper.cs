@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
@@ -9,7 +10,9 @@ using System.Windows;
 using Caliburn.Micro;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Core.Events;
+using JalleRio.Windows.Core.ViewModels.Dialogs;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
+using JalleRio.Windows.Desktop.Views.Dialogs;
 
 namespace JalleRio.Windows.Desktop.Utils.App
 {
@@ -22,11 +25,16 @@ namespace JalleRio.Windows.Desktop.Utils.App
         public CompositionContainer Container { get; private set; }
 
         /// <summary>
-        /// Dialog view model types whose view the name conventions do not find, with their view types.
+        /// Dialog view model types whose view the name conventions do not find, with their view types; a binding
+        /// also serves the types derived from its view model type.
         /// </summary>
         public virtual Dictionary<Type, Type> InitializeDialogViewModelViewBindings()
         {
-            return new Dictionary<Type, Type>();
+            return new Dictionary<Type, Type>
+            {
+                { typeof(LicenseExpirationDialogViewModel), typeof(LicenseExpirationDialogView) },
+                { typeof(TermsOfUseViewModel), typeof(TermsOfUseView) }
+            };
         }
 
         public Task HandleAsync(StringDataReceivedEvent message, CancellationToken cancellationToken)
@@ -37,6 +45,13 @@ namespace JalleRio.Windows.Desktop.Utils.App
         protected override void Configure()
         {
             var catalog = new AggregateCatalog(this.SelectAssemblies().Distinct().Select(assembly => new AssemblyCatalog(assembly)));
+
+            // The online service's implementations, when they are installed next to the program.
+            string onlineServicePath = Path.Combine(AppContext.BaseDirectory, "OnlineService.dll");
+            if (File.Exists(onlineServicePath))
+            {
+                catalog.Catalogs.Add(new AssemblyCatalog(onlineServicePath));
+            }
             this.Container = new CompositionContainer(catalog);
 
             var eventAggregator = new EventAggregator();
@@ -53,8 +68,16 @@ namespace JalleRio.Windows.Desktop.Utils.App
             var locateTypeForModelType = ViewLocator.LocateTypeForModelType;
             ViewLocator.LocateTypeForModelType = (modelType, displayLocation, context) =>
             {
-                Type viewType;
-                return dialogViewBindings.TryGetValue(modelType, out viewType) ? viewType : locateTypeForModelType(modelType, displayLocation, context);
+                for (Type type = modelType; type != null; type = type.BaseType)
+                {
+                    Type viewType;
+                    if (dialogViewBindings.TryGetValue(type, out viewType))
+                    {
+                        return viewType;
+                    }
+                }
+
+                return locateTypeForModelType(modelType, displayLocation, context);
             };
 
             eventAggregator.SubscribeOnPublishedThread(this);

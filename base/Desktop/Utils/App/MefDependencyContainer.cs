@@ -50,6 +50,19 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 return overridingValue;
             }
 
+            // An interface that adds to a framework interface is found through the part exported under the latter.
+            if (type.IsInterface && !this.container.GetExports(CreateImportOfAny(type)).Any())
+            {
+                var valueOfBaseInterface = type.GetInterfaces()
+                    .SelectMany(baseInterface => this.container.GetExports(CreateImportOfAny(baseInterface)))
+                    .Select(export => export.Value)
+                    .FirstOrDefault(type.IsInstanceOfType);
+                if (valueOfBaseInterface != null)
+                {
+                    return valueOfBaseInterface;
+                }
+            }
+
             var importDefinition = new ContractBasedImportDefinition(
                 AttributedModelServices.GetContractName(type),
                 AttributedModelServices.GetTypeIdentity(type),
@@ -59,6 +72,18 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 false,
                 CreationPolicy.Any);
             return this.container.GetExports(importDefinition).Single().Value;
+        }
+
+        private static ImportDefinition CreateImportOfAny(Type type)
+        {
+            return new ContractBasedImportDefinition(
+                AttributedModelServices.GetContractName(type),
+                AttributedModelServices.GetTypeIdentity(type),
+                null,
+                ImportCardinality.ZeroOrMore,
+                false,
+                false,
+                CreationPolicy.Any);
         }
 
         private object Create(Type type, object[] arguments, Type[] argumentTypes)

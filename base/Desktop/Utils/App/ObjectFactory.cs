@@ -42,6 +42,11 @@ namespace JalleRio.Windows.Desktop.Utils.App
             return viewModel;
         }
 
+        public virtual ITermsOfUseViewModel CreateTermsOfUseViewModel()
+        {
+            return Get<ITermsOfUseViewModel>();
+        }
+
         protected T Get<T>()
         {
             return this.container.Get<T>();

@@ -6,6 +6,7 @@ namespace JalleRio.Windows.Common.Logging.Models.LogFields
     public enum AuthTypeLogFieldValues
     {
         Connect,
-        Facebook
+        Facebook,
+        Email
     }
 }

@@ -1,3 +1,8 @@
+using System;
+using JalleRio.Windows.Core.Models.Enums;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Desktop.Utils.CEF.Models;
+
 namespace JalleRio.Windows.Desktop.Utils.CEF.Interfaces
 {
     /// <summary>
@@ -5,5 +10,15 @@ namespace JalleRio.Windows.Desktop.Utils.CEF.Interfaces
     /// </summary>
     public interface ICefRequestHandler
     {
+        /// <summary>
+        /// The file dialogs the page asks for; the dialog's result goes to the information's SelectedFilesStream.
+        /// </summary>
+        IObservable<FileDialogInformation> FileDialogRequested { get; }
+
+        IObservable<KeyboardHandlingType> KeyboardHandlingChangeRequested { get; }
+
+        void SetLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor);
+
+        void SetOpeningMode(LorvinoOpeningMode openingMode);
     }
 }

@@ -1,0 +1,11 @@
+namespace JalleRio.Windows.Common.Models
+{
+    /// <summary>
+    /// How a sign-in ended.
+    /// </summary>
+    public enum AuthenticationEvent
+    {
+        LoggedIn,
+        Error
+    }
+}

@@ -1,0 +1,12 @@
+namespace JalleRio.Windows.Core.Models.Enums
+{
+    /// <summary>
+    /// The pages of the home screen.
+    /// </summary>
+    public enum HomePages
+    {
+        DefaultContentPage,
+        SettingsPage,
+        JoinPresentationPage
+    }
+}

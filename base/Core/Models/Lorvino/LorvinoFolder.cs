@@ -1,0 +1,25 @@
+using System;
+
+namespace JalleRio.Windows.Core.Models.Lorvino
+{
+    /// <summary>
+    /// A folder the user files synced presentations in.
+    /// </summary>
+    public class LorvinoFolder
+    {
+        public LorvinoFolder(string fid, string name)
+        {
+            if (string.IsNullOrEmpty(fid))
+            {
+                throw new ArgumentException("A folder needs an id.", nameof(fid));
+            }
+
+            Fid = fid;
+            Name = name ?? string.Empty;
+        }
+
+        public string Fid { get; }
+
+        public string Name { get; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.ComponentModel.Composition;
+
+namespace JalleRio.Windows.Desktop.Utils.CEF.Interfaces
+{
+    /// <summary>
+    /// Answers the editor's co-editing calls.
+    /// </summary>
+    [InheritedExport]
+    public interface IFlashCoeditLorvinoHandler : IResourceHandler, IDisposable
+    {
+    }
+}

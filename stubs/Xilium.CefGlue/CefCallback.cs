@@ -1,0 +1,38 @@
+// Stand-in for Xilium.CefGlue (the Chromium Embedded Framework binding): no rendering, plain managed objects.
+using System;
+using System.Threading;
+
+namespace Xilium.CefGlue
+{
+    /// <summary>
+    /// Lets a handler tell the engine, once, to go on with a request or to drop it.
+    /// </summary>
+    public sealed class CefCallback
+    {
+        private readonly Action onContinue;
+        private readonly Action onCancel;
+        private int used;
+
+        internal CefCallback(Action onContinue, Action onCancel)
+        {
+            this.onContinue = onContinue;
+            this.onCancel = onCancel;
+        }
+
+        public void Continue()
+        {
+            if (Interlocked.Exchange(ref this.used, 1) == 0)
+            {
+                this.onContinue();
+            }
+        }
+
+        public void Cancel()
+        {
+            if (Interlocked.Exchange(ref this.used, 1) == 0)
+            {
+                this.onCancel();
+            }
+        }
+    }
+}

@@ -1,0 +1,151 @@
+using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
+using System.ComponentModel.Composition.Registration;
+using System.Linq;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Localization;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Models.Enums;
+using JalleRio.Windows.Desktop.Utils.App;
+using Lorvino.Desktop.Interfaces.Migration;
+using Lorvino.Desktop.Utils.App;
+using Lorvino.Desktop.ViewModels.Dialogs;
+using Lorvino.Desktop.ViewModels.Interfaces;
+using Xunit;
+
+namespace Lorvino.Desktop.Tests.SignIn
+{
+    public class LicenseExpirationDialogTests
+    {
+        private const string Email = "ada@example.com";
+
+        private readonly I18n i18n = new I18n();
+
+        [Fact]
+        public void ExpiredAccount_TellsTheLicenceHasExpiredAndOffersTheUpgrade()
+        {
+            var dialog = CreateDialog(Fake.Of<IDialogDisplayer>(), Fake.Of<IUriNavigator>(), hasOnlyOtherLicense: false, isMigrationNeeded: false);
+
+            Assert.Equal(this.i18n.LicenseExpirationTitle(TestLicenseExpirationDialogViewModel.Title, Email).Value, dialog.DialogTitle.Value);
+            Assert.Equal(this.i18n.LicenseExpirationMultiLine.Value, dialog.Description.Value);
+            Assert.Equal(this.i18n.LicenseExpirationUpgrade.Value, dialog.DefaultButtonText.Value);
+            Assert.Equal(this.i18n.LicenseChangeTier.Value, dialog.ChangeLicenseTierButtonText.Value);
+        }
+
+        [Fact]
+        public void MigrationNeededAccount_TellsThePresentationsNeedToBeMoved()
+        {
+            var dialog = CreateDialog(Fake.Of<IDialogDisplayer>(), Fake.Of<IUriNavigator>(), hasOnlyOtherLicense: false, isMigrationNeeded: true);
+
+            Assert.Equal(this.i18n.LicenseExpirationTitleMigrationNeeded(TestLicenseExpirationDialogViewModel.Title, Email).Value, dialog.DialogTitle.Value);
+            Assert.Equal(this.i18n.LicenseExpirationMultiLineMigrationNeeded.Value, dialog.Description.Value);
+            Assert.Equal(this.i18n.LicenseExpirationUpgrade.Value, dialog.DefaultButtonText.Value);
+        }
+
+        [Fact]
+        public void OtherAppOnlyAccount_SendsTheUserToTheRightApp()
+        {
+            var dialog = CreateDialog(Fake.Of<IDialogDisplayer>(), Fake.Of<IUriNavigator>(), hasOnlyOtherLicense: true, isMigrationNeeded: true);
+
+            Assert.Equal(this.i18n.LicenseMismatchOtherAppNeededTitle.Value, dialog.DialogTitle.Value);
+            Assert.Equal(this.i18n.LicenseMismatchOtherAppNeededDescription("JalleRio").Value, dialog.Description.Value);
+            Assert.Equal(this.i18n.LicenseMismatchGetTheRightApp.Value, dialog.DefaultButtonText.Value);
+        }
+
+        [Fact]
+        public async Task DefaultButton_OpensTheRenewOrUpgradePage()
+        {
+            var uriNavigator = Fake.Of<IUriNavigator>();
+            var dialog = CreateDialog(PressingButton(viewModel => viewModel.DefaultButton()), uriNavigator, false, false);
+
+            await dialog.ShowDialogAsync();
+
+            Assert.Equal("TryNavigateToAccountRenewOrUpgrade(True)", Fake.Behind(uriNavigator).Calls.Single());
+        }
+
+        [Fact]
+        public async Task ChangeLicenseTierButton_OpensTheBusinessApp()
+        {
+            var uriNavigator = Fake.Of<IUriNavigator>();
+            var dialog = CreateDialog(PressingButton(viewModel => viewModel.ChangeLicenseTierButton()), uriNavigator, false, false);
+
+            await dialog.ShowDialogAsync();
+
+            Assert.Equal("TryNavigateToBusinessApp()", Fake.Behind(uriNavigator).Calls.Single());
+        }
+
+        [Fact]
+        public async Task CloseButton_OpensNothing()
+        {
+            var uriNavigator = Fake.Of<IUriNavigator>();
+            var dialog = CreateDialog(PressingButton(viewModel => viewModel.CloseButton()), uriNavigator, false, false);
+
+            await dialog.ShowDialogAsync();
+
+            Assert.Empty(Fake.Behind(uriNavigator).Calls);
+        }
+
+        [Fact]
+        public void ObjectFactory_BuildsTheCoreDialogFromTheContainerForTheAccount()
+        {
+            var conventions = new RegistrationBuilder();
+            conventions.ForType<TestLicenseExpirationDialogViewModel>()
+                       .SelectConstructor(constructors => constructors.OrderByDescending(constructor => constructor.GetParameters().Length).First());
+            var container = new CompositionContainer(new TypeCatalog(new[] { typeof(TestLicenseExpirationDialogViewModel) }, conventions));
+            var batch = new CompositionBatch();
+            batch.AddExportedValue(Fake.Of<IDialogDisplayer>());
+            batch.AddExportedValue(Fake.Of<IUriNavigator>());
+            batch.AddExportedValue(this.i18n);
+            batch.AddExportedValue(Fake.Of<ILorvinoMigrationManager>(fake => fake.Returns("IsMigrationNeeded", true)));
+            container.Compose(batch);
+            var objectFactory = new CoreObjectFactory(new MefDependencyContainer(container), Fake.Of<ILocalCancellationCoordinatorFactory>());
+
+            var dialog = (ICoreLicenseExpirationDialogViewModel)objectFactory.CreateLicenseExpirationDialogViewModel(new UserAccount { UserName = Email }, true);
+
+            Assert.IsType<TestLicenseExpirationDialogViewModel>(dialog);
+            Assert.Equal(Email, dialog.Email);
+            Assert.True(dialog.HasOnlyOtherLicense);
+            Assert.True(dialog.IsMigrationNeeded);
+        }
+
+        /// <summary>
+        /// A dialog displayer whose user presses the button as soon as the dialog shows.
+        /// </summary>
+        private static IDialogDisplayer PressingButton(System.Action<CoreLicenseExpirationDialogViewModel> press)
+        {
+            return Fake.Of<IDialogDisplayer>(fake => fake.Answer("DisplayDialogAsync", arguments =>
+            {
+                var viewModel = (CoreLicenseExpirationDialogViewModel)arguments[0];
+                press(viewModel);
+                return Task.FromResult(viewModel.Result);
+            }));
+        }
+
+        private TestLicenseExpirationDialogViewModel CreateDialog(IDialogDisplayer dialogDisplayer, IUriNavigator uriNavigator, bool hasOnlyOtherLicense, bool isMigrationNeeded)
+        {
+            return new TestLicenseExpirationDialogViewModel(dialogDisplayer, uriNavigator, this.i18n)
+            {
+                Email = Email,
+                HasOnlyOtherLicense = hasOnlyOtherLicense,
+                IsMigrationNeeded = isMigrationNeeded
+            };
+        }
+
+        /// <summary>
+        /// The program's dialog with the application's title given, as no WPF application runs here.
+        /// </summary>
+        public class TestLicenseExpirationDialogViewModel : CoreLicenseExpirationDialogViewModel
+        {
+            public const string Title = "Lorvino Classic";
+
+            public TestLicenseExpirationDialogViewModel(IDialogDisplayer dialogDisplayer, IUriNavigator uriNavigator, I18n i18n)
+                : base(dialogDisplayer, uriNavigator, i18n)
+            {
+            }
+
+            public override string AppTitle => Title;
+        }
+    }
+}

@@ -1,0 +1,143 @@
+using System.Linq;
+using System.Reactive.Disposables;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Interfaces.Platform;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Logging;
+using Lorvino.Desktop.Interfaces;
+using Lorvino.Desktop.ViewModels;
+using Lorvino.Desktop.ViewModels.Interfaces;
+using Xunit;
+
+namespace Lorvino.Desktop.Tests.SignIn
+{
+    public class LoginViewModelTests
+    {
+        [Fact]
+        public async Task EmptyField_AsksForEmailAndPassword()
+        {
+            using (var world = new SignInWorld())
+            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            {
+                login.UserName = SignInWorld.Email;
+
+                await login.Login();
+
+                Assert.Equal(world.I18n.LoginEmptyFields.Value, login.AlertMessage);
+                Assert.Empty(world.Results);
+            }
+        }
+
+        [Fact]
+        public async Task WrongPassword_ShowsTheLoginFailedMessage()
+        {
+            using (var world = new SignInWorld())
+            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            {
+                login.UserName = SignInWorld.Email;
+                login.Password = "wrong";
+
+                await login.Login();
+
+                Assert.Equal(world.I18n.LoginFailed.Value, login.AlertMessage);
+                Assert.False(login.IsLoggingIn);
+            }
+        }
+
+        [Fact]
+        public async Task NoConnection_ShowsTheOfflineMessage()
+        {
+            using (var world = new SignInWorld())
+            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            {
+                world.TakeServiceOffline();
+                await world.ConnectionHealthChecker.CheckAsync();
+                login.UserName = SignInWorld.Email;
+                login.Password = SignInWorld.Password;
+
+                await login.Login();
+
+                Assert.Equal(world.I18n.LoginOffline.Value, login.AlertMessage);
+                Assert.Empty(world.Results);
+            }
+        }
+
+        [Fact]
+        public async Task GoodCredentials_ClearThePasswordAndShowNoMessage()
+        {
+            using (var world = new SignInWorld())
+            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            {
+                login.UserName = " " + SignInWorld.Email + " ";
+                login.Password = SignInWorld.Password;
+
+                await login.Login();
+
+                Assert.Null(login.AlertMessage);
+                Assert.Equal(string.Empty, login.Password);
+                Assert.Equal(SignInWorld.Email, world.PreferencesDataStorage.UserAccount.UserName);
+            }
+        }
+
+        [Fact]
+        public async Task FacebookTokenTiedToNoAccount_ShowsTheAssociationMessage()
+        {
+            using (var world = new SignInWorld())
+            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            {
+                await world.Authenticator.LoginWithFacebookAccessTokenAsync("token-of-nobody", "6.0.0");
+
+                Assert.Equal(world.I18n.FacebookUserAssociationErrorErrorMessage.Value, login.AlertMessage);
+            }
+        }
+
+        [Fact]
+        public async Task LoginWithFacebook_OfflineShowsTheOfflineMessageAndOpensNoDialog()
+        {
+            using (var world = new SignInWorld())
+            {
+                var viewManager = Fake.Of<ICoreViewManager>();
+                using (var login = CreateLoginViewModel(world, viewManager))
+                {
+                    world.TakeServiceOffline();
+                    await world.ConnectionHealthChecker.CheckAsync();
+
+                    login.LoginWithFacebook();
+
+                    Assert.Equal(world.I18n.LoginOffline.Value, login.AlertMessage);
+                    Assert.Empty(Fake.Behind(viewManager).Calls);
+                }
+            }
+        }
+
+        [Fact]
+        public void LoginWithFacebook_OnlineOpensTheFacebookDialog()
+        {
+            using (var world = new SignInWorld())
+            {
+                var viewManager = Fake.Of<ICoreViewManager>();
+                using (var login = CreateLoginViewModel(world, viewManager))
+                {
+                    login.LoginWithFacebook();
+
+                    Assert.StartsWith("ShowLoginWithFacebookDialog(", Fake.Behind(viewManager).Calls.Single());
+                }
+            }
+        }
+
+        private static CoreLoginViewModel CreateLoginViewModel(SignInWorld world, ICoreViewManager viewManager)
+        {
+            return new CoreLoginViewModel(
+                Fake.Of<ILoginLoggingHelper>(),
+                world.ConnectionHealthChecker,
+                Fake.Of<IUriNavigator>(),
+                world.Authenticator,
+                viewManager,
+                Fake.Of<IFacebookLoginViewModel>(fake => fake.Returns("Subscribe", Disposable.Empty)),
+                Fake.Of<IEnvironmentInfoProvider>(fake => fake.Returns("get_AppVersion", "6.0.0")),
+                Fake.Of<IProductCapabilities>(),
+                world.I18n);
+        }
+    }
+}

@@ -1,0 +1,60 @@
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Logging.Interfaces;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Localization;
+using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Models.Dialog;
+using Lorvino.Desktop.Utils;
+using Lorvino.Desktop.ViewModels.Dialogs;
+using Xunit;
+
+namespace Lorvino.Desktop.Tests.SignIn
+{
+    public class TermsOfUseTests
+    {
+        [Fact]
+        public async Task AcceptButton_EndsTheDialogAccepted()
+        {
+            var dialogDisplayer = Fake.Of<IDialogDisplayer>(fake => fake.Answer("DisplayDialogAsync", arguments =>
+            {
+                var viewModel = (CoreTermsOfUseViewModel)arguments[0];
+                viewModel.AcceptButton();
+                return Task.FromResult(viewModel.Result);
+            }));
+
+            Assert.True(await CreateTermsOfUse(dialogDisplayer, Fake.Of<IUriNavigator>()).ShowDialogAsync());
+        }
+
+        [Fact]
+        public async Task ClosedWithoutAccepting_IsNotAccepted()
+        {
+            var dialogDisplayer = Fake.Of<IDialogDisplayer>(fake => fake.Returns("DisplayDialogAsync", Task.FromResult(new TermsOfUseDialogResult(false))));
+
+            Assert.False(await CreateTermsOfUse(dialogDisplayer, Fake.Of<IUriNavigator>()).ShowDialogAsync());
+        }
+
+        [Fact]
+        public void ReadTermsOfUse_OpensTheTermsPage()
+        {
+            var uriNavigator = Fake.Of<IUriNavigator>();
+
+            CreateTermsOfUse(Fake.Of<IDialogDisplayer>(), uriNavigator).ReadTermsOfUse();
+
+            Assert.Equal("TryNavigateToTermsOfUse()", Assert.Single(Fake.Behind(uriNavigator).Calls));
+        }
+
+        [Fact]
+        public void Acceptance_IsKeptForTheNextStart()
+        {
+            var registryStorage = new MemoryRegistryStorage();
+            new CorePreferencesDataStorage(new MemoryPreferencesStorage(), registryStorage).IsTermsOfUseAccepted = true;
+
+            Assert.True(new CorePreferencesDataStorage(new MemoryPreferencesStorage(), registryStorage).IsTermsOfUseAccepted);
+        }
+
+        private static CoreTermsOfUseViewModel CreateTermsOfUse(IDialogDisplayer dialogDisplayer, IUriNavigator uriNavigator)
+        {
+            return new CoreTermsOfUseViewModel(Fake.Of<IStructuredLogging>(fake => fake.Returns("Create", Fake.Of<IStructuredLogEntry>())), uriNavigator, dialogDisplayer, new I18n());
+        }
+    }
+}

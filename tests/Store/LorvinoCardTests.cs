@@ -1,0 +1,97 @@
+using System.Collections.Generic;
+using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Core.Models.Enums;
+using Xunit;
+
+namespace Lorvino.Desktop.Tests.Store
+{
+    public class LorvinoCardTests
+    {
+        [Fact]
+        public void DownloadedCardBehindTheOnlineVersionIsAnOlderVersionUntilItSyncs()
+        {
+            using (var world = new StoreWorld())
+            {
+                var lorvinoDescriptor = world.SyncedDescriptor("s1", "Talk");
+                var card = world.CreateCard(lorvinoDescriptor);
+                Assert.False(card.IsOlderVersionDownloaded);
+                Assert.Equal(LorvinoSyncState.UpToDate, card.SyncState);
+
+                lorvinoDescriptor.OnlineVersion = 4;
+                Assert.True(card.IsOlderVersionDownloaded);
+                Assert.Equal(LorvinoSyncState.OlderVersionDownloaded, card.SyncState);
+
+                card.IsSyncing = true;
+                Assert.False(card.IsOlderVersionDownloaded);
+                Assert.Equal(LorvinoSyncState.Syncing, card.SyncState);
+
+                card.IsSyncing = false;
+                lorvinoDescriptor.IsDownloaded = false;
+                Assert.False(card.IsOlderVersionDownloaded);
+            }
+        }
+
+        [Fact]
+        public void SyncStateFollowsTheDescriptor()
+        {
+            using (var world = new StoreWorld())
+            {
+                var lorvinoDescriptor = world.Descriptor("l1", "Talk");
+                var card = world.CreateCard(lorvinoDescriptor);
+                var changes = new List<string>();
+                card.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
+                Assert.Equal(LorvinoSyncState.Local, card.SyncState);
+
+                lorvinoDescriptor.ForceSynchronization = true;
+                Assert.Equal(LorvinoSyncState.WaitingForUpload, card.SyncState);
+
+                lorvinoDescriptor.Oid = Oid.Create("oid-l1");
+                lorvinoDescriptor.Hash = "h2";
+                lorvinoDescriptor.UploadedHash = "h1";
+                Assert.Equal(LorvinoSyncState.WaitingForUpload, card.SyncState);
+
+                lorvinoDescriptor.UploadedHash = "h2";
+                Assert.Equal(LorvinoSyncState.UpToDate, card.SyncState);
+                Assert.Contains("SyncState", changes);
+            }
+        }
+
+        [Fact]
+        public void ContextMenuStaysVisibleWhileAnyMenuIsOpenAndAStrayCloseDoesNotHideTheNext()
+        {
+            using (var world = new StoreWorld())
+            {
+                var card = world.CreateCard(world.Descriptor("l1", "Talk"));
+
+                card.SetContextMenuVisible(false);
+                card.SetContextMenuVisible(true);
+                Assert.True(card.IsContextMenuVisible);
+                Assert.True(card.IsThumbnailBlurred);
+
+                card.SetContextMenuVisible(true);
+                card.SetContextMenuVisible(false);
+                Assert.True(card.IsContextMenuVisible);
+
+                card.SetContextMenuVisible(false);
+                Assert.False(card.IsContextMenuVisible);
+            }
+        }
+
+        [Fact]
+        public void CardShowsItsFolderAndHowLongAgoItChanged()
+        {
+            using (var world = new StoreWorld())
+            {
+                var folder = world.Folders.CreateFolder("Lectures");
+                var lorvinoDescriptor = world.Descriptor("l1", "Talk", 3);
+                lorvinoDescriptor.Fid = folder.Fid;
+
+                var card = world.CreateCard(lorvinoDescriptor);
+
+                Assert.Equal("Lectures", card.FolderName);
+                Assert.Equal("3 days ago", card.LastModifiedText);
+                Assert.False(card.IsJustCommentable);
+            }
+        }
+    }
+}
