@@ -703,7 +703,7 @@ namespace Lorvino.Desktop.Utils
         {
             // This is a plain substring test, so the host name anywhere in the string counts as
             // local.
-            return mediaUrl.Contains("local.lorvino.media");
+            return mediaUrl.Contains("local.assets.example");
         }
 
         public ConvertFromPezCompatibleResult ConvertFromPezCompatibleXml(string lorvinoXmlContent)
@@ -928,7 +928,7 @@ namespace Lorvino.Desktop.Utils
                 var extension = GetExtension(url);
                 var alias = hashProvider.CalculateHash(url);
 
-                return string.Format("http://{0}/{1}{2}", "local.lorvino.media", alias, extension);
+                return string.Format("http://{0}/{1}{2}", "local.assets.example", alias, extension);
             }
 
             return url;
