@@ -78,7 +78,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
             {
                 try
                 {
-                    Process.Start(url);
+                    Process.Start(new ProcessStartInfo(url) { UseShellExecute = true });
                 }
                 catch
                 {
@@ -194,7 +194,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
             this.ExecuteOnUIThreadAsync(
                 () =>
                 {
-                    dialogDisplayer.ShowPresentDialogInEditor(LorvinoDescriptor, embedInForeignApps: false);
+                    dialogDisplayer.ShowPresentDialogInEditor(LorvinoDescriptor, fromShare: false);
                 });
 
             return GetEmptyResponse();

@@ -1,0 +1,196 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Services.Interfaces;
+using JalleRio.Windows.Core.Models.Enums;
+using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Desktop.Utils;
+using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
+using JalleRio.Windows.Desktop.Utils.CEF.Models;
+using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling;
+using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling.UrlMapping;
+using Lorvino.Desktop.Utils.Cef.RequestHandling;
+using Xilium.CefGlue;
+using Xunit;
+
+namespace Lorvino.Desktop.Tests.Editor
+{
+    public class RequestHandlingTests
+    {
+        [Fact]
+        public async Task AssetRequest_IsAnsweredFromTheEmbeddedResourcesThroughTheRequestHandler()
+        {
+            var responseFactory = new CefRequestResponseFactory(new EmbeddedResourceManager(), new FileManager());
+            var otherLoader = new LoaderTakingNothing();
+            var resourceHandler = new FlashResourceHandler(
+                otherLoader, otherLoader, otherLoader, new FlashStaticResourceLoader(responseFactory), otherLoader,
+                otherLoader, otherLoader, otherLoader, otherLoader, otherLoader,
+                otherLoader, otherLoader, otherLoader, otherLoader, otherLoader,
+                otherLoader, otherLoader, otherLoader, otherLoader, otherLoader);
+            var requestHandler = new FlashRequestHandler(resourceHandler, new KeyGenerator());
+            CefResponse response = CefResponse.Create();
+
+            byte[] body = await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://lorvino.com/jsi18n/"), response);
+
+            Assert.Equal(200, response.Status);
+            Assert.Equal("application/javascript", response.MimeType);
+            Assert.Equal(new EmbeddedResourceManager().ReadBinaryResourceFile("Assets.Editor.flash.js.jsi18n.js"), body);
+            Assert.Contains("gettext", Encoding.UTF8.GetString(body));
+        }
+
+        [Fact]
+        public async Task CrossDomainRequest_GetsTheEmbeddedPolicyOfTheHostOrTheExternalDummy()
+        {
+            var embeddedResourceManager = new EmbeddedResourceManager();
+            var loader = new FlashCrossDomainXmlLoader(embeddedResourceManager, new DownloaderFailing());
+            CefRequest staticHostRequest = CreateRequest("https://static.lorvino.com/crossdomain.xml");
+            CefRequest unknownHostRequest = CreateRequest("https://media.example.net/crossdomain.xml");
+
+            Assert.True(loader.IsProcessingRequest(staticHostRequest));
+            CefRequestResponse staticHostPolicy = await loader.ProcessRequestAsync(staticHostRequest);
+            CefRequestResponse unknownHostPolicy = await loader.ProcessRequestAsync(unknownHostRequest);
+
+            Assert.Equal(embeddedResourceManager.ReadBinaryResourceFile("Assets.Editor.flash.crossdomain.static.lorvino.com.xml"), staticHostPolicy.Data);
+            Assert.Equal(embeddedResourceManager.ReadBinaryResourceFile("Assets.Editor.flash.crossdomain.dummy.external.xml"), unknownHostPolicy.Data);
+            Assert.Contains("<cross-domain-policy>", Encoding.UTF8.GetString(unknownHostPolicy.Data));
+        }
+
+        [Fact]
+        public async Task InteropHandler_RefusesToOpenALinkThatIsNotHttpHttpsOrMailto()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "cef-interop-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            try
+            {
+                // A script that would leave a marker file if the handler started it.
+                string marker = Path.Combine(folder, "started");
+                string script = Path.Combine(folder, "open.sh");
+                File.WriteAllText(script, "#!/bin/sh\ntouch \"" + marker + "\"\n");
+                if (!OperatingSystem.IsWindows())
+                {
+                    File.SetUnixFileMode(script, UnixFileMode.UserRead | UnixFileMode.UserWrite | UnixFileMode.UserExecute);
+                }
+
+                var handler = new FlashInteropServiceHandler(null, null, null, null, null, null, null);
+                CefRequest request = CreateRequest("https://interop_service/open_url_in_browser/", "url=" + Uri.EscapeDataString(script));
+
+                Assert.True(handler.IsProcessingRequest(request));
+                CefRequestResponse response = await handler.ProcessRequestAsync(request);
+
+                Assert.Equal("{}", Encoding.UTF8.GetString(response.Data));
+                await Task.Delay(500);
+                Assert.False(File.Exists(marker));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public async Task UrlMappings_TheFirstMatchingMappingWins()
+        {
+            var responseFactory = new RecordingResponseFactory();
+            var loader = new FlashStaticResourceLoader(responseFactory);
+
+            // The layout rule comes before the general "/js/name.js" rule, which matches this URL too.
+            await loader.ProcessRequestAsync(CreateRequest("https://lorvino.com/static/js/layout-js-flash-5f3a9c.js"));
+
+            Assert.Equal(new[] { "flash.js.layout-js-flash.js" }, responseFactory.ResourceNames);
+        }
+
+        [Fact]
+        public async Task UrlMappings_PassTheCaptureGroupsFromGroupOneOn()
+        {
+            var responseFactory = new RecordingResponseFactory();
+            var loader = new FlashStaticResourceLoader(responseFactory);
+
+            await loader.ProcessRequestAsync(CreateRequest("https://lorvino.com/static/js/editor.js"));
+            await loader.ProcessRequestAsync(CreateRequest("https://lorvino.com/assets/dictionaries/en_US/words.dic"));
+
+            Assert.Equal(new[] { "flash.js.editor.js", @"flash\resources\dictionaries\en_US\words.dic" }, responseFactory.ResourceNames);
+            Assert.Equal(new[] { ResourceType.Asset, ResourceType.Lazy }, responseFactory.ResourceTypes);
+        }
+
+        private static CefRequest CreateRequest(string url, string formBody = null)
+        {
+            CefRequest request = CefRequest.Create();
+            request.Url = url;
+            if (formBody != null)
+            {
+                CefPostDataElement element = CefPostDataElement.Create();
+                element.SetToBytes(Encoding.UTF8.GetBytes(formBody));
+                CefPostData postData = CefPostData.Create();
+                postData.Add(element);
+                request.Method = "POST";
+                request.PostData = postData;
+            }
+
+            return request;
+        }
+
+        private sealed class RecordingResponseFactory : ICefRequestResponseFactory
+        {
+            public List<string> ResourceNames { get; } = new List<string>();
+
+            public List<ResourceType> ResourceTypes { get; } = new List<ResourceType>();
+
+            public CefRequestResponse CreateResourceResponse(string resourceName, ResourceType resourceType)
+            {
+                this.ResourceNames.Add(resourceName);
+                this.ResourceTypes.Add(resourceType);
+                return new CefRequestResponse(new byte[0]);
+            }
+        }
+
+        private sealed class DownloaderFailing : IBinaryDownloaderService
+        {
+            public Task<byte[]> DownloadBytesAsync(string url)
+            {
+                return Task.FromResult<byte[]>(null);
+            }
+        }
+
+        /// <summary>
+        /// Stands for the loaders the test does not need: it takes no request.
+        /// </summary>
+        private sealed class LoaderTakingNothing :
+            IFlashLorvinoLoader, IFlashLegacyLogHandler, IFontResourceLoader, IFlashTokenGenerator, IFlashLorvinoSaver,
+            ILorvinoMediaLoader, IFlashPersonalLibraryHandler, IFlashCrossDomainXmlLoader, IGeneratedResourceLoader,
+            IFlashStylesHandler, IFlashMediaInserter, IFlashFullScreenHandler, IFlashUserSettingsHandler,
+            IFlashClipboardProcessor, IFlashImageSearcher, IFlashAviaryResourceLoader, IFlashInteropServiceHandler,
+            IFlashMeetingServiceHandler, IFlashCoeditLorvinoHandler
+        {
+            public string ProcessId { get; set; }
+
+            public bool IsProcessingRequest(CefRequest request)
+            {
+                return false;
+            }
+
+            public Task<CefRequestResponse> ProcessRequestAsync(CefRequest request)
+            {
+                return Task.FromResult<CefRequestResponse>(null);
+            }
+
+            public bool IsUrlValidForOnlineOperation(string url)
+            {
+                return false;
+            }
+
+            public void SetLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor)
+            {
+            }
+
+            public void SetOpeningMode(LorvinoOpeningMode openingMode)
+            {
+            }
+
+            public void Dispose()
+            {
+            }
+        }
+    }
+}
