@@ -27,6 +27,22 @@ namespace OnlineService
         }
 
         /// <summary>
+        /// The file a URL of the stand-in names: a path relative to its folder, a file URI or path of its own,
+        /// or a web URL, whose host is a folder in the stand-in's folder (https://media.lorvino.com/a/b.png is
+        /// media.lorvino.com/a/b.png there).
+        /// </summary>
+        public static string PathOf(string root, string url)
+        {
+            Uri uri;
+            if (!Uri.TryCreate(url, UriKind.Absolute, out uri))
+            {
+                return Path.Combine(root, url);
+            }
+
+            return uri.IsFile ? uri.LocalPath : Path.Combine(root, uri.Host, Uri.UnescapeDataString(uri.AbsolutePath.TrimStart('/')));
+        }
+
+        /// <summary>
         /// The content of the JSON file in the folder; a new T when the file is not there.
         /// </summary>
         public static T Read<T>(string root, string fileName) where T : new()

@@ -2,8 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Interfaces.Platform;
 using JalleRio.Windows.Common.Services.Interfaces;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Common.Services.Models.ServiceRequestResults;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Desktop.Utils;
@@ -11,6 +17,9 @@ using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
 using JalleRio.Windows.Desktop.Utils.CEF.Models;
 using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling;
 using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling.UrlMapping;
+using JalleRio.Windows.Desktop.Utils.Logging;
+using Lorvino.Desktop.Tests.Store;
+using Lorvino.Desktop.Utils;
 using Lorvino.Desktop.Utils.Cef.RequestHandling;
 using Xilium.CefGlue;
 using Xunit;
@@ -90,6 +99,42 @@ namespace Lorvino.Desktop.Tests.Editor
         }
 
         [Fact]
+        public async Task SaveRequestsOfThePage_StoreTheXmlAndTheLargestPreviewOfThePresentation()
+        {
+            using (var world = new StoreWorld())
+            {
+                var store = world.CreateStore();
+                var compressionLibrary = new CompressionLibrary();
+                var xmlProcessor = new CoreLorvinoXmlProcessor(compressionLibrary, new StructuredLogging(new LoggingManager()), StoreFake.Of<IMediaManager>(), new HashProvider(), new KeyGenerator());
+                var responseFactory = new CefRequestResponseFactory(new EmbeddedResourceManager(), new FileManager());
+                var saver = new FlashLorvinoSaver(
+                    responseFactory, StoreFake.Of<ILorvinoDescriptorFilter>(), xmlProcessor, store,
+                    world.Thumbnails, StoreFake.Of<ISyncManager>(), StoreFake.Of<IConnectionHealthChecker>(), StoreFake.Of<ILorvinoDescriptorSyncManager>(),
+                    StoreFake.Of<ILorvinoXmlService>(), StoreFake.Of<IPreviewUploaderService>());
+                var otherLoader = new LoaderTakingNothing();
+                var requestHandler = new FlashRequestHandler(new FlashResourceHandler(
+                    otherLoader, otherLoader, otherLoader, new FlashStaticResourceLoader(responseFactory), otherLoader, saver, otherLoader, otherLoader, otherLoader, otherLoader,
+                    otherLoader, otherLoader, otherLoader, otherLoader, otherLoader, otherLoader, otherLoader, otherLoader, otherLoader, otherLoader), new KeyGenerator());
+                LorvinoDescriptor lorvinoDescriptor = world.SyncedDescriptor("lid-1", "Talk");
+                await store.AddAndSaveLorvinoDescriptorAsync(lorvinoDescriptor);
+                requestHandler.SetLorvinoDescriptor(lorvinoDescriptor);
+                string xml = "<zuiprezi><hash>page-hash</hash><zui-table><object id=\"t1\" type=\"text\"><p>Hi</p></object></zui-table></zuiprezi>";
+                string content = compressionLibrary.CompressWithZlibAndConvertToBase64(xml);
+                byte[] smallPreview = { 1, 2, 3 };
+                byte[] largePreview = { 4, 5, 6, 7, 8, 9 };
+
+                byte[] saveAnswer = await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://lorvino.com/api/presentations/oid-lid-1/", "b64_zipped_xml_content=" + Uri.EscapeDataString(content)), CefResponse.Create());
+                await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://lorvino.com/api/presentations/oid-lid-1/preview/",
+                    "data0=" + Uri.EscapeDataString(Convert.ToBase64String(smallPreview)) + "&data1=" + Uri.EscapeDataString(Convert.ToBase64String(largePreview))), CefResponse.Create());
+
+                Assert.Equal("{\"status_code\": 200, \"version\": 4}", Encoding.UTF8.GetString(saveAnswer));
+                Assert.Equal(xmlProcessor.CreateLorvinoXml(content, 4).Xml, await store.GetLorvinoXmlContent(lorvinoDescriptor.Lid));
+                Assert.Equal("page-hash", lorvinoDescriptor.Hash);
+                Assert.Equal(largePreview, File.ReadAllBytes(world.Thumbnails.GetLatestCachedPreviewThumbnail(lorvinoDescriptor.Lid).LocalPath));
+            }
+        }
+
+        [Fact]
         public async Task UrlMappings_TheFirstMatchingMappingWins()
         {
             var responseFactory = new RecordingResponseFactory();
@@ -150,6 +195,11 @@ namespace Lorvino.Desktop.Tests.Editor
             public Task<byte[]> DownloadBytesAsync(string url)
             {
                 return Task.FromResult<byte[]>(null);
+            }
+
+            public Task<ServiceRequestResult<string>> DownloadMediaAsync(string url, string filePath, CancellationToken cancellationToken, Action<DownloadProgress> progressCallback, bool overwrite)
+            {
+                return Task.FromResult(new ServiceRequestResult<string>());
             }
         }
 

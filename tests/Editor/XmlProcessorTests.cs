@@ -4,7 +4,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Xml;
 using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Models.ServiceRequestResults;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Desktop.Utils;
 using JalleRio.Windows.Desktop.Utils.Logging;
 using Lorvino.Desktop.Utils;
@@ -181,6 +183,16 @@ namespace Lorvino.Desktop.Tests.Editor
             public Task DownloadMediaIfNotExistingAsync(Lid lid, MediaEntity mediaEntity)
             {
                 return Task.CompletedTask;
+            }
+
+            public Task<DownloadMissingMediaResult> DownloadMissingOnlineMediaAsync(Lid lid, MediaEntity mediaEntity)
+            {
+                return Task.FromResult(DownloadMissingMediaResult.AlreadyAvailable);
+            }
+
+            public Task<MediaDownloadResult> DownloadMediaAsync(Lid lid, MediaEntity mediaEntity)
+            {
+                return Task.FromResult(new MediaDownloadResult());
             }
         }
     }

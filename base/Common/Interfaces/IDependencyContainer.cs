@@ -10,6 +10,8 @@ namespace JalleRio.Windows.Common.Interfaces
     {
         T Get<T>();
 
+        T Get<T, A1>(A1 argument1);
+
         T Get<T, A1, A2>(A1 argument1, A2 argument2);
     }
 }

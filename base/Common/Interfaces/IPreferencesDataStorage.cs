@@ -25,6 +25,16 @@ namespace JalleRio.Windows.Common.Interfaces
         bool IsTermsOfUseAccepted { get; set; }
 
         /// <summary>
+        /// Whether the fonts are still to be brought up to date at start; true until that succeeds once.
+        /// </summary>
+        bool IsUpdatingResourcesAtStartup { get; set; }
+
+        /// <summary>
+        /// Saves the preferences that are kept until saved (IsUpdatingResourcesAtStartup).
+        /// </summary>
+        void SaveUserPreferences();
+
+        /// <summary>
         /// Saves the account for the next run, or removes the saved one when no valid account is set.
         /// </summary>
         void SaveUserAccount();

@@ -15,5 +15,12 @@ namespace JalleRio.Windows.Common.Interfaces
         /// True when the account holds licences for more than one product; emits on each change.
         /// </summary>
         IObservable<bool> IsMultiLicenseStateChanged { get; }
+
+        /// <summary>
+        /// True when the account may not upload presentations, so nothing of it goes online.
+        /// </summary>
+        bool IsUploadBlocked { get; }
+
+        IObservable<bool> IsUploadBlockedChanged { get; }
     }
 }

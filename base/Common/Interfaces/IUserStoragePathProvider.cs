@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Common.Interfaces.IO;
 using JalleRio.Windows.Common.Models;
 
 namespace JalleRio.Windows.Common.Interfaces
@@ -28,5 +29,15 @@ namespace JalleRio.Windows.Common.Interfaces
         /// The signed-in user's cache folder (thumbnails, downloads).
         /// </summary>
         string GetCachePath();
+
+        /// <summary>
+        /// The signed-in user's copies of the personal library's files.
+        /// </summary>
+        string GetPersonalLibraryCacheFolder();
+
+        /// <summary>
+        /// A new empty folder in the signed-in user's cache, deleted when disposed.
+        /// </summary>
+        ITemporaryDirectory GetTemporaryDirectory();
     }
 }

@@ -38,5 +38,29 @@ namespace JalleRio.Windows.Common.Utils
                 }
             });
         }
+
+        public static void CallOnErrors<T>(this List<IObserver<T>> observers, Exception error)
+        {
+            foreach (var observer in Snapshot(observers))
+            {
+                observer.OnError(error);
+            }
+        }
+
+        public static void CallOnCompleted<T>(this List<IObserver<T>> observers)
+        {
+            foreach (var observer in Snapshot(observers))
+            {
+                observer.OnCompleted();
+            }
+        }
+
+        private static IObserver<T>[] Snapshot<T>(List<IObserver<T>> observers)
+        {
+            lock (observers)
+            {
+                return observers.ToArray();
+            }
+        }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 
 namespace JalleRio.Windows.Common.Utils
@@ -13,6 +14,22 @@ namespace JalleRio.Windows.Common.Utils
         public static byte[] ToByteArray(this string text)
         {
             return text == null ? null : Encoding.UTF8.GetBytes(text);
+        }
+
+        /// <summary>
+        /// The URL with "http://" at its start made "https://".
+        /// </summary>
+        public static string ToHttps(this string url)
+        {
+            return url.StartsWith("http://", StringComparison.OrdinalIgnoreCase) ? "https://" + url.Substring(7) : url;
+        }
+
+        /// <summary>
+        /// The path with the extension (".pez") added when it does not end with it already.
+        /// </summary>
+        public static string EnsureExtension(this string path, string extension)
+        {
+            return path.EndsWith(extension, StringComparison.OrdinalIgnoreCase) ? path : path + extension;
         }
     }
 }

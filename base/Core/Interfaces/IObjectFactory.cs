@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
@@ -19,5 +20,17 @@ namespace JalleRio.Windows.Core.Interfaces
         ILicenseExpirationDialogViewModel CreateLicenseExpirationDialogViewModel(UserAccount userAccount, bool hasOnlyOtherLicense);
 
         ITermsOfUseViewModel CreateTermsOfUseViewModel();
+
+        /// <summary>
+        /// The upload of this machine's version; keepBothVersions uploads it even over a newer online version.
+        /// </summary>
+        IUploadCommand CreateUploadCommand(LorvinoDescriptor lorvinoDescriptor, bool keepBothVersions);
+
+        IDownloadCommand CreateDownloadCommand(LorvinoDescriptor lorvinoDescriptor);
+
+        /// <summary>
+        /// A new editor for the presentation.
+        /// </summary>
+        ICefEditorViewModel CreateEditorViewModel(LorvinoDescriptor lorvinoDescriptor);
     }
 }

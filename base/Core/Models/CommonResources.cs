@@ -9,6 +9,8 @@ namespace JalleRio.Windows.Core.Models
     {
         private const string ComponentRoot = "pack://application:,,,/JalleRio.Windows.Desktop.Base;component/";
 
+        public static Uri DialogAllowConversion => new Uri(ComponentRoot + "Assets/Dialogs/DialogAllowConversion.png");
+
         public static Uri DialogExportWarningIcon => new Uri(ComponentRoot + "Assets/Dialogs/DialogExportWarningIcon.png");
 
         public static Uri DialogImportWarningIcon => new Uri(ComponentRoot + "Assets/Dialogs/DialogImportWarningIcon.png");

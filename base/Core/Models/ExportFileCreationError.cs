@@ -1,7 +1,8 @@
 namespace JalleRio.Windows.Core.Models
 {
     /// <summary>
-    /// Why an export file could not be written.
+    /// Why an export file could not be written. The creator, the exporter and the failure dialog name the same
+    /// errors differently; each name of an error has the same value.
     /// </summary>
     public enum ExportFileCreationError
     {
@@ -9,8 +10,9 @@ namespace JalleRio.Windows.Core.Models
         MissingAssets,
         TargetFolderAccessViolation,
         NoSpaceOnDisk,
-        NoPermissionToWriteFile,
-        NoAvailableStorageSpace,
-        AssetNotFoundInRepo
+        AssetNotFound = MissingAssets,
+        AssetNotFoundInRepo = MissingAssets,
+        NoPermissionToWriteFile = TargetFolderAccessViolation,
+        NoAvailableStorageSpace = NoSpaceOnDisk
     }
 }

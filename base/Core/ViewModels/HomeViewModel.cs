@@ -28,11 +28,12 @@ namespace JalleRio.Windows.Core.ViewModels
         private readonly ISettingsViewModel settingsViewModel;
         private readonly ILorvinoFilterProvider lorvinoFilterProvider;
         private readonly ISearchTextProvider searchTextProvider;
+        private readonly ISyncManager syncManager;
         private readonly BehaviorSubject<bool> isSidebarOpenSubject = new BehaviorSubject<bool>(false);
 
         /// <summary>
-        /// The logging, uri navigator, store, descriptor sync manager, preferences, sync manager and
-        /// product capabilities are taken for the products' home screens; the framework's part of
+        /// The logging, uri navigator, store, descriptor sync manager, preferences and product
+        /// capabilities are taken for the products' home screens; the framework's part of
         /// the home screen needs none of them.
         /// </summary>
         protected HomeViewModel(IDefaultContentViewModel defaultContentViewModel,
@@ -53,6 +54,7 @@ namespace JalleRio.Windows.Core.ViewModels
             this.settingsViewModel = settingsViewModel ?? throw new ArgumentNullException(nameof(settingsViewModel));
             this.lorvinoFilterProvider = lorvinoFilterProvider ?? throw new ArgumentNullException(nameof(lorvinoFilterProvider));
             this.searchTextProvider = searchTextProvider ?? throw new ArgumentNullException(nameof(searchTextProvider));
+            this.syncManager = syncManager ?? throw new ArgumentNullException(nameof(syncManager));
             Filters = lorvinoFilterListViewModel ?? throw new ArgumentNullException(nameof(lorvinoFilterListViewModel));
             if (userAuthenticator == null)
             {
@@ -207,6 +209,7 @@ namespace JalleRio.Windows.Core.ViewModels
             await base.OnActivatedAsync(cancellationToken);
             await ShowViewModel(HomePages.DefaultContentPage);
             await this.defaultContentViewModel.LoadLorvinosAsync();
+            await this.syncManager.RestartProcessingAsync();
         }
 
         private void ShowDefaultContent()
@@ -230,10 +233,12 @@ namespace JalleRio.Windows.Core.ViewModels
         }
 
         /// <summary>
-        /// The next user starts with all presentations shown, no search and the sidebar closed.
+        /// The sync of the user who left stops; the next user starts with all presentations shown, no
+        /// search and the sidebar closed.
         /// </summary>
         private void ResetForNextUser()
         {
+            this.syncManager.StopProcessing();
             CloseSidebar();
             Filters.SelectedFilter = null;
             this.searchTextProvider.SearchText = string.Empty;

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using Caliburn.Micro;
@@ -23,6 +24,18 @@ namespace JalleRio.Windows.Core.ViewModels
     /// </summary>
     public abstract class LorvinoCardViewModel : PropertyChangedBase, ILorvinoCardViewModel, IDisposable
     {
+        /// <summary>
+        /// One step of the progress bar's animation.
+        /// </summary>
+        public static readonly TimeSpan ProgressAnimationDuration = TimeSpan.FromMilliseconds(250);
+
+        public static readonly TimeSpan SuccessAnimationDuration = TimeSpan.FromSeconds(1);
+
+        /// <summary>
+        /// An import's progress shows at least this long, so a quick import does not just flash by.
+        /// </summary>
+        public static readonly TimeSpan MinimumImportElapsedTime = TimeSpan.FromSeconds(2);
+
         private readonly ILorvinoThumbnailLoader lorvinoThumbnailLoader;
         private readonly IPermissionHandler permissionHandler;
         private readonly ICustomIntervalFormatter customIntervalFormatter;
@@ -31,6 +44,7 @@ namespace JalleRio.Windows.Core.ViewModels
         private readonly CompositeDisposable subscriptions = new CompositeDisposable();
 
         private bool isSyncing;
+        private double syncProgress;
         private bool isSelected;
         private bool isMouseOver;
         private bool isContextMenuVisible;
@@ -76,6 +90,11 @@ namespace JalleRio.Windows.Core.ViewModels
                                        .Merge(this.childWindowStatusMonitor.ChildWindowClosed)
                                        .ObserveOn(schedulerHelper.UIScheduler)
                                        .Subscribe(_ => NotifyEditorStateChanged()));
+            this.subscriptions.Add(syncManager.CommandStarted
+                                       .Where(command => command.LorvinoDescriptor.Lid == lorvinoDescriptor.Lid)
+                                       .SelectMany(command => command.Progress.StartWith(0d).Materialize())
+                                       .ObserveOn(schedulerHelper.UIScheduler)
+                                       .Subscribe(ShowSyncProgress));
         }
 
         public LorvinoDescriptor LorvinoDescriptor { get; }
@@ -116,6 +135,15 @@ namespace JalleRio.Windows.Core.ViewModels
                     NotifySyncStateChanged();
                 }
             }
+        }
+
+        /// <summary>
+        /// The percentage of the running sync done, from 0 to 100.
+        /// </summary>
+        public double SyncProgress
+        {
+            get { return this.syncProgress; }
+            private set { Set(ref this.syncProgress, value); }
         }
 
         /// <summary>
@@ -220,6 +248,15 @@ namespace JalleRio.Windows.Core.ViewModels
         public void Dispose()
         {
             this.subscriptions.Dispose();
+        }
+
+        private void ShowSyncProgress(Notification<double> progress)
+        {
+            IsSyncing = progress.Kind == NotificationKind.OnNext;
+            if (IsSyncing)
+            {
+                SyncProgress = progress.Value;
+            }
         }
 
         private void RefreshThumbnail()

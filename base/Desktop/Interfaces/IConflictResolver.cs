@@ -1,3 +1,6 @@
+using System.Threading.Tasks;
+using JalleRio.Windows.Core.Models.Lorvino;
+
 namespace JalleRio.Windows.Desktop.Interfaces
 {
     /// <summary>
@@ -5,5 +8,9 @@ namespace JalleRio.Windows.Desktop.Interfaces
     /// </summary>
     public interface IConflictResolver
     {
+        /// <summary>
+        /// Asks the user over the main window which version to keep, and acts on the answer.
+        /// </summary>
+        Task ResolveConflictInMainWindowAsync(LorvinoDescriptor lorvinoDescriptor);
     }
 }

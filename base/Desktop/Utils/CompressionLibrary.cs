@@ -7,7 +7,7 @@ using JalleRio.Windows.Common.Interfaces;
 namespace JalleRio.Windows.Desktop.Utils
 {
     /// <summary>
-    /// Zlib compression of UTF-8 text through System.IO.Compression.
+    /// Zlib compression of UTF-8 text and zip archives through System.IO.Compression.
     /// </summary>
     public class CompressionLibrary : ICompressionLibrary
     {
@@ -51,6 +51,16 @@ namespace JalleRio.Windows.Desktop.Utils
                 decompressingStream.CopyTo(output);
                 return Encoding.UTF8.GetString(output.ToArray());
             }
+        }
+
+        public IZipFile CreateZipFile(bool withFolderEntries)
+        {
+            return new ZipArchiveFile(withFolderEntries);
+        }
+
+        public IZipFile OpenZipFile(string zipFilePath)
+        {
+            return new ZipArchiveFile(zipFilePath);
         }
 
         /// <summary>

@@ -95,6 +95,18 @@ namespace JalleRio.Windows.Desktop.Utils
             }
         }
 
+        public Stream OpenFileRead(string path)
+        {
+            try
+            {
+                return File.Exists(path) ? File.OpenRead(path) : null;
+            }
+            catch (Exception exception) when (IsFileSystemError(exception))
+            {
+                return null;
+            }
+        }
+
         public bool WriteFile(string path, byte[] content)
         {
             try

@@ -85,6 +85,16 @@ namespace JalleRio.Windows.Desktop.Utils
             return Path.Combine(GetUserFolder(), "cache");
         }
 
+        public virtual string GetPersonalLibraryCacheFolder()
+        {
+            return Path.Combine(GetCachePath(), "PersonalLibrary");
+        }
+
+        public virtual ITemporaryDirectory GetTemporaryDirectory()
+        {
+            return new TemporaryDirectory(Path.Combine(GetCachePath(), "Temp"));
+        }
+
         private string GetUserFolder()
         {
             var userId = this.preferencesDataStorage.UserAccount?.UserId;

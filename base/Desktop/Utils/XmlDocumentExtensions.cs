@@ -23,6 +23,14 @@ namespace JalleRio.Windows.Desktop.Utils
             xmlDocument.LoadXml(Normalize(xmlContent));
         }
 
+        /// <summary>
+        /// Loads the text without a leading byte order mark; text that is not well-formed XML throws XmlException.
+        /// </summary>
+        public static void LoadXmlContent(this XmlDocument xmlDocument, string xmlContent)
+        {
+            xmlDocument.LoadXml(xmlContent.TrimStart('\uFEFF'));
+        }
+
         private static string Normalize(string xmlContent)
         {
             var builder = new StringBuilder(xmlContent.Length);

@@ -14,6 +14,11 @@ namespace JalleRio.Windows.Desktop.Views
     public class HomeView : UserControl
     {
         /// <summary>
+        /// The height of a button of the sidebar's menu.
+        /// </summary>
+        public const double MenuItemHeight = 32;
+
+        /// <summary>
         /// The width the sidebar shrinks to when closed, which leaves its toggle in view.
         /// </summary>
         public double SidebarClosedWidth { get; set; } = 40;
@@ -48,7 +53,7 @@ namespace JalleRio.Windows.Desktop.Views
 
         private Button CreateButton(string name, string text, HorizontalAlignment alignment)
         {
-            var button = new Button { Name = name, Content = text, HorizontalAlignment = alignment, HorizontalContentAlignment = HorizontalAlignment.Left, Padding = new Thickness(8, 4, 8, 4) };
+            var button = new Button { Name = name, Content = text, HorizontalAlignment = alignment, HorizontalContentAlignment = HorizontalAlignment.Left, MinHeight = MenuItemHeight, Padding = new Thickness(8, 4, 8, 4) };
             Register(button);
             return button;
         }

@@ -13,7 +13,7 @@ namespace Lorvino.Desktop.Utils.App
             {
                 try
                 {
-                    Process.Start(TryFindPitchApplication() ?? new ProcessStartInfo(url));
+                    Process.Start(TryFindPitchApplication() ?? new ProcessStartInfo(url) { UseShellExecute = true });
                 }
                 catch
                 {

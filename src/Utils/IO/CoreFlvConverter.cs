@@ -44,7 +44,7 @@ namespace Lorvino.Desktop.Utils.IO
         public async Task<Dictionary<string, UploadMediaEntity>> ConvertAllToMp4Async(LorvinoDescriptor lorvinoDescriptor, string lorvinoXmlContent, CancellationToken cancellationToken, IObserver<double> progressObserver)
         {
             var convertedVideos = new Dictionary<string, UploadMediaEntity>();
-            var flvVideos = lorvinoXmlProcessor.CollectMediaObjects(lorvinoXmlContent).Where(IsFlv).ToArray();
+            var flvVideos = lorvinoXmlProcessor.CollectMediaObjects(lorvinoXmlContent).Where(IsFlv).GroupBy(media => media.Url).Select(sameVideo => sameVideo.First()).ToArray();
 
             // Videos are converted one after another. Progress for video i is reported as part i
             // of n.
@@ -55,7 +55,6 @@ namespace Lorvino.Desktop.Utils.IO
                 // of a for loop, so a late callback may report with a later index.
                 IObserver<double> singleVideoProgressObserver = Observer.Create<double>(progress => progressObserver.NotifyProgress(progress, i, flvVideos.Length));
                 var convertedMediaResult = await ConvertFlvAndDownloadResultAsync(lorvinoDescriptor.Lid, flvMediaEntity, cancellationToken, singleVideoProgressObserver);
-                // Add throws if two media objects share a URL.
                 convertedVideos.Add(convertedMediaResult.Key, convertedMediaResult.Value);
             }
 
@@ -76,7 +75,7 @@ namespace Lorvino.Desktop.Utils.IO
 
         private async Task DownloadMedia(Lid lid, UploadMediaEntity convertedMedia, string conversionResultUrl, CancellationToken cancellationToken, IObserver<double> progressObserver)
         {
-            Action<DownloadProgress> downloadProgressCallback = progress => { progressObserver.OnNext(progress.ProgressValue); };
+            Action<DownloadProgress> downloadProgressCallback = progress => { progressObserver.OnNext(progress.ProgressValue / 100); };
 
             string saveFilePath = Path.Combine(mediaStore.GetMediaLibraryPath(lid), convertedMedia.FileName);
             await binaryDownloaderService.DownloadMediaAsync(conversionResultUrl, saveFilePath, cancellationToken, downloadProgressCallback, false);
@@ -88,7 +87,7 @@ namespace Lorvino.Desktop.Utils.IO
             // and ".mp4". Remote originals keep the URL of the conversion result.
             var convertedMediaUrl =
                 mediaManager.IsLocalUrl(originalMediaEntity.Url)
-                    ? string.Format(LOCAL_MEDIA_URL_FORMAT, "local.media.example", Guid.NewGuid(), ".mp4")
+                    ? string.Format(LOCAL_MEDIA_URL_FORMAT, "local.assets.example", Guid.NewGuid(), ".mp4")
                     : conversionResultUrl;
             var convertedMedia = mediaManager.CreateMediaEntity(convertedMediaUrl).ToUploadMediaEntity();
             // ResourceId is carried over so the new entity replaces the old one in the

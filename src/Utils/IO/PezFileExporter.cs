@@ -2,7 +2,7 @@ using Lorvino.Desktop.Interfaces;
 using Lorvino.Desktop.Interfaces.IO;
 using Lorvino.Desktop.Models;
 using JalleRio.Windows.Common.Interfaces;
-using JalleRio.Windows.Common.Models.Lid;
+using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Logging;

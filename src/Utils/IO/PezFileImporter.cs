@@ -15,7 +15,6 @@ using Lorvino.Desktop.Models;
 using Lorvino.Desktop.Utils.Lorvino;
 using JalleRio.Windows.Common.Utils.IO;
 using JalleRio.Windows.Core.Utils.Sync;
-using JalleRio.Windows.Common.Models.Lid;
 using JalleRio.Windows.Core.Models.Platform;
 using Lorvino.Desktop.Interfaces.IO;
 using JalleRio.Windows.Common.Extensions;
@@ -196,7 +195,7 @@ namespace Lorvino.Desktop.Utils.IO
 			var newStatusViewModel = importStatusDisplayer.AddNewImportSessionStatusViewModel();
 			var importSession = CreateNewSession(sessionId, pezFilePath, newStatusViewModel, isDragAndDrop);
 			// On success nothing more happens here, so the status entry stays in place.
-			var importResult = await importSession.ImportPezFile();
+			var importResult = await importSession.ImportPezFile(false);
 			if (!importResult.Success)
             {
 				await HandleImportFailed(importSession, importResult, newStatusViewModel, sessionId);
@@ -225,7 +224,7 @@ namespace Lorvino.Desktop.Utils.IO
 				{
 					// The retry reuses the existing session, and so its path, session id and
 					// status entry, instead of creating a new one.
-					newImportResult = await session.ImportPezFile(ignoreMissingAssets: true);
+					newImportResult = await session.ImportPezFile(ignoreMissingMedia: true);
 				}
 			}
 

@@ -120,9 +120,9 @@ namespace Lorvino.Desktop.Utils.IO
                     }
 
                     var xmlConvertResult = pezStructureImporter.LoadAndConvertLorvinoXml(temporaryPath);
-                    // The package file name, without extension, becomes the proposed lid, so
-                    // importing the same file twice yields the same lid and goes through the
-                    // conflict check.
+                    // The package file name, without extension, is the title given when the
+                    // package's descriptor has none; the descriptor always gets a new unique lid,
+                    // so the conflict check finds a presentation here by its oid.
                     var lid = System.IO.Path.GetFileNameWithoutExtension(filePath);
                     lorvinoDescriptor = pezStructureImporter.LoadAndUpdateLorvinoDescriptor(temporaryPath, xmlConvertResult, lid, false);
                     // Must run before FinalizeImport, because it may replace the descriptor's lid

@@ -252,7 +252,7 @@ namespace Lorvino.Desktop.Utils.Update
                         UpdaterPath = files[0],
                         UpdateType = this.fileManager.FileExists(Path.Combine(metadataFolderPath, CriticalFileName))
                             ? UpdateType.Critical
-                            : UpdateType.Cloud
+                            : UpdateType.Normal
                     };
                 }
             }

@@ -30,7 +30,7 @@ namespace Lorvino.Desktop.ViewModels.Update
         /// Depends on Status, so the Status setter also raises a change for this property.
         /// </summary>
         public bool IsProgressBarVisible =>
-            Status == CheckForUpdateStatus.Start || Status == CheckForUpdateStatus.DownloadingUpdate;
+            Status == CheckForUpdateStatus.CheckingAppCast || Status == CheckForUpdateStatus.DownloadingUpdate;
 
         public double ProgressValue
         {

@@ -78,6 +78,20 @@ namespace Lorvino.Desktop.Views.Dialogs
             Result = CoreConflictResolutionStrategy.KeepBoth;
         }
 
+        /// <summary>
+        /// Both boxes checked keep both versions; with none checked the click is handled here and chooses nothing.
+        /// </summary>
+        private void KeepSelectedButton_Click(object sender, RoutedEventArgs e) {
+            bool local = DesktopOption.IsChecked == true, online = OnlineOption.IsChecked == true;
+            if (!local && !online) {
+                e.Handled = true;
+                return;
+            }
+            SetIsDialogClosedUsingTheKeyboard (e);
+            Result = local && online ? CoreConflictResolutionStrategy.KeepBoth
+                : local ? CoreConflictResolutionStrategy.KeepOfflineVersion : CoreConflictResolutionStrategy.KeepOnlineVersion;
+        }
+
         private void CancelButton_Click(object sender, RoutedEventArgs e) {
             SetIsDialogClosedUsingTheKeyboard (e);
             Result = CoreConflictResolutionStrategy.Cancel;

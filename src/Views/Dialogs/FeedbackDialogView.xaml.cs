@@ -9,7 +9,7 @@ namespace Lorvino.Desktop.Views.Dialogs
     public partial class FeedbackDialogView : UserControl
     {
         /// <summary>
-        /// Only loads the XAML; the Cancel button is wired through its name.
+        /// Only loads the XAML; the buttons and the text box are wired through their names.
         /// </summary>
         public FeedbackDialogView()
         {

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.IO;
 using System.Threading.Tasks;
 
 namespace JalleRio.Windows.Common.Interfaces.IO
@@ -24,6 +25,11 @@ namespace JalleRio.Windows.Common.Interfaces.IO
         string ReadTextFile(string path);
 
         byte[] ReadAllBytes(string path);
+
+        /// <summary>
+        /// A stream that reads the file; null when the file is missing or cannot be opened.
+        /// </summary>
+        Stream OpenFileRead(string path);
 
         bool WriteFile(string path, byte[] content);
 

@@ -48,6 +48,8 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
                 { nameof(ImportFailureDescriptionLine2), "The file may be damaged. Please try another file." },
                 { nameof(ImportFailureTitle), "Import failed" },
                 { nameof(ImportLorvinoFailedDialogImportAnywayButton), "Import anyway" },
+                { nameof(InsertMediaWithConversionOfflineErrorText), "This file has to be converted online before it can be added to your presentation. Connect to the internet and try again." },
+                { nameof(InsertMediaWithConversionOfflineErrorTitle), "You're offline" },
                 { nameof(LicenseExpirationMultiLine), "Your license has expired.\nUpgrade to keep creating and editing presentations." },
                 { nameof(LicenseExpirationMultiLineMigrationNeeded), "Your license has expired.\nUpgrade to move your presentations over and keep editing them." },
                 { nameof(LicenseExpirationTitle), "Your {0} license for {1} has expired" },
@@ -159,6 +161,10 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
         public I18nString ImportFailureTitle => this.Get(nameof(ImportFailureTitle));
 
         public I18nString ImportLorvinoFailedDialogImportAnywayButton => this.Get(nameof(ImportLorvinoFailedDialogImportAnywayButton));
+
+        public I18nString InsertMediaWithConversionOfflineErrorText => this.Get(nameof(InsertMediaWithConversionOfflineErrorText));
+
+        public I18nString InsertMediaWithConversionOfflineErrorTitle => this.Get(nameof(InsertMediaWithConversionOfflineErrorTitle));
 
         public I18nString LicenseExpirationMultiLine => this.Get(nameof(LicenseExpirationMultiLine));
 

@@ -31,7 +31,7 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
         /// <summary>
         /// Keeps the thumbnails the editor posted, as posted, until they are uploaded.
         /// </summary>
-        Task<bool> SaveThumbnailsPostDataAsync(Lid lid, string postDataContent);
+        Task<bool> SaveThumbnailsPostDataAsync(Lid lid, byte[] postDataContent);
 
         /// <summary>
         /// Deletes every preview and posted thumbnail of the presentation.

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Core.Models.Platform;
 
 namespace JalleRio.Windows.Core.Interfaces.Platform
 {
@@ -8,5 +9,6 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
     [InheritedExport]
     public interface IApplicationSettingsManager
     {
+        ApplicationGeneralSettings ApplicationGeneralSettings { get; }
     }
 }

@@ -1,5 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Models.Dialog;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
@@ -21,5 +22,10 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
         /// Shows the dialog in the main window until it closes, and gives what it ended with.
         /// </summary>
         Task<TResult> DisplayDialogAsync<TResult>(IDialogViewModelBaseWithResult<TResult> dialogViewModel) where TResult : DialogResult;
+
+        /// <summary>
+        /// Tells over the presentation's window that a file needing online conversion cannot be inserted offline.
+        /// </summary>
+        void ShowInsertMediaWithConversionOfflineErrorMessage(Lid lid);
     }
 }

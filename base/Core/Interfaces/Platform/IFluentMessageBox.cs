@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Models;
@@ -15,12 +16,16 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
 
         IFluentMessageBox WithImage(MessageBoxImage image);
 
+        IFluentMessageBox WithImage(Uri source, double width, double height);
+
         IFluentMessageBox WithWarningImage();
 
         /// <summary>
         /// Adds the default button, labelled OK.
         /// </summary>
         IFluentMessageBox WithOkButton(I18n i18n, bool preventCollapsing = false);
+
+        IFluentMessageBox WithDefaultButton(I18nString text);
 
         IFluentMessageBox WithCancelButton(I18nString text);
 

@@ -1,4 +1,6 @@
 using System.ComponentModel.Composition;
+using JalleRio.Windows.Core.Models.Enums;
+using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
@@ -31,5 +33,16 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
         /// Asks over the window where to save a file; null when the user cancels.
         /// </summary>
         string PromptUserFileSaveSelection(WindowId windowId, string filter, string fileName);
+
+        /// <summary>
+        /// Asks over the window, or with no owner when null, which file to open; null when the user cancels.
+        /// </summary>
+        string PromptUserFileSelection(WindowId windowId, string filter);
+
+        /// <summary>
+        /// Shows the presentation's editor in a window of its own and gives it the opening mode. When the
+        /// editor is open already, its window comes to the front and null is returned.
+        /// </summary>
+        ICefEditorViewModel OpenLorvinoEditor(LorvinoDescriptor lorvinoDescriptor, LorvinoOpeningMode openingMode);
     }
 }

@@ -1,4 +1,6 @@
 using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+using JalleRio.Windows.Core.Models.Lorvino;
 
 namespace JalleRio.Windows.Core.Interfaces.Sync
 {
@@ -8,5 +10,15 @@ namespace JalleRio.Windows.Core.Interfaces.Sync
     [InheritedExport]
     public interface ILorvinoDescriptorSyncManager
     {
+        /// <summary>
+        /// Adds the presentations new to the account, takes the online versions and details of the
+        /// known ones and marks those gone from the account as deleted.
+        /// </summary>
+        Task SyncLorvinoDescriptorsAsync();
+
+        /// <summary>
+        /// Gives the online copy the local title.
+        /// </summary>
+        Task RenameRemoteLorvinoAsync(LorvinoDescriptor lorvinoDescriptor);
     }
 }

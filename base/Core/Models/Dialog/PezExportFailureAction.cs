@@ -1,11 +1,15 @@
 namespace JalleRio.Windows.Core.Models.Dialog
 {
+    /// <summary>
+    /// The failure dialog's default button (export anyway) and fallback button (edit the presentation) go by the
+    /// names the exporter acts on as well.
+    /// </summary>
     public enum PezExportFailureAction
     {
         Cancel,
-        TryAgain,
-        ExportAnyway,
         ExportLocal,
-        ExportWithoutLocalFiles
+        ExportWithoutLocalFiles,
+        ExportAnyway = ExportLocal,
+        TryAgain = ExportWithoutLocalFiles
     }
 }

@@ -1,9 +1,12 @@
 namespace JalleRio.Windows.Core.Models.Dialog
 {
+    /// <summary>
+    /// ImportAnyway is the importer's name of the dialog's ImportWithoutLocalFiles.
+    /// </summary>
     public enum PezImportFailureAction
     {
         Cancel,
-        ImportAnyway,
-        ImportWithoutLocalFiles
+        ImportWithoutLocalFiles,
+        ImportAnyway = ImportWithoutLocalFiles
     }
 }

@@ -6,6 +6,16 @@ namespace JalleRio.Windows.Core.Models.Enums
     public enum LorvinoOpeningMode
     {
         Edit,
-        Present
+        Present,
+
+        /// <summary>
+        /// Present to people watching online.
+        /// </summary>
+        RemotePresentation,
+
+        /// <summary>
+        /// Follow someone presenting online.
+        /// </summary>
+        JoinRemotePresentation
     }
 }

@@ -67,9 +67,9 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             return new Uri(path);
         }
 
-        public Task<bool> SaveThumbnailsPostDataAsync(Lid lid, string postDataContent)
+        public Task<bool> SaveThumbnailsPostDataAsync(Lid lid, byte[] postDataContent)
         {
-            return this.fileManager.WriteTextFileAsync(GetThumbnailFolder(lid), ThumbnailsPostDataFileName, postDataContent);
+            return this.fileManager.WriteFileAsync(Path.Combine(GetThumbnailFolder(lid), ThumbnailsPostDataFileName), postDataContent);
         }
 
         public bool RemoveThumbnails(Lid lid)

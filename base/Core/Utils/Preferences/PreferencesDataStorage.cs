@@ -16,6 +16,7 @@ namespace JalleRio.Windows.Core.Utils.Preferences
         private readonly IRegistryStorage registryStorage;
         private readonly Subject<UserAccount> userAccountChanges;
         private UserAccount userAccount;
+        private bool? isUpdatingResourcesAtStartup;
 
         protected PreferencesDataStorage(IPreferencesStorage preferencesStorage, IRegistryStorage registryStorage)
         {
@@ -38,6 +39,17 @@ namespace JalleRio.Windows.Core.Utils.Preferences
         {
             get { return this.registryStorage.GetValue(PreferencesStorageKeys.IsTermsOfUseAccepted) == bool.TrueString; }
             set { this.registryStorage.SetValue(PreferencesStorageKeys.IsTermsOfUseAccepted, value ? bool.TrueString : bool.FalseString); }
+        }
+
+        public bool IsUpdatingResourcesAtStartup
+        {
+            get { return this.isUpdatingResourcesAtStartup ?? this.registryStorage.GetValue(PreferencesStorageKeys.IsUpdatingResourcesAtStartup) != bool.FalseString; }
+            set { this.isUpdatingResourcesAtStartup = value; }
+        }
+
+        public virtual void SaveUserPreferences()
+        {
+            this.registryStorage.SetValue(PreferencesStorageKeys.IsUpdatingResourcesAtStartup, this.IsUpdatingResourcesAtStartup ? bool.TrueString : bool.FalseString);
         }
 
         /// <summary>

@@ -23,5 +23,6 @@ namespace JalleRio.Windows.Core.Utils.Preferences
 
         // Registry values.
         public const string IsTermsOfUseAccepted = "IsTermsOfUseAccepted";
+        public const string IsUpdatingResourcesAtStartup = "IsUpdatingResourcesAtStartup";
     }
 }

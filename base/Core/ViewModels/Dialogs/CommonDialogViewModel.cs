@@ -159,6 +159,10 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
             CloseWith(CommonUserAction.Cancel);
         }
 
+        public virtual void Dispose()
+        {
+        }
+
         /// <summary>
         /// A dialog closed without a button (its window closed, or its parent went away) ends as cancelled.
         /// </summary>

@@ -96,6 +96,10 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
             CloseWith(LicenseDialogUserAction.Close);
         }
 
+        public virtual void Dispose()
+        {
+        }
+
         /// <summary>
         /// A dialog closed without a button ends as closed.
         /// </summary>

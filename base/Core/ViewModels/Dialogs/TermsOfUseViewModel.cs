@@ -73,6 +73,10 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
             TryClose(true);
         }
 
+        public virtual void Dispose()
+        {
+        }
+
         /// <summary>
         /// A dialog closed without accepting ends unaccepted.
         /// </summary>

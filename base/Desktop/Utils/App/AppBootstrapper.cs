@@ -12,6 +12,7 @@ using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Core.Events;
 using JalleRio.Windows.Core.ViewModels.Dialogs;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
+using JalleRio.Windows.Desktop.ViewModels.Dialogs;
 using JalleRio.Windows.Desktop.Views.Dialogs;
 
 namespace JalleRio.Windows.Desktop.Utils.App
@@ -33,7 +34,8 @@ namespace JalleRio.Windows.Desktop.Utils.App
             return new Dictionary<Type, Type>
             {
                 { typeof(LicenseExpirationDialogViewModel), typeof(LicenseExpirationDialogView) },
-                { typeof(TermsOfUseViewModel), typeof(TermsOfUseView) }
+                { typeof(TermsOfUseViewModel), typeof(TermsOfUseView) },
+                { typeof(MessageBoxViewModel), typeof(CommonModernDialogView) }
             };
         }
 
@@ -81,6 +83,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
             };
 
             eventAggregator.SubscribeOnPublishedThread(this);
+            AppDomain.CurrentDomain.UnhandledException += this.OnAppDomainUnhandledException;
         }
 
         protected override object GetInstance(Type service, string key)
@@ -133,6 +136,21 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 mainWindow.Topmost = true;
                 mainWindow.Topmost = false;
                 mainWindow.Focus();
+            }
+        }
+
+        /// <summary>
+        /// A crash off the UI thread ends the process without passing the handlers of Program.Main: it is reported
+        /// here through the CrashReporting subclass of the program's assembly.
+        /// </summary>
+        private void OnAppDomainUnhandledException(object sender, UnhandledExceptionEventArgs e)
+        {
+            var exception = e.ExceptionObject as Exception;
+            Type crashReportingType = this.GetType().Assembly.GetTypes()
+                                          .FirstOrDefault(type => type.IsSubclassOf(typeof(CrashReporting)) && !type.IsAbstract);
+            if (exception != null && crashReportingType != null)
+            {
+                ((CrashReporting)Activator.CreateInstance(crashReportingType, new object[] { null })).ReportCrash(exception, null);
             }
         }
     }

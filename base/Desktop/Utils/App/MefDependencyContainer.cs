@@ -34,6 +34,11 @@ namespace JalleRio.Windows.Desktop.Utils.App
             return (T)this.Resolve(typeof(T));
         }
 
+        public T Get<T, A1>(A1 argument1)
+        {
+            return (T)this.Create(typeof(T), new object[] { argument1 }, new[] { typeof(A1) });
+        }
+
         public T Get<T, A1, A2>(A1 argument1, A2 argument2)
         {
             return (T)this.Create(typeof(T), new object[] { argument1, argument2 }, new[] { typeof(A1), typeof(A2) });

@@ -2,6 +2,7 @@ using System;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Utils;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
@@ -45,6 +46,23 @@ namespace JalleRio.Windows.Desktop.Utils.App
         public virtual ITermsOfUseViewModel CreateTermsOfUseViewModel()
         {
             return Get<ITermsOfUseViewModel>();
+        }
+
+        public virtual IUploadCommand CreateUploadCommand(LorvinoDescriptor lorvinoDescriptor, bool keepBothVersions)
+        {
+            return this.container.Get<IUploadCommand, LorvinoDescriptor, bool>(lorvinoDescriptor, keepBothVersions);
+        }
+
+        public virtual IDownloadCommand CreateDownloadCommand(LorvinoDescriptor lorvinoDescriptor)
+        {
+            return this.container.Get<IDownloadCommand, LorvinoDescriptor>(lorvinoDescriptor);
+        }
+
+        public virtual ICefEditorViewModel CreateEditorViewModel(LorvinoDescriptor lorvinoDescriptor)
+        {
+            var editorViewModel = Get<ICefEditorViewModel>();
+            editorViewModel.LorvinoDescriptor = lorvinoDescriptor;
+            return editorViewModel;
         }
 
         protected T Get<T>()

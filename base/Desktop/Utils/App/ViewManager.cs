@@ -5,6 +5,8 @@ using Caliburn.Micro;
 using Microsoft.Win32;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Models.Enums;
+using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 using JalleRio.Windows.Desktop.Interfaces;
@@ -16,12 +18,12 @@ namespace JalleRio.Windows.Desktop.Utils.App
     /// </summary>
     public abstract class ViewManager : IViewManager
     {
+        private readonly IObjectFactory objectFactory;
         private readonly ILorvinoWindowManager windowManager;
         private readonly Dictionary<WindowId, Tuple<WindowStyle, WindowState>> stylesBeforeFullScreen = new Dictionary<WindowId, Tuple<WindowStyle, WindowState>>();
 
         /// <summary>
-        /// The object factory is taken for the products' view managers, which build the view models
-        /// of the windows they open with it.
+        /// The object factory builds the view models of the windows opened.
         /// </summary>
         protected ViewManager(IObjectFactory objectFactory, ILorvinoWindowManager windowManager)
         {
@@ -35,6 +37,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 throw new ArgumentNullException(nameof(windowManager));
             }
 
+            this.objectFactory = objectFactory;
             this.windowManager = windowManager;
         }
 
@@ -165,6 +168,47 @@ namespace JalleRio.Windows.Desktop.Utils.App
             });
 
             return selectedPath;
+        }
+
+        /// <summary>
+        /// From any thread: the dialog is shown on the UI thread, over the window when it is open.
+        /// </summary>
+        public virtual string PromptUserFileSelection(WindowId windowId, string filter)
+        {
+            string selectedPath = null;
+            Execute.OnUIThread(() =>
+            {
+                var dialog = new OpenFileDialog
+                {
+                    Filter = filter,
+                    CheckFileExists = true
+                };
+
+                Window owner = this.windowManager.GetChildWindow(windowId);
+                bool? result = owner == null ? dialog.ShowDialog() : dialog.ShowDialog(owner);
+                selectedPath = result == true ? dialog.FileName : null;
+            });
+
+            return selectedPath;
+        }
+
+        /// <summary>
+        /// Call on the UI thread.
+        /// </summary>
+        public virtual ICefEditorViewModel OpenLorvinoEditor(LorvinoDescriptor lorvinoDescriptor, LorvinoOpeningMode openingMode)
+        {
+            Window window = this.windowManager.GetChildWindow(WindowId.CreateLorvinoWindowId(lorvinoDescriptor.Lid));
+            if (window != null)
+            {
+                BringWindowToFront(window);
+                (window.DataContext as ICefEditorViewModel)?.HandleEditorOpenRequest(openingMode);
+                return null;
+            }
+
+            ICefEditorViewModel editorViewModel = this.objectFactory.CreateEditorViewModel(lorvinoDescriptor);
+            this.windowManager.ShowWindow(editorViewModel, null, null);
+            editorViewModel.HandleEditorOpenRequest(openingMode);
+            return editorViewModel;
         }
     }
 }

@@ -47,13 +47,13 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
                 // e.g. https://dme0ih8comzn4.cloudfront.net/js/feather.js?v=5.5.2047
                 new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/js\/feather\.js(.*)", "flash.aviary.feather.js.feather.js"),
                 // e.g. https://dme0ih8comzn4.cloudfront.net/5.5.2047.8.8.aviary/css/feather.css?v=5.5.2047
-                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/(\d*.\d*.\d*.\d*)\/css\/(.*)\.css(.*)", "flash.aviary.feather.css.{1}.css"),
+                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/([^\/]+)\/css\/(.*)\.css(.*)", "flash.aviary.feather.css.{1}.css"),
                 // e.g. https://dme0ih8comzn4.cloudfront.net/5.5.2047.8.8.aviary/js/feathercontrols_desktop_codec.js?v=5.5.2047
-                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/(\d*.\d*.\d*.\d*)\/js\/feathercontrols_desktop_(.*)\.js(.*)", "flash.aviary.feather.js.feathercontrols_desktop_{1}.js"),
+                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/([^\/]+)\/js\/feathercontrols_desktop_(.*)\.js(.*)", "flash.aviary.feather.js.feathercontrols_desktop_{1}.js"),
                 // e.g. https://dme0ih8comzn4.cloudfront.net/5.5.2047.8.31.aviary/js/codec.js?v=5.5.2047
-                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/(\d*.\d*.\d*.\d*)\/js\/(.*)\.js(.*)", "flash.aviary.feather.js.{1}.js"),
+                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/([^\/]+)\/js\/(.*)\.js(.*)", "flash.aviary.feather.js.{1}.js"),
                 // e.g. https://dme0ih8comzn4.cloudfront.net/5.5.2047.8.8.aviary/images/feather_logo.svg?v=5.5.2047
-                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/(\d*.\d*.\d*.\d*)\/images\/(.*)\.(.{3,4})", "flash.aviary.feather.images.{1}.{2}"),
+                new RegexUrlResourceMapping(@"https:\/\/dme0ih8comzn4.cloudfront.net\/([^\/]+)\/images\/([^?]*)\.([^?]{3,4})", "flash.aviary.feather.images.{1}.{2}"),
                 
                 new RegexUrlActionMapping(@"https:\/\/featherservices.aviary.com\/imgjsonpserver.aspx\?callback=(.*)&url=(.*)&_=(.*)", LoadBase64Image),
                 

@@ -290,7 +290,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
                     IsConversionNeeded = !isLogo && !isLocallySupportedExtension
                 };
 
-            uploadFile.MediaUrl = string.Format("http://{0}/{1}{2}", "local-media.vendor.example", uploadFile.Id, extension);
+            uploadFile.MediaUrl = string.Format("http://{0}/{1}{2}", "local.assets.example", uploadFile.Id, extension);
             pendingUploads[uploadFile.Id] = uploadFile;
             if (uploadFile.IsConversionNeeded || this.LorvinoDescriptor.LorvinoState.IsCoeditEnabledAndOnline)
             {
@@ -400,11 +400,11 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
                 && this.pendingUploads.TryGetValue(matchedGroups[0], out uploadFile))
             {
                 this.pendingChartUploads.Remove(uploadFile.Id);
-                this.mediaUploadFileProvider.DeleteTemporaryFileIfAny(uploadFile, this.LorvinoDescriptor.Lid);
                 this.pendingUploads.Remove(uploadFile.Id);
 
                 if (uploadFile.IsConversionNeeded)
                 {
+                    this.mediaUploadFileProvider.DeleteTemporaryFileIfAny(uploadFile, this.LorvinoDescriptor.Lid);
                     return await this.FinalizeMediaUploadWithConversion(uploadFile);
                 }
 
@@ -413,6 +413,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
                     return await this.FinalizeMediaUploadWithoutConversionOnline(uploadFile);
                 }
 
+                this.mediaUploadFileProvider.DeleteTemporaryFileIfAny(uploadFile, this.LorvinoDescriptor.Lid);
                 return this.FinalizeMediaUploadWithoutConversionOffline(uploadFile);
             }
 

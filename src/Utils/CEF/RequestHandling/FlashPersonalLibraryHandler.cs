@@ -226,9 +226,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
         {
             try
             {
-                // Frame results are read from the "objects" key, the same text as the objects
-                // folder name, not from "frames".
-                var frameThumbnails = JObject.Parse(json)[PersonalLibraryObjectsFolderName].Children().Select(o => (String)o["thumbnail_url"]);
+                var frameThumbnails = JObject.Parse(json)["frames"].Children().Select(o => (String)o["thumbnail_url"]);
                 this.frameThumbnails.UnionWith(frameThumbnails);
                 this.CleanUpCacheFolder(FrameRecommendationsFolderName, this.frameThumbnails);
             }

@@ -82,6 +82,16 @@ namespace JalleRio.Windows.Desktop.Utils.CEF.RequestHandling
         }
 
         /// <summary>
+        /// The path of the file the body sends; null when it sends none.
+        /// </summary>
+        protected string GetFilePath(CefRequest request)
+        {
+            return request.PostData == null
+                ? null
+                : request.PostData.GetElements().Where(element => element.ElementType == CefPostDataElementType.File).Select(element => element.GetFile()).FirstOrDefault();
+        }
+
+        /// <summary>
         /// The fields of a URL-encoded form body, decoded; empty when there is no body. The indexer
         /// gives null for a missing field.
         /// </summary>

@@ -1,0 +1,72 @@
+using System;
+using System.IO;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Interfaces.IO;
+using JalleRio.Windows.Common.Logging.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Localization;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Models.Lorvino;
+
+namespace JalleRio.Windows.Core.Utils.Lorvino
+{
+    /// <summary>
+    /// Copies the presentation's folder in the store under a new Lid (its content file renamed after it) and
+    /// adds the copy's descriptor to the store, with the title given and no online identity.
+    /// </summary>
+    public class LorvinoCopier : ILorvinoCopier
+    {
+        private readonly ILorvinoStore lorvinoStore;
+        private readonly IUserStoragePathProvider userStoragePathProvider;
+        private readonly IFileManager fileManager;
+        private readonly ISerializationHelper serializationHelper;
+        private readonly IStructuredLogging structuredLogging;
+        private readonly I18n i18n;
+
+        public LorvinoCopier(ILorvinoStore lorvinoStore, IUserStoragePathProvider userStoragePathProvider, IFileManager fileManager,
+            ISerializationHelper serializationHelper, IStructuredLogging structuredLogging, I18n i18n)
+        {
+            this.lorvinoStore = lorvinoStore;
+            this.userStoragePathProvider = userStoragePathProvider;
+            this.fileManager = fileManager;
+            this.serializationHelper = serializationHelper;
+            this.structuredLogging = structuredLogging;
+            this.i18n = i18n;
+        }
+
+        public Task<LorvinoDescriptor> MakeASyncedCopyAsync(LorvinoDescriptor lorvinoDescriptor)
+        {
+            return MakeCopyAsync(lorvinoDescriptor, this.i18n.CopyOf(lorvinoDescriptor.Title).Value, true);
+        }
+
+        public Task<LorvinoDescriptor> MakeACopyAsync(LorvinoDescriptor lorvinoDescriptor, string title)
+        {
+            return MakeCopyAsync(lorvinoDescriptor, title, false);
+        }
+
+        private async Task<LorvinoDescriptor> MakeCopyAsync(LorvinoDescriptor lorvinoDescriptor, string title, bool synced)
+        {
+            var lid = this.lorvinoStore.GenerateNewUniqueLid();
+            var copyFolder = this.userStoragePathProvider.GetLorvinoFilesRootPath(lid);
+            try
+            {
+                this.fileManager.CopyFolderContentWithExceptions(this.userStoragePathProvider.GetLorvinoFilesRootPath(lorvinoDescriptor.Lid), copyFolder);
+            }
+            catch (Exception exception) when (exception is IOException || exception is UnauthorizedAccessException)
+            {
+                this.structuredLogging.LogException(exception);
+                this.fileManager.DeleteFolder(copyFolder, true);
+                return null;
+            }
+
+            this.fileManager.MoveFile(Path.Combine(copyFolder, lorvinoDescriptor.Lid.Value + ".xml"), Path.Combine(copyFolder, lid.Value + ".xml"));
+
+            var copy = this.serializationHelper.Deserialize<LorvinoDescriptor>(this.serializationHelper.Serialize(lorvinoDescriptor));
+            copy.FixInvalidMakeACopyResult(lid, title);
+            // A synced copy is uploaded as a new online presentation by the next sync.
+            copy.ForceSynchronization = synced;
+
+            return await this.lorvinoStore.AddAndSaveLorvinoDescriptorAsync(copy) ? copy : null;
+        }
+    }
+}

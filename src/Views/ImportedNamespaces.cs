@@ -1,0 +1,4 @@
+// A namespace that CoreEditorView imports without taking a type from it.
+namespace JalleRio.Windows.Core.Reporters.Interfaces
+{
+}

@@ -1,0 +1,54 @@
+// Stand-in for the online service's co-editing calls (IMeetingService), on the presentations in its folder.
+using System;
+using System.Threading.Tasks;
+using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Interfaces;
+using JalleRio.Windows.Common.Services.Models;
+using JalleRio.Windows.Common.Services.Models.ServiceRequestResults;
+
+namespace OnlineService
+{
+    /// <summary>
+    /// A presentation's editors meet at collab.lorvino.com; the policy's token is its Oid. A notice of an
+    /// upload is counted in its record.
+    /// </summary>
+    public class MeetingService : IMeetingService
+    {
+        public const string CollabHostname = "collab.lorvino.com";
+
+        private readonly string root;
+
+        public MeetingService()
+            : this(OnlineServiceFolder.Root)
+        {
+        }
+
+        public MeetingService(string root)
+        {
+            this.root = root ?? throw new ArgumentNullException(nameof(root));
+        }
+
+        public Task<ServiceRequestResult<CollabPolicy>> GetCollabPolicy(Oid oid)
+        {
+            var record = PresentationRecord.Change(this.root, records => PresentationRecord.Find(records, oid));
+            return Task.FromResult(record == null
+                ? ServiceResult.Failed<CollabPolicy>(LorvinoXmlService.NotFoundErrorCode)
+                : ServiceResult.Of(new CollabPolicy { Hostname = CollabHostname, Token = oid.Value }));
+        }
+
+        public Task NotifyOnlineEditorsAboutTheUpload(CollabPolicy collabPolicy)
+        {
+            PresentationRecord.Change(this.root, records =>
+            {
+                var record = PresentationRecord.Find(records, Oid.Create(collabPolicy.Token));
+                if (record != null)
+                {
+                    record.UploadNotifications++;
+                }
+
+                return record;
+            });
+            return Task.CompletedTask;
+        }
+    }
+}
