@@ -154,7 +154,7 @@ namespace Lorvino.Desktop.Utils.Migration
                 migrationLoggingHelper.LogMigrationEnded();
                 return MigrationResult.Finished;
             }
-            catch (Migrator.NotEnoughSpaceForMigrationException)
+            catch (NotEnoughSpaceForMigrationException)
             {
                 return MigrationResult.NoDiskSpace;
             }
@@ -194,7 +194,7 @@ namespace Lorvino.Desktop.Utils.Migration
                 destinationLorvinoFolder?.Dispose();
                 if (IOExceptionExtensions.IsNoAvailableSpace(ex))
                 {
-                    throw new Migrator.NotEnoughSpaceForMigrationException();
+                    throw new NotEnoughSpaceForMigrationException();
                 }
 
                 return null;

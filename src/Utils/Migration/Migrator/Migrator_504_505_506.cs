@@ -14,7 +14,7 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
 {
     /// <summary>
     /// Migrates the oldest layout: one "prezis" folder for all users directly under the workspace
-    /// root. Order 0 makes it run first.
+    /// root. Order 0: the manager runs the highest Order first, so this step comes last.
     /// </summary>
     public class Migrator_504_505_506 : ILorvinoMigrator
     {
@@ -39,10 +39,10 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
 
         public bool IsMigrationNeeded(UserAccount userAccount)
         {
-            // Looks for any folder that ends in "\prezis", compared case-insensitively, directly
+            // Looks for any folder named "prezis", compared case-insensitively, directly
             // under the root. The check does not depend on the user, so it is true for every
             // account while the shared folder exists.
-            return fileManager.GetSubFolders(migrationPathProvider.LorvinoWorkspaceRoot).Any(t => t.ToLower().EndsWith("\\prezis"));
+            return fileManager.GetSubFolders(migrationPathProvider.LorvinoWorkspaceRoot).Any(t => migrationPathProvider.GetLastDirectory(t).ToLower() == "prezis");
         }
 
         public string[] GetLorvinoFoldersToMigrate(UserAccount userAccount)

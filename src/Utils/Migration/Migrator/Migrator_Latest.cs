@@ -10,7 +10,7 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
 {
     /// <summary>
     /// Handles per-user folders that already contain descriptors in the current package layout, and
-    /// only copies them. It runs last (Order 2).
+    /// only copies them. It runs first (Order 2).
     /// </summary>
     public class Migrator_Latest : ILorvinoMigrator
     {
