@@ -266,10 +266,9 @@ namespace Lorvino.Desktop.ViewModels
             // Extract title
             string titleStart = "<title>";
             // When "<title>" is missing, IndexOf returns -1 and the position becomes 6. The check
-            // below rejects that value. A tag at index 0 is also rejected because the sum is
-            // exactly 7.
+            // below rejects that value.
             var titleStartPos = followHtml.Content.IndexOf(titleStart) + titleStart.Length;
-            if (titleStartPos > titleStart.Length)
+            if (titleStartPos >= titleStart.Length)
             {
                 var titleEndPos = followHtml.Content.IndexOf("</title>", titleStartPos);
                 // Requires a non-empty title. "<title></title>" leaves the existing Title

@@ -1,4 +1,12 @@
-// A namespace that CoreEditorView imports without taking a type from it.
+// Namespaces that CoreEditorView and FollowView import without taking a type from them.
 namespace JalleRio.Windows.Core.Reporters.Interfaces
+{
+}
+
+namespace Lorvino.Desktop.Utils.Interfaces
+{
+}
+
+namespace Xilium.CefGlue.WindowsForms
 {
 }

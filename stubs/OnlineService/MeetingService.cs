@@ -1,5 +1,6 @@
 // Stand-in for the online service's co-editing calls (IMeetingService), on the presentations in its folder.
 using System;
+using System.Net;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Interfaces;
@@ -15,6 +16,10 @@ namespace OnlineService
     public class MeetingService : IMeetingService
     {
         public const string CollabHostname = "collab.lorvino.com";
+
+        private const string FollowPage = "<!DOCTYPE html>\n<html><head><title>{0}</title></head>\n<body><h1>{0}</h1>\n"
+            + "<button onclick=\"enterFullScreen()\">Full screen</button> <button onclick=\"exitFullScreen()\">Leave full screen</button>\n"
+            + "<script type=\"text/javascript\" charset=\"utf-8\">\n</script></body></html>\n";
 
         private readonly string root;
 
@@ -49,6 +54,21 @@ namespace OnlineService
                 return record;
             });
             return Task.CompletedTask;
+        }
+
+        /// <summary>
+        /// The page of a presentation of the account, for a link whose path starts with its Oid.
+        /// </summary>
+        public Task<FollowHtml> DownloadFollowHtml(string url)
+        {
+            Uri uri;
+            string oid = Uri.TryCreate(url, UriKind.Absolute, out uri) ? uri.AbsolutePath.Trim('/').Split('/')[0] : null;
+            var record = PresentationRecord.Change(this.root, records => PresentationRecord.Find(records, Oid.Create(oid)));
+            return Task.FromResult(new FollowHtml
+            {
+                Url = url,
+                Content = record == null ? null : string.Format(FollowPage, WebUtility.HtmlEncode(record.Title))
+            });
         }
     }
 }

@@ -206,7 +206,7 @@ namespace Lorvino.Desktop.Tests.Editor
         /// <summary>
         /// Stands for the loaders the test does not need: it takes no request.
         /// </summary>
-        private sealed class LoaderTakingNothing :
+        internal sealed class LoaderTakingNothing :
             IFlashLorvinoLoader, IFlashLegacyLogHandler, IFontResourceLoader, IFlashTokenGenerator, IFlashLorvinoSaver,
             ILorvinoMediaLoader, IFlashPersonalLibraryHandler, IFlashCrossDomainXmlLoader, IGeneratedResourceLoader,
             IFlashStylesHandler, IFlashMediaInserter, IFlashFullScreenHandler, IFlashUserSettingsHandler,

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using JalleRio.Windows.Core.Models.Lorvino;
 
 namespace JalleRio.Windows.Core.Interfaces
@@ -15,5 +16,13 @@ namespace JalleRio.Windows.Core.Interfaces
         /// Tells the card that its context menu opened (true) or closed (false).
         /// </summary>
         void SetContextMenuVisible(bool isVisible);
+
+        bool IsMoveToSyncedEnabled { get; set; }
+
+        Task StartFadeTransitionAsync();
+
+        Task FinishFadeTransitionAsync();
+
+        void ResetFadeTransition();
     }
 }

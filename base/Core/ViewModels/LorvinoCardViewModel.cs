@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
+using System.Threading.Tasks;
 using Caliburn.Micro;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Interfaces.Platform;
@@ -48,6 +49,8 @@ namespace JalleRio.Windows.Core.ViewModels
         private bool isSelected;
         private bool isMouseOver;
         private bool isContextMenuVisible;
+        private bool isMoveToSyncedEnabled = true;
+        private bool isFadedOut;
         private Uri thumbnail;
 
         /// <summary>
@@ -243,6 +246,38 @@ namespace JalleRio.Windows.Core.ViewModels
         public void SetContextMenuVisible(bool isVisible)
         {
             IsContextMenuVisible = isVisible;
+        }
+
+        public bool IsMoveToSyncedEnabled
+        {
+            get { return this.isMoveToSyncedEnabled; }
+            set { Set(ref this.isMoveToSyncedEnabled, value); }
+        }
+
+        /// <summary>
+        /// The card is faded out while its presentation is being moved.
+        /// </summary>
+        public bool IsFadedOut
+        {
+            get { return this.isFadedOut; }
+            private set { Set(ref this.isFadedOut, value); }
+        }
+
+        public Task StartFadeTransitionAsync()
+        {
+            IsFadedOut = true;
+            return Task.CompletedTask;
+        }
+
+        public Task FinishFadeTransitionAsync()
+        {
+            IsFadedOut = false;
+            return Task.CompletedTask;
+        }
+
+        public void ResetFadeTransition()
+        {
+            IsFadedOut = false;
         }
 
         public void Dispose()

@@ -1,4 +1,5 @@
 using System.Windows.Forms.Integration;
+using JalleRio.Windows.Desktop.Utils.CEF;
 
 namespace JalleRio.Windows.Desktop.UserControls
 {
@@ -7,5 +8,10 @@ namespace JalleRio.Windows.Desktop.UserControls
     /// </summary>
     public class LorvinoCefHost : WindowsFormsHost
     {
+        public LorvinoCefWebBrowser LorvinoCefBrowser
+        {
+            get { return Child as LorvinoCefWebBrowser; }
+            set { Child = value; }
+        }
     }
 }

@@ -18,5 +18,11 @@ namespace JalleRio.Windows.Common.Services.Interfaces
         /// Tells the editors open online that a new version was uploaded.
         /// </summary>
         Task NotifyOnlineEditorsAboutTheUpload(CollabPolicy collabPolicy);
+
+        /// <summary>
+        /// The page that follows a live presentation; null when the service cannot be reached, a page
+        /// with no Content when the link leads to no presentation.
+        /// </summary>
+        Task<FollowHtml> DownloadFollowHtml(string url);
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel.Composition;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
@@ -12,6 +13,7 @@ namespace JalleRio.Windows.Core.Utils.Sync
     /// While online, takes the account's changes into the descriptors at each interval and queues the syncs
     /// they need; one check runs at a time.
     /// </summary>
+    [PartCreationPolicy(CreationPolicy.Shared)]
     public class PresentationStatusChecker : IPresentationStatusChecker
     {
         private readonly ILorvinoDescriptorSyncManager lorvinoDescriptorSyncManager;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.Reactive;
 using System.Reactive.Subjects;
 using JalleRio.Windows.Common.Models;
@@ -10,6 +11,7 @@ namespace JalleRio.Windows.Core.Utils.Sync
     /// <summary>
     /// The queue of sync commands, kept in memory.
     /// </summary>
+    [PartCreationPolicy(CreationPolicy.Shared)]
     public class SyncCommandList : ISyncCommandList
     {
         private readonly LinkedList<ISyncCommand> commands = new LinkedList<ISyncCommand>();

@@ -1,4 +1,5 @@
 using System.Collections.Concurrent;
+using System.ComponentModel.Composition;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Interfaces;
@@ -6,6 +7,7 @@ using JalleRio.Windows.Core.Interfaces.Sync;
 
 namespace JalleRio.Windows.Core.Utils.Sync
 {
+    [PartCreationPolicy(CreationPolicy.Shared)]
     public class UnneededRemoteLorvinoRemover : IUnneededRemoteLorvinoRemover
     {
         private readonly ConcurrentDictionary<Oid, bool> unneededOids = new ConcurrentDictionary<Oid, bool>();

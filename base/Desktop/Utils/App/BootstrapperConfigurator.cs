@@ -35,14 +35,15 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 throw new InvalidOperationException("The container's catalog must be an AggregateCatalog.");
             }
 
-            var conventions = new RegistrationBuilder();
+            // Parts are non-shared unless they say [PartCreationPolicy] (the attribute wins over the convention).
+            var conventions = new PartConventions(this.assembly);
             conventions.ForTypesMatching(type => type.IsClass && !type.IsAbstract)
-                       .SelectConstructor(constructors => constructors.OrderByDescending(constructor => constructor.GetParameters().Length).FirstOrDefault());
+                       .SelectConstructor(constructors => constructors.OrderByDescending(constructor => constructor.GetParameters().Length).FirstOrDefault())
+                       .SetCreationPolicy(CreationPolicy.NonShared);
             var assemblyCatalog = new AssemblyCatalog(this.assembly, conventions);
 
             var replacedTypeNames = new HashSet<string>();
             var replacedContractNames = new HashSet<string>();
-            var aliases = new CompositionBatch();
             foreach (var part in assemblyCatalog.Parts)
             {
                 Type partType = ReflectionModelServices.GetPartType(part).Value;
@@ -54,13 +55,8 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 var exportedContractNames = part.ExportDefinitions.Select(export => export.ContractName).ToList();
                 foreach (Type namedInterface in partType.GetInterfaces().Where(type => exportedContractNames.Contains(type.Name)))
                 {
-                    string contractName = AttributedModelServices.GetContractName(namedInterface);
                     replacedContractNames.Add(namedInterface.Name);
-                    replacedContractNames.Add(contractName);
-                    if (!exportedContractNames.Contains(contractName))
-                    {
-                        aliases.AddExport(this.CreateAlias(contractName, AttributedModelServices.GetTypeIdentity(namedInterface), namedInterface.Name));
-                    }
+                    replacedContractNames.Add(AttributedModelServices.GetContractName(namedInterface));
                 }
             }
 
@@ -83,18 +79,36 @@ namespace JalleRio.Windows.Desktop.Utils.App
             }
 
             aggregateCatalog.Catalogs.Add(assemblyCatalog);
-            this.container.Compose(aliases);
         }
 
         /// <summary>
-        /// An export of the interface contract whose value is the part exported under the interface's name.
+        /// Also exports each part under the interfaces it implements that its assembly declares or that an
+        /// [Export("IName")] names, unless an [InheritedExport] or [Export] of its own already exports them
+        /// (the conventions of a RegistrationBuilder skip types with an [Export]).
         /// </summary>
-        private Export CreateAlias(string contractName, string typeIdentity, string namedContractName)
+        private sealed class PartConventions : RegistrationBuilder
         {
-            var metadata = new Dictionary<string, object> { { CompositionConstants.ExportTypeIdentityMetadataName, typeIdentity } };
-            var namedImport = new ContractBasedImportDefinition(namedContractName, null, null, ImportCardinality.ExactlyOne, false, false, CreationPolicy.Any);
+            private readonly HashSet<Type> partTypes;
 
-            return new Export(new ExportDefinition(contractName, metadata), () => this.container.GetExports(namedImport).Single().Value);
+            public PartConventions(Assembly assembly)
+            {
+                this.partTypes = new HashSet<Type>(new AssemblyCatalog(assembly).Parts.Select(part => ReflectionModelServices.GetPartType(part).Value));
+            }
+
+            protected override IEnumerable<object> GetCustomAttributes(MemberInfo member, IEnumerable<object> declaredAttributes)
+            {
+                var attributes = base.GetCustomAttributes(member, declaredAttributes).ToList();
+                var type = member as Type;
+                if (type == null || !this.partTypes.Contains(type))
+                {
+                    return attributes;
+                }
+
+                var exported = new HashSet<string>(attributes.OfType<ExportAttribute>().Select(export => export.ContractName ?? (export.ContractType == null ? null : AttributedModelServices.GetContractName(export.ContractType))));
+                return attributes.Concat(type.GetInterfaces()
+                    .Where(face => (face.Assembly == type.Assembly || exported.Contains(face.Name)) && !face.IsDefined(typeof(InheritedExportAttribute), false) && !exported.Contains(AttributedModelServices.GetContractName(face)))
+                    .Select(face => new ExportAttribute(face)));
+            }
         }
     }
 }

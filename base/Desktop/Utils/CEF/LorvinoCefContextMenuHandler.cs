@@ -7,5 +7,14 @@ namespace JalleRio.Windows.Desktop.Utils.CEF
     /// </summary>
     public class LorvinoCefContextMenuHandler : CefContextMenuHandler
     {
+        public LorvinoCefContextMenuHandler(bool isEditor = true)
+        {
+            IsEditor = isEditor;
+        }
+
+        /// <summary>
+        /// False for a page that is not the editor, such as a followed presentation.
+        /// </summary>
+        public bool IsEditor { get; }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Windows.Forms;
 using System.Windows.Input;
@@ -36,6 +37,12 @@ namespace JalleRio.Windows.Desktop.Utils.CEF
                 }
             });
         }
+
+        /// <summary>
+        /// The address the browser loads when it is created.
+        /// </summary>
+        [DefaultValue(null)]
+        public string StartUrl { get; set; }
 
         public void ExecuteJavascript(string code)
         {

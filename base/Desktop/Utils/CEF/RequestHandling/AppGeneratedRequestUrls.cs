@@ -55,5 +55,22 @@ namespace JalleRio.Windows.Desktop.Utils.CEF.RequestHandling
         /// The page saving the presentation's preview images; the group is its id.
         /// </summary>
         public const string PreviewSaveUrlRegex = @"^https://lorvino\.com/api/presentations/([^/?#]+)/preview/?(?:\?.*)?$";
+
+        /// <summary>
+        /// The page loading the content XML of the presentation open in the editor; the group is its id.
+        /// </summary>
+        public const string LorvinoContentUrlRegex = @"^https://lorvino\.com/api/presentations/([^/?#]+)/content/?(?:\?.*)?$";
+
+        /// <summary>
+        /// The page asking whether it opens the presentation to edit or to present.
+        /// </summary>
+        public const string OpeningModeUrl = "https://interop_service/opening_mode/";
+
+        public const string TokenUrl = "https://interop_service/token/";
+
+        /// <summary>
+        /// The editor's user settings: read with a GET, saved with a POST of their JSON.
+        /// </summary>
+        public const string UserSettingsUrl = "https://interop_service/user_settings/";
     }
 }

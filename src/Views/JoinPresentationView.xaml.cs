@@ -1,0 +1,10 @@
+namespace Lorvino.Desktop.Views
+{
+    public partial class JoinPresentationView
+    {
+        public JoinPresentationView()
+        {
+            InitializeComponent();
+        }
+    }
+}
