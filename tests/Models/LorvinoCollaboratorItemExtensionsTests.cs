@@ -2,22 +2,17 @@ using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models.Share;
 using JalleRio.Windows.Core.Models;
 using Lorvino.Desktop.Models;
+using Lorvino.Desktop.Tests.Store;
 using Lorvino.Desktop.ViewModels.Interfaces;
-using System;
-using System.Reactive;
 using Xunit;
 
 namespace Lorvino.Desktop.Tests.Models
 {
     public class LorvinoCollaboratorItemExtensionsTests
     {
-        private class CollaboratorList : ICoreCollaboratorListViewModel
+        private static ICoreCollaboratorListViewModel CollaboratorList(string currentUserId)
         {
-            public IObservable<Unit> FirstCoeditCollaboratorInvited => null;
-
-            public IObservable<SharingInformation> SharingInformationAcquired => null;
-
-            public UserId CurrentUserId { get; set; }
+            return StoreFake.Of<ICoreCollaboratorListViewModel>(fake => fake.Returns("get_CurrentUserId", UserId.Create(currentUserId)));
         }
 
         [Theory]
@@ -32,7 +27,7 @@ namespace Lorvino.Desktop.Tests.Models
         [Fact]
         public void ToLorvinoCollaboratorItem_FlagsTheCurrentUserAndMapsTheRole()
         {
-            var list = new CollaboratorList { CurrentUserId = UserId.Create("42") };
+            var list = CollaboratorList("42");
             var me = new SharingInformation.LorvinoCollaborator { Id = UserId.Create("42"), Email = "me@mail.com", IsOwner = true, Avatar = "" };
             var viewer = new SharingInformation.LorvinoCollaborator { Id = UserId.Create("7"), Email = "v@mail.com", Name = "Viewer" };
 
@@ -51,7 +46,7 @@ namespace Lorvino.Desktop.Tests.Models
         [Fact]
         public void UpdateBy_TakesTheNewIdOnlyWhenItIsValid()
         {
-            var list = new CollaboratorList { CurrentUserId = UserId.Create("1") };
+            var list = CollaboratorList("1");
             var item = new LorvinoCollaboratorItem(list, "new@mail.com", ContributionType.viewer);
 
             item.UpdateBy(new SetSharePermissionResult.LorvinoCollaborator { Id = UserId.Create("99"), Name = "New" });

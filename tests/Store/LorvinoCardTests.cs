@@ -1,5 +1,9 @@
 using System.Collections.Generic;
+using System.Linq;
+using Caliburn.Micro;
 using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Core.Interfaces;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Enums;
 using Xunit;
 
@@ -91,6 +95,35 @@ namespace Lorvino.Desktop.Tests.Store
                 Assert.Equal("Lectures", card.FolderName);
                 Assert.Equal("3 days ago", card.LastModifiedText);
                 Assert.False(card.IsJustCommentable);
+            }
+        }
+
+        [Fact]
+        public void CardMenuOffersTheAvailableFunctionalitiesAndItsExportItemExportsThePresentation()
+        {
+            var exporter = StoreFake.Of<ILorvinoFileExporter>(fake => fake.Returns("get_Extension", ".pez"));
+            var services = new object[] { StoreFake.Of<ILorvinoShareFunctionality>(), StoreFake.Of<ILorvinoRelocator>(fake => fake.Returns("get_IsAvailable", true)) };
+            var getInstance = IoC.GetInstance;
+            var getAllInstances = IoC.GetAllInstances;
+            IoC.GetInstance = (type, key) => services.First(type.IsInstanceOfType);
+            IoC.GetAllInstances = type => new object[] { exporter };
+            try
+            {
+                using (var world = new StoreWorld())
+                {
+                    var lorvinoDescriptor = world.Descriptor("l1", "Talk");
+                    var card = world.CreateCard(lorvinoDescriptor);
+                    card.SetContextMenuVisible(true);
+                    Assert.Equal(new[] { "Export to .pez", "Move to your account" }, card.ContextMenuItems.Select(item => item.Header));
+
+                    card.ContextMenuItems[0].Execute(null);
+                    Assert.Same(lorvinoDescriptor, StoreFake.Behind(exporter).CallsOf("ExportLorvinoFileAsync").Single()[0]);
+                }
+            }
+            finally
+            {
+                IoC.GetInstance = getInstance;
+                IoC.GetAllInstances = getAllInstances;
             }
         }
     }

@@ -17,6 +17,14 @@ namespace JalleRio.Windows.Common.Utils
         }
 
         /// <summary>
+        /// The text cut to at most the length, with "..." where it was cut.
+        /// </summary>
+        public static string Truncate(this string text, int length)
+        {
+            return text == null || text.Length <= length ? text : text.Substring(0, length) + "...";
+        }
+
+        /// <summary>
         /// The URL with "http://" at its start made "https://".
         /// </summary>
         public static string ToHttps(this string url)

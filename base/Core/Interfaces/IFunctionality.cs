@@ -5,5 +5,6 @@ namespace JalleRio.Windows.Core.Interfaces
     /// </summary>
     public interface IFunctionality
     {
+        bool IsAvailable { get; }
     }
 }

@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using System.Linq;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -14,6 +16,7 @@ using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
+using JalleRio.Windows.Core.Models;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 
@@ -42,6 +45,7 @@ namespace JalleRio.Windows.Core.ViewModels
         private readonly ICustomIntervalFormatter customIntervalFormatter;
         private readonly IChildWindowStatusMonitor childWindowStatusMonitor;
         private readonly IFolderStore folderStore;
+        private readonly I18n i18n;
         private readonly CompositeDisposable subscriptions = new CompositeDisposable();
 
         private bool isSyncing;
@@ -79,6 +83,7 @@ namespace JalleRio.Windows.Core.ViewModels
             this.customIntervalFormatter = customIntervalFormatter ?? throw new ArgumentNullException(nameof(customIntervalFormatter));
             this.childWindowStatusMonitor = childWindowStatusMonitor ?? throw new ArgumentNullException(nameof(childWindowStatusMonitor));
             this.folderStore = folderStore ?? throw new ArgumentNullException(nameof(folderStore));
+            this.i18n = i18n;
             if (schedulerHelper == null)
             {
                 throw new ArgumentNullException(nameof(schedulerHelper));
@@ -243,8 +248,18 @@ namespace JalleRio.Windows.Core.ViewModels
         /// </summary>
         public bool IsProgressVisible => IsSyncing && !IsContextMenuVisible;
 
+        /// <summary>
+        /// The entries of the card's menu, made anew on each read and raised as changed each time it opens.
+        /// </summary>
+        public IReadOnlyList<LorvinoCardMenuItem> ContextMenuItems => CreateContextMenuItems();
+
         public void SetContextMenuVisible(bool isVisible)
         {
+            if (isVisible)
+            {
+                NotifyOfPropertyChange(() => ContextMenuItems);
+            }
+
             IsContextMenuVisible = isVisible;
         }
 
@@ -283,6 +298,33 @@ namespace JalleRio.Windows.Core.ViewModels
         public void Dispose()
         {
             this.subscriptions.Dispose();
+        }
+
+        /// <summary>
+        /// The available exporters, sharing and the move between this machine and the account, taken from IoC.
+        /// </summary>
+        private IReadOnlyList<LorvinoCardMenuItem> CreateContextMenuItems()
+        {
+            var descriptor = LorvinoDescriptor;
+            var items = IoC.GetAll<ILorvinoFileExporter>()
+                           .Where(exporter => (exporter as IFunctionality)?.IsAvailable != false)
+                           .Select(exporter => new LorvinoCardMenuItem(this.i18n.CardMenuExportTo(exporter.Extension).Value, () => exporter.ExportLorvinoFileAsync(descriptor)))
+                           .ToList();
+            var share = IoC.Get<ILorvinoShareFunctionality>("ILorvinoShareFunctionality");
+            if (share.IsAvailable)
+            {
+                items.Add(new LorvinoCardMenuItem(this.i18n.CardMenuShare.Value, () => share.ShareLorvinoAsync(descriptor)));
+            }
+
+            var relocator = IoC.Get<ILorvinoRelocator>("ILorvinoRelocator");
+            if (relocator.IsAvailable)
+            {
+                items.Add(descriptor.IsLocal()
+                              ? new LorvinoCardMenuItem(this.i18n.CardMenuMoveToSynced.Value, () => relocator.MoveToSyncedAsync(descriptor))
+                              : new LorvinoCardMenuItem(this.i18n.CardMenuMoveToLocal.Value, () => relocator.MoveToLocalAsync(descriptor)));
+            }
+
+            return items;
         }
 
         private void ShowSyncProgress(Notification<double> progress)

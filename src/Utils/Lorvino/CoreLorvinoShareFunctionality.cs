@@ -107,7 +107,7 @@ namespace Lorvino.Desktop.Utils.Lorvino
         {
             if (action == ShareDialogUserAction.SharePublic)
             {
-                var presentDialogResultInEditor = dialogDisplayer.ShowPresentDialogInEditor(lorvinoDescriptor, simplified: true);
+                var presentDialogResultInEditor = dialogDisplayer.ShowPresentDialogInEditor(lorvinoDescriptor, fromShare: true);
                 if (presentDialogResultInEditor.Action == PresentDialogUserAction.Edit)
                 {
                     ShareLorvinoInEditor(lorvinoDescriptor, ShareSection.ShareMore);

@@ -352,8 +352,11 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
         private void AddOwnerToCollaborators(System.Collections.Generic.IList<LorvinoCollaboratorItem> collaborators)
         {
             var ownerCollaborator = collaborators.FirstOrDefault(p => p.IsOwner);
-            this.CollaboratorItems.Add(ownerCollaborator);
-            collaborators.Remove(ownerCollaborator);
+            if (ownerCollaborator != null)
+            {
+                this.CollaboratorItems.Add(ownerCollaborator);
+                collaborators.Remove(ownerCollaborator);
+            }
         }
     }
 }

@@ -110,7 +110,6 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
         public virtual bool CanPresent => LorvinoDescriptor.CanEdit;
 
         public int CurrentUserId => currentUserId;
-        public string CopyUrl { get; set; }
 
         public bool SelectedCopyright
         {
@@ -248,6 +247,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
 
                 privacyAndCopyrightChangeFailedErrorMessageVisible = value;
                 NotifyOfPropertyChange(() => PrivacyAndCopyrightChangeFailedErrorMessageVisible);
+                NotifyOfPropertyChange(() => IsNetworkErrorVisible);
             }
         }
 

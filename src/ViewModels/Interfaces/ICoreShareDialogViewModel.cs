@@ -34,9 +34,9 @@ namespace Lorvino.Desktop.ViewModels.Interfaces
         LorvinoDescriptor LorvinoDescriptor { get; set; }
 
         /// <summary>
-        /// Defaults to the invite section; the result reports whether setup succeeded.
+        /// Defaults to the get-link section; the result reports whether setup succeeded.
         /// </summary>
-        Task<bool> InitializeShareDialogAsync(LorvinoDescriptor lorvinoDescriptor, bool showInEditorWindow, ShareSection section = ShareSection.Invite);
+        Task<bool> InitializeShareDialogAsync(LorvinoDescriptor lorvinoDescriptor, bool showInEditorWindow, ShareSection section = ShareSection.GetLink);
 
         /// <summary>
         /// The flag tells apart copying by the button from other triggers.

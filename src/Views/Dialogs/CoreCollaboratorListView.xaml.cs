@@ -1,4 +1,6 @@
+using JalleRio.Windows.Core.Models;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
+using Lorvino.Desktop.ViewModels.Dialogs;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -13,6 +15,24 @@ namespace Lorvino.Desktop.Views.Dialogs
         public CoreCollaboratorListView()
         {
             InitializeComponent();
+        }
+
+        private CoreCollaboratorListViewModel ViewModel => DataContext as CoreCollaboratorListViewModel;
+
+        private void ContributorType_Click(object sender, RoutedEventArgs e)
+        {
+            ViewModel.SelectedContributorType = (ContributionType)((FrameworkElement)sender).DataContext;
+        }
+
+        private async void ChangeCollaboratorPermissions_Click(object sender, RoutedEventArgs e)
+        {
+            var item = (LorvinoCollaboratorItem)((FrameworkElement)sender).DataContext;
+            await ViewModel.ChangeCollaboratorPermissions(item, item.ContributionType == ContributionType.editor ? ContributionType.viewer : ContributionType.editor);
+        }
+
+        private async void RemoveCollaborator_Click(object sender, RoutedEventArgs e)
+        {
+            await ViewModel.RemoveCollaborator((LorvinoCollaboratorItem)((FrameworkElement)sender).DataContext);
         }
 
         #region Properties

@@ -1,5 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
+using JalleRio.Windows.Common.Models;
+using Lorvino.Desktop.ViewModels.Interfaces;
 
 namespace Lorvino.Desktop.Views.Dialogs
 {
@@ -18,7 +20,16 @@ namespace Lorvino.Desktop.Views.Dialogs
         /// </summary>
         private void CopyUrlTextbox_GotFocus(object sender, RoutedEventArgs e)
         {
-            this.CopyUrlTextbox.SelectAll();
+            this.CopyLink.SelectAll();
+        }
+
+        private void SelectedOnlinePrivacy_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            var viewModel = this.DataContext as ICoreShareDialogViewModel;
+            if (viewModel != null && this.SelectedOnlinePrivacy.SelectedItem is OnlinePrivacyLevels privacy && privacy != viewModel.AppliedOnlinePrivacyLevel)
+            {
+                viewModel.ApplyNewPrivacyAndCopyright(privacy, viewModel.SelectedCopyright);
+            }
         }
     }
 }

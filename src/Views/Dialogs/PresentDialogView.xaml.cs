@@ -20,7 +20,7 @@ namespace Lorvino.Desktop.Views.Dialogs
         /// </summary>
         private void FollowUrlTextbox_GotFocus(object sender, RoutedEventArgs e)
         {
-            this.FollowUrlTextbox.SelectAll();
+            this.FollowLink.SelectAll();
         }
     }
 }

@@ -97,6 +97,10 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
                 { nameof(IntervalHoursAgo), "{0} h ago" },
                 { nameof(IntervalYesterday), "Yesterday" },
                 { nameof(IntervalDaysAgo), "{0} days ago" },
+                { nameof(CardMenuExportTo), "Export to {0}" },
+                { nameof(CardMenuShare), "Share" },
+                { nameof(CardMenuMoveToLocal), "Move to this computer" },
+                { nameof(CardMenuMoveToSynced), "Move to your account" },
 
                 { AllFilesFilterDescription, "All files" },
                 { SingleExtensionFilterDescription, "{0} files" },
@@ -311,6 +315,17 @@ namespace JalleRio.Windows.Core.Interfaces.Localization
         {
             return this.Format(nameof(PezFileFilter), appName);
         }
+
+        public I18nString CardMenuExportTo(string extension)
+        {
+            return this.Format(nameof(CardMenuExportTo), extension);
+        }
+
+        public I18nString CardMenuShare => this.Get(nameof(CardMenuShare));
+
+        public I18nString CardMenuMoveToLocal => this.Get(nameof(CardMenuMoveToLocal));
+
+        public I18nString CardMenuMoveToSynced => this.Get(nameof(CardMenuMoveToSynced));
 
         /// <summary>
         /// Looks a text up by its key; an unknown key comes back as the key itself.

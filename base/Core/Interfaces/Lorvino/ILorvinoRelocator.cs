@@ -6,7 +6,7 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
     /// <summary>
     /// Moves a presentation between this machine and the online account.
     /// </summary>
-    public interface ILorvinoRelocator
+    public interface ILorvinoRelocator : IFunctionality
     {
         Task MoveToLocalAsync(LorvinoDescriptor lorvinoDescriptor);
 

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 
@@ -6,8 +7,10 @@ namespace JalleRio.Windows.Core.Interfaces.Lorvino
     /// <summary>
     /// Shares presentations. Its implementation is exported under the contract name "ILorvinoShareFunctionality".
     /// </summary>
-    public interface ILorvinoShareFunctionality
+    public interface ILorvinoShareFunctionality : IFunctionality
     {
+        Task ShareLorvinoAsync(LorvinoDescriptor lorvinoDescriptor);
+
         /// <summary>
         /// Shows the share dialog over the presentation's editor, open on the given section, and acts on its result.
         /// </summary>

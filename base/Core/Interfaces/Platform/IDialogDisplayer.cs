@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Models.Dialog;
+using JalleRio.Windows.Core.Models.Enums;
+using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Core.Interfaces.Platform
@@ -27,5 +29,14 @@ namespace JalleRio.Windows.Core.Interfaces.Platform
         /// Tells over the presentation's window that a file needing online conversion cannot be inserted offline.
         /// </summary>
         void ShowInsertMediaWithConversionOfflineErrorMessage(Lid lid);
+
+        Task<ShareDialogResult> ShowShareDialogInMainWindowAsync(LorvinoDescriptor lorvinoDescriptor, ShareSection section);
+
+        /// <summary>
+        /// Blocks until the share dialog over the presentation's editor closes.
+        /// </summary>
+        ShareDialogResult ShowShareDialogInEditor(LorvinoDescriptor lorvinoDescriptor, ShareSection section);
+
+        Task<ShareDialogResult> ShowShareDialogInEditorAsync(LorvinoDescriptor lorvinoDescriptor, ShareSection section);
     }
 }

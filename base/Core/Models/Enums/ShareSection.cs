@@ -8,6 +8,10 @@ namespace JalleRio.Windows.Core.Models.Enums
         Invite,
         Link,
         Collaborators,
-        Privacy
+        Privacy,
+        Share,
+        ShareMore,
+        GetLink,
+        CollaborateByEmail
     }
 }

@@ -19,7 +19,7 @@ namespace JalleRio.Windows.Core.Utils.IO
     /// Exports a presentation to a file: asks where to save it, shows the export's progress on the presentation's
     /// status while the product's exporter writes the file, and hands a failure to the exporter.
     /// </summary>
-    public abstract class LorvinoFileExporter<TExportOptions> where TExportOptions : LorvinoFileExportOptions
+    public abstract class LorvinoFileExporter<TExportOptions> : ILorvinoFileExporter where TExportOptions : LorvinoFileExportOptions
     {
         private const int FakeProgressMaximum = 90;
         private const int FakeProgressStep = 9;
@@ -65,7 +65,7 @@ namespace JalleRio.Windows.Core.Utils.IO
         /// <summary>
         /// Asks over the main window where to save the file, named after the presentation's title.
         /// </summary>
-        protected async Task ExportLorvinoFileAsync(LorvinoDescriptor lorvinoDescriptor)
+        public async Task ExportLorvinoFileAsync(LorvinoDescriptor lorvinoDescriptor)
         {
             var selectedFilePath = this.viewManager.PromptUserFileSaveSelection(WindowId.MainWindow, GetFilterName().Value, GetFileName(lorvinoDescriptor));
             var options = CreateExportOptions(lorvinoDescriptor, selectedFilePath);

@@ -1,0 +1,17 @@
+using System.ComponentModel.Composition;
+using System.Threading.Tasks;
+using JalleRio.Windows.Core.Models.Lorvino;
+
+namespace JalleRio.Windows.Core.Interfaces
+{
+    /// <summary>
+    /// Exports a presentation to a file; every exporter is exported under this contract for the card's menu.
+    /// </summary>
+    [InheritedExport]
+    public interface ILorvinoFileExporter
+    {
+        string Extension { get; }
+
+        Task ExportLorvinoFileAsync(LorvinoDescriptor lorvinoDescriptor);
+    }
+}
