@@ -14,6 +14,7 @@ using Lorvino.Desktop.Utils.App;
 using Lorvino.Desktop.ViewModels.Dialogs;
 using Lorvino.Desktop.ViewModels.Interfaces;
 using Xunit;
+using Lorvino.Desktop.Tests.Store;
 
 namespace Lorvino.Desktop.Tests.SignIn
 {
@@ -26,7 +27,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         [Fact]
         public void ExpiredAccount_TellsTheLicenceHasExpiredAndOffersTheUpgrade()
         {
-            var dialog = CreateDialog(Fake.Of<IDialogDisplayer>(), Fake.Of<IUriNavigator>(), hasOnlyOtherLicense: false, isMigrationNeeded: false);
+            var dialog = CreateDialog(StoreFake.Of<IDialogDisplayer>(), StoreFake.Of<IUriNavigator>(), hasOnlyOtherLicense: false, isMigrationNeeded: false);
 
             Assert.Equal(this.i18n.LicenseExpirationTitle(TestLicenseExpirationDialogViewModel.Title, Email).Value, dialog.DialogTitle.Value);
             Assert.Equal(this.i18n.LicenseExpirationMultiLine.Value, dialog.Description.Value);
@@ -37,7 +38,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         [Fact]
         public void MigrationNeededAccount_TellsThePresentationsNeedToBeMoved()
         {
-            var dialog = CreateDialog(Fake.Of<IDialogDisplayer>(), Fake.Of<IUriNavigator>(), hasOnlyOtherLicense: false, isMigrationNeeded: true);
+            var dialog = CreateDialog(StoreFake.Of<IDialogDisplayer>(), StoreFake.Of<IUriNavigator>(), hasOnlyOtherLicense: false, isMigrationNeeded: true);
 
             Assert.Equal(this.i18n.LicenseExpirationTitleMigrationNeeded(TestLicenseExpirationDialogViewModel.Title, Email).Value, dialog.DialogTitle.Value);
             Assert.Equal(this.i18n.LicenseExpirationMultiLineMigrationNeeded.Value, dialog.Description.Value);
@@ -47,7 +48,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         [Fact]
         public void OtherAppOnlyAccount_SendsTheUserToTheRightApp()
         {
-            var dialog = CreateDialog(Fake.Of<IDialogDisplayer>(), Fake.Of<IUriNavigator>(), hasOnlyOtherLicense: true, isMigrationNeeded: true);
+            var dialog = CreateDialog(StoreFake.Of<IDialogDisplayer>(), StoreFake.Of<IUriNavigator>(), hasOnlyOtherLicense: true, isMigrationNeeded: true);
 
             Assert.Equal(this.i18n.LicenseMismatchOtherAppNeededTitle.Value, dialog.DialogTitle.Value);
             Assert.Equal(this.i18n.LicenseMismatchOtherAppNeededDescription("JalleRio").Value, dialog.Description.Value);
@@ -57,34 +58,34 @@ namespace Lorvino.Desktop.Tests.SignIn
         [Fact]
         public async Task DefaultButton_OpensTheRenewOrUpgradePage()
         {
-            var uriNavigator = Fake.Of<IUriNavigator>();
+            var uriNavigator = StoreFake.Of<IUriNavigator>();
             var dialog = CreateDialog(PressingButton(viewModel => viewModel.DefaultButton()), uriNavigator, false, false);
 
             await dialog.ShowDialogAsync();
 
-            Assert.Equal("TryNavigateToAccountRenewOrUpgrade(True)", Fake.Behind(uriNavigator).Calls.Single());
+            Assert.Equal(new object[] { true }, StoreFake.Behind(uriNavigator).CallsOf("TryNavigateToAccountRenewOrUpgrade").Single());
         }
 
         [Fact]
         public async Task ChangeLicenseTierButton_OpensTheBusinessApp()
         {
-            var uriNavigator = Fake.Of<IUriNavigator>();
+            var uriNavigator = StoreFake.Of<IUriNavigator>();
             var dialog = CreateDialog(PressingButton(viewModel => viewModel.ChangeLicenseTierButton()), uriNavigator, false, false);
 
             await dialog.ShowDialogAsync();
 
-            Assert.Equal("TryNavigateToBusinessApp()", Fake.Behind(uriNavigator).Calls.Single());
+            Assert.Equal("TryNavigateToBusinessApp", StoreFake.Behind(uriNavigator).Calls.Single().Key);
         }
 
         [Fact]
         public async Task CloseButton_OpensNothing()
         {
-            var uriNavigator = Fake.Of<IUriNavigator>();
+            var uriNavigator = StoreFake.Of<IUriNavigator>();
             var dialog = CreateDialog(PressingButton(viewModel => viewModel.CloseButton()), uriNavigator, false, false);
 
             await dialog.ShowDialogAsync();
 
-            Assert.Empty(Fake.Behind(uriNavigator).Calls);
+            Assert.Empty(StoreFake.Behind(uriNavigator).Calls);
         }
 
         [Fact]
@@ -95,12 +96,12 @@ namespace Lorvino.Desktop.Tests.SignIn
                        .SelectConstructor(constructors => constructors.OrderByDescending(constructor => constructor.GetParameters().Length).First());
             var container = new CompositionContainer(new TypeCatalog(new[] { typeof(TestLicenseExpirationDialogViewModel) }, conventions));
             var batch = new CompositionBatch();
-            batch.AddExportedValue(Fake.Of<IDialogDisplayer>());
-            batch.AddExportedValue(Fake.Of<IUriNavigator>());
+            batch.AddExportedValue(StoreFake.Of<IDialogDisplayer>());
+            batch.AddExportedValue(StoreFake.Of<IUriNavigator>());
             batch.AddExportedValue(this.i18n);
-            batch.AddExportedValue(Fake.Of<ILorvinoMigrationManager>(fake => fake.Returns("IsMigrationNeeded", true)));
+            batch.AddExportedValue(StoreFake.Of<ILorvinoMigrationManager>(fake => fake.Returns("IsMigrationNeeded", true)));
             container.Compose(batch);
-            var objectFactory = new CoreObjectFactory(new MefDependencyContainer(container), Fake.Of<ILocalCancellationCoordinatorFactory>());
+            var objectFactory = new CoreObjectFactory(new MefDependencyContainer(container), StoreFake.Of<ILocalCancellationCoordinatorFactory>());
 
             var dialog = (ICoreLicenseExpirationDialogViewModel)objectFactory.CreateLicenseExpirationDialogViewModel(new UserAccount { UserName = Email }, true);
 
@@ -115,7 +116,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         /// </summary>
         private static IDialogDisplayer PressingButton(System.Action<CoreLicenseExpirationDialogViewModel> press)
         {
-            return Fake.Of<IDialogDisplayer>(fake => fake.Answer("DisplayDialogAsync", arguments =>
+            return StoreFake.Of<IDialogDisplayer>(fake => fake.Answer("DisplayDialogAsync", arguments =>
             {
                 var viewModel = (CoreLicenseExpirationDialogViewModel)arguments[0];
                 press(viewModel);

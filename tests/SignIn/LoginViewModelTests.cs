@@ -9,6 +9,7 @@ using Lorvino.Desktop.Interfaces;
 using Lorvino.Desktop.ViewModels;
 using Lorvino.Desktop.ViewModels.Interfaces;
 using Xunit;
+using Lorvino.Desktop.Tests.Store;
 
 namespace Lorvino.Desktop.Tests.SignIn
 {
@@ -18,7 +19,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         public async Task EmptyField_AsksForEmailAndPassword()
         {
             using (var world = new SignInWorld())
-            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            using (var login = CreateLoginViewModel(world, StoreFake.Of<ICoreViewManager>()))
             {
                 login.UserName = SignInWorld.Email;
 
@@ -33,7 +34,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         public async Task WrongPassword_ShowsTheLoginFailedMessage()
         {
             using (var world = new SignInWorld())
-            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            using (var login = CreateLoginViewModel(world, StoreFake.Of<ICoreViewManager>()))
             {
                 login.UserName = SignInWorld.Email;
                 login.Password = "wrong";
@@ -49,7 +50,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         public async Task NoConnection_ShowsTheOfflineMessage()
         {
             using (var world = new SignInWorld())
-            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            using (var login = CreateLoginViewModel(world, StoreFake.Of<ICoreViewManager>()))
             {
                 world.TakeServiceOffline();
                 await world.ConnectionHealthChecker.CheckAsync();
@@ -67,7 +68,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         public async Task GoodCredentials_ClearThePasswordAndShowNoMessage()
         {
             using (var world = new SignInWorld())
-            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            using (var login = CreateLoginViewModel(world, StoreFake.Of<ICoreViewManager>()))
             {
                 login.UserName = " " + SignInWorld.Email + " ";
                 login.Password = SignInWorld.Password;
@@ -84,7 +85,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         public async Task FacebookTokenTiedToNoAccount_ShowsTheAssociationMessage()
         {
             using (var world = new SignInWorld())
-            using (var login = CreateLoginViewModel(world, Fake.Of<ICoreViewManager>()))
+            using (var login = CreateLoginViewModel(world, StoreFake.Of<ICoreViewManager>()))
             {
                 await world.Authenticator.LoginWithFacebookAccessTokenAsync("token-of-nobody", "6.0.0");
 
@@ -97,7 +98,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         {
             using (var world = new SignInWorld())
             {
-                var viewManager = Fake.Of<ICoreViewManager>();
+                var viewManager = StoreFake.Of<ICoreViewManager>();
                 using (var login = CreateLoginViewModel(world, viewManager))
                 {
                     world.TakeServiceOffline();
@@ -106,7 +107,7 @@ namespace Lorvino.Desktop.Tests.SignIn
                     login.LoginWithFacebook();
 
                     Assert.Equal(world.I18n.LoginOffline.Value, login.AlertMessage);
-                    Assert.Empty(Fake.Behind(viewManager).Calls);
+                    Assert.Empty(StoreFake.Behind(viewManager).Calls);
                 }
             }
         }
@@ -116,12 +117,12 @@ namespace Lorvino.Desktop.Tests.SignIn
         {
             using (var world = new SignInWorld())
             {
-                var viewManager = Fake.Of<ICoreViewManager>();
+                var viewManager = StoreFake.Of<ICoreViewManager>();
                 using (var login = CreateLoginViewModel(world, viewManager))
                 {
                     login.LoginWithFacebook();
 
-                    Assert.StartsWith("ShowLoginWithFacebookDialog(", Fake.Behind(viewManager).Calls.Single());
+                    Assert.Equal("ShowLoginWithFacebookDialog", StoreFake.Behind(viewManager).Calls.Single().Key);
                 }
             }
         }
@@ -129,14 +130,14 @@ namespace Lorvino.Desktop.Tests.SignIn
         private static CoreLoginViewModel CreateLoginViewModel(SignInWorld world, ICoreViewManager viewManager)
         {
             return new CoreLoginViewModel(
-                Fake.Of<ILoginLoggingHelper>(),
+                StoreFake.Of<ILoginLoggingHelper>(),
                 world.ConnectionHealthChecker,
-                Fake.Of<IUriNavigator>(),
+                StoreFake.Of<IUriNavigator>(),
                 world.Authenticator,
                 viewManager,
-                Fake.Of<IFacebookLoginViewModel>(fake => fake.Returns("Subscribe", Disposable.Empty)),
-                Fake.Of<IEnvironmentInfoProvider>(fake => fake.Returns("get_AppVersion", "6.0.0")),
-                Fake.Of<IProductCapabilities>(),
+                StoreFake.Of<IFacebookLoginViewModel>(fake => fake.Returns("Subscribe", Disposable.Empty)),
+                StoreFake.Of<IEnvironmentInfoProvider>(fake => fake.Returns("get_AppVersion", "6.0.0")),
+                StoreFake.Of<IProductCapabilities>(),
                 world.I18n);
         }
     }

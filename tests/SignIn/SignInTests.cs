@@ -14,6 +14,7 @@ using Lorvino.Desktop.Utils;
 using Lorvino.Desktop.Utils.App;
 using OnlineService;
 using Xunit;
+using Lorvino.Desktop.Tests.Store;
 
 namespace Lorvino.Desktop.Tests.SignIn
 {
@@ -179,21 +180,21 @@ namespace Lorvino.Desktop.Tests.SignIn
             return new CoreApplicationInitializer(
                 world.ConnectionHealthChecker,
                 world.PreferencesDataStorage,
-                Fake.Of<IHsLoggerHandler>(),
-                Fake.Of<IEnvironmentInfoProvider>(),
-                Fake.Of<ICefRuntime>(),
-                Fake.Of<IEmbeddedResourceManager>(),
-                Fake.Of<ILoggingManager>(),
-                Fake.Of<ILogger>(),
-                Fake.Of<IDeviceIdProvider>(),
+                StoreFake.Of<IHsLoggerHandler>(),
+                StoreFake.Of<IEnvironmentInfoProvider>(),
+                StoreFake.Of<ICefRuntime>(),
+                StoreFake.Of<IEmbeddedResourceManager>(),
+                StoreFake.Of<ILoggingManager>(),
+                StoreFake.Of<ILogger>(),
+                StoreFake.Of<IDeviceIdProvider>(),
                 world.Authenticator,
-                Fake.Of<IUserStoragePathProvider>(),
-                Fake.Of<ILocalizationManager>(),
-                Fake.Of<IApplicationDataUpdater>(),
-                Fake.Of<ILorvinoMigrationManager>(),
-                Fake.Of<IConnectionHealthCheckerManager>(),
+                StoreFake.Of<IUserStoragePathProvider>(),
+                StoreFake.Of<ILocalizationManager>(),
+                StoreFake.Of<IApplicationDataUpdater>(),
+                StoreFake.Of<ILorvinoMigrationManager>(),
+                StoreFake.Of<IConnectionHealthCheckerManager>(),
                 SignInWorld.SchedulerHelper,
-                Fake.Of<IStructuredLogging>());
+                StoreFake.Of<IStructuredLogging>());
         }
     }
 }

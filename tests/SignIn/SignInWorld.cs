@@ -14,6 +14,7 @@ using JalleRio.Windows.Desktop.Utils;
 using Lorvino.Desktop.Utils;
 using Newtonsoft.Json;
 using OnlineService;
+using Lorvino.Desktop.Tests.Store;
 
 namespace Lorvino.Desktop.Tests.SignIn
 {
@@ -64,12 +65,12 @@ namespace Lorvino.Desktop.Tests.SignIn
             this.Authenticator = new CoreUserAuthenticator(
                 this.UserService,
                 this.PreferencesDataStorage,
-                Fake.Of<ILoginLoggingHelper>(),
+                StoreFake.Of<ILoginLoggingHelper>(),
                 new CsrfTokenProvider(),
-                Fake.Of<ILorvinoStore>(),
-                Fake.Of<IEnvironmentInfoProvider>(fake => fake.Returns("get_AppVersion", "6.0.0")),
-                Fake.Of<IGlobalCancellationCoordinator>(),
-                Fake.Of<IFolderStore>(),
+                StoreFake.Of<ILorvinoStore>(),
+                StoreFake.Of<IEnvironmentInfoProvider>(fake => fake.Returns("get_AppVersion", "6.0.0")),
+                StoreFake.Of<IGlobalCancellationCoordinator>(),
+                StoreFake.Of<IFolderStore>(),
                 this.ServiceTokenStore,
                 this.ConnectionHealthChecker,
                 SchedulerHelper,
@@ -84,7 +85,7 @@ namespace Lorvino.Desktop.Tests.SignIn
         /// <summary>
         /// Timers wait on a scheduler whose clock never moves, so no session renewal runs by itself.
         /// </summary>
-        public static ISchedulerHelper SchedulerHelper => Fake.Of<ISchedulerHelper>(fake => fake
+        public static ISchedulerHelper SchedulerHelper => StoreFake.Of<ISchedulerHelper>(fake => fake
             .Returns("get_TimerScheduler", new HistoricalScheduler())
             .Returns("get_UIScheduler", ImmediateScheduler.Instance));
 

@@ -7,6 +7,7 @@ using JalleRio.Windows.Core.Models.Dialog;
 using Lorvino.Desktop.Utils;
 using Lorvino.Desktop.ViewModels.Dialogs;
 using Xunit;
+using Lorvino.Desktop.Tests.Store;
 
 namespace Lorvino.Desktop.Tests.SignIn
 {
@@ -15,32 +16,32 @@ namespace Lorvino.Desktop.Tests.SignIn
         [Fact]
         public async Task AcceptButton_EndsTheDialogAccepted()
         {
-            var dialogDisplayer = Fake.Of<IDialogDisplayer>(fake => fake.Answer("DisplayDialogAsync", arguments =>
+            var dialogDisplayer = StoreFake.Of<IDialogDisplayer>(fake => fake.Answer("DisplayDialogAsync", arguments =>
             {
                 var viewModel = (CoreTermsOfUseViewModel)arguments[0];
                 viewModel.AcceptButton();
                 return Task.FromResult(viewModel.Result);
             }));
 
-            Assert.True(await CreateTermsOfUse(dialogDisplayer, Fake.Of<IUriNavigator>()).ShowDialogAsync());
+            Assert.True(await CreateTermsOfUse(dialogDisplayer, StoreFake.Of<IUriNavigator>()).ShowDialogAsync());
         }
 
         [Fact]
         public async Task ClosedWithoutAccepting_IsNotAccepted()
         {
-            var dialogDisplayer = Fake.Of<IDialogDisplayer>(fake => fake.Returns("DisplayDialogAsync", Task.FromResult(new TermsOfUseDialogResult(false))));
+            var dialogDisplayer = StoreFake.Of<IDialogDisplayer>(fake => fake.Returns("DisplayDialogAsync", Task.FromResult(new TermsOfUseDialogResult(false))));
 
-            Assert.False(await CreateTermsOfUse(dialogDisplayer, Fake.Of<IUriNavigator>()).ShowDialogAsync());
+            Assert.False(await CreateTermsOfUse(dialogDisplayer, StoreFake.Of<IUriNavigator>()).ShowDialogAsync());
         }
 
         [Fact]
         public void ReadTermsOfUse_OpensTheTermsPage()
         {
-            var uriNavigator = Fake.Of<IUriNavigator>();
+            var uriNavigator = StoreFake.Of<IUriNavigator>();
 
-            CreateTermsOfUse(Fake.Of<IDialogDisplayer>(), uriNavigator).ReadTermsOfUse();
+            CreateTermsOfUse(StoreFake.Of<IDialogDisplayer>(), uriNavigator).ReadTermsOfUse();
 
-            Assert.Equal("TryNavigateToTermsOfUse()", Assert.Single(Fake.Behind(uriNavigator).Calls));
+            Assert.Equal("TryNavigateToTermsOfUse", Assert.Single(StoreFake.Behind(uriNavigator).Calls).Key);
         }
 
         [Fact]
@@ -54,7 +55,7 @@ namespace Lorvino.Desktop.Tests.SignIn
 
         private static CoreTermsOfUseViewModel CreateTermsOfUse(IDialogDisplayer dialogDisplayer, IUriNavigator uriNavigator)
         {
-            return new CoreTermsOfUseViewModel(Fake.Of<IStructuredLogging>(fake => fake.Returns("Create", Fake.Of<IStructuredLogEntry>())), uriNavigator, dialogDisplayer, new I18n());
+            return new CoreTermsOfUseViewModel(StoreFake.Of<IStructuredLogging>(fake => fake.Returns("Create", StoreFake.Of<IStructuredLogEntry>())), uriNavigator, dialogDisplayer, new I18n());
         }
     }
 }
