@@ -27,21 +27,23 @@ namespace Lorvino.Desktop.Tests.Feedback
         private readonly LoggingManager loggingManager = new LoggingManager();
         private readonly CompressionLibrary compression = new CompressionLibrary();
         private readonly FlashLegacyLogHandler handler;
+        private readonly LegacyLogProcessor processor;
+        private readonly ILorvinoDescriptorFilter descriptors;
 
         public EditorTelemetryTests()
         {
             this.loggingManager.Initialize("legacy-log-tests-" + Guid.NewGuid().ToString("N"));
-            var descriptors = StoreFake.Of<ILorvinoDescriptorFilter>(fake => fake.Answer("GetLorvinoDescriptorByLid", arguments =>
+            this.descriptors = StoreFake.Of<ILorvinoDescriptorFilter>(fake => fake.Answer("GetLorvinoDescriptorByLid", arguments =>
                 ((Lid)arguments[0]).Value == "lid-1" ? new LorvinoDescriptor { Lid = Lid.Create("lid-1"), Oid = Oid.Create("oid-1") } : null));
             var environment = StoreFake.Of<IEnvironmentInfoProvider>(fake => fake.Returns("get_SessionId", "session-7").Returns("get_AppVersion", "6.1"));
-            var processor = new LegacyLogProcessor(new LegacyLoggingManager(),
+            this.processor = new LegacyLogProcessor(new LegacyLoggingManager(),
                                                    new LogObjectFactory(this.loggingManager),
                                                    new SerializationHelper(),
                                                    this.compression,
                                                    environment,
                                                    StoreFake.Of<IConnectionHealthChecker>(fake => fake.Returns("get_IsOnline", true)),
                                                    new StructuredLogging(this.loggingManager));
-            this.handler = new FlashLegacyLogHandler(StoreFake.Of<IFlashSpeedTestLogger>(), processor, descriptors);
+            this.handler = new FlashLegacyLogHandler(StoreFake.Of<IFlashSpeedTestLogger>(), this.processor, this.descriptors);
         }
 
         [Fact]
@@ -75,6 +77,21 @@ namespace Lorvino.Desktop.Tests.Feedback
             JObject entry = ReadLog().Single();
             Assert.Equal("error", (string)entry["level"]);
             Assert.Equal(typeof(FormatException).FullName, (string)entry["exception"]);
+        }
+
+        [Fact]
+        public async Task SpeedTestResult_GoesToTheSpeedTestLoggerAndTheOtherEntriesToTheLog()
+        {
+            var speedTestLogger = StoreFake.Of<IFlashSpeedTestLogger>(fake => fake.Answer("LogFpsResult", arguments => ((string)arguments[2]).StartsWith("fps total")));
+            var speedTestHandler = new FlashLegacyLogHandler(speedTestLogger, this.processor, this.descriptors) { ProcessId = "process-1" };
+            string data = this.compression.CompressWithZlibAndConvertToBase64("[{\"message\":\"fps total 300\"},{\"event\":\"slide_added\"}]");
+
+            await speedTestHandler.ProcessRequestAsync(CreateRequest("lorvino_id=lid-1&data=" + Uri.EscapeDataString(data)));
+
+            Assert.Equal(new object[] { "process-1", Oid.Create("oid-1"), "fps total 300" }, StoreFake.Behind(speedTestLogger).CallsOf("LogFpsResult").Single());
+            JObject entry = ReadLog().Single(line => (string)line["legacy_source"] == "FlashPlayer");
+            var message = (JObject)JArray.Parse(this.compression.DecompressWithZlib(Convert.FromBase64String((string)entry["data"]))).Single();
+            Assert.Equal("slide_added", (string)message["event"]);
         }
 
         public void Dispose()

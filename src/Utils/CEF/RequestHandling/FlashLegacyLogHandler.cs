@@ -1,3 +1,4 @@
+using System.Linq;
 using JalleRio.Windows.Common.Logging.Models.LogFields;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Desktop.Utils.CEF.Interfaces;
@@ -6,6 +7,7 @@ using Lorvino.Desktop.Utils.Cef.Interfaces;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Desktop.Utils.CEF.Models;
 using Lorvino.Desktop.Utils.CEF.RequestHandling.Flash;
+using Newtonsoft.Json.Linq;
 
 namespace Lorvino.Desktop.Utils.Cef.RequestHandling
 {
@@ -34,12 +36,16 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
         }
 
         /// <summary>
-        /// Passes entries straight to the base processing; the speed test logger is held but not
-        /// called here.
+        /// Speed test results go to the speed test logger; the other entries to the base processing.
         /// </summary>
         protected override void ProcessLegacyLogEntries(Oid lorvinoOid, LegacyLogMessageData[] logMessages)
         {
-            base.ProcessLegacyLogEntries(lorvinoOid, logMessages);
+            var otherMessages = logMessages.Where(message => !(message.Fields.TryGetValue("message", out var text) && text.Type == JTokenType.String
+                && flashSpeedTestLogger.LogFpsResult(ProcessId, lorvinoOid, (string)text))).ToArray();
+            if (otherMessages.Length > 0)
+            {
+                base.ProcessLegacyLogEntries(lorvinoOid, otherMessages);
+            }
         }
     }
 }
