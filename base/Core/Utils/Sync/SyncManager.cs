@@ -15,6 +15,8 @@ using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.Models.Sync;
+using JalleRio.Windows.Desktop.Interfaces;
 
 namespace JalleRio.Windows.Core.Utils.Sync
 {
@@ -32,13 +34,14 @@ namespace JalleRio.Windows.Core.Utils.Sync
         private readonly IConnectionHealthChecker connectionHealthChecker;
         private readonly IUnneededRemoteLorvinoRemover unneededRemoteLorvinoRemover;
         private readonly ILocalCancellationCoordinatorFactory localCancellationCoordinatorFactory;
+        private readonly IDependencyContainer container;
         private readonly Subject<ISyncCommand> commandStarted = new Subject<ISyncCommand>();
         private readonly HashSet<Lid> restrictedLids = new HashSet<Lid>();
         private readonly SerialDisposable processing = new SerialDisposable();
         private int isRunningCommands;
 
         /// <summary>
-        /// The preferences, descriptor filter, settings, container, folder store, scheduler and product
+        /// The preferences, descriptor filter, settings, folder store, scheduler and product
         /// capabilities are taken for the products' managers.
         /// </summary>
         protected SyncManager(ISyncCommandList syncCommandList, IStructuredLogging structuredLogging, ISyncCommandManager syncCommandManager,
@@ -54,6 +57,7 @@ namespace JalleRio.Windows.Core.Utils.Sync
             this.connectionHealthChecker = connectionHealthChecker;
             this.unneededRemoteLorvinoRemover = unneededRemoteLorvinoRemover;
             this.localCancellationCoordinatorFactory = localCancellationCoordinatorFactory;
+            this.container = container;
         }
 
         public IObservable<ISyncCommand> CommandStarted => this.commandStarted;
@@ -152,7 +156,11 @@ namespace JalleRio.Windows.Core.Utils.Sync
                     if (!IsRestricted(command.LorvinoDescriptor.Lid))
                     {
                         this.commandStarted.OnNext(command);
-                        await command.ExecuteAsync(token);
+                        if (await command.ExecuteAsync(token) == SyncResult.HashCheckFailed)
+                        {
+                            // The presentation changed online too: the user chooses which version stays.
+                            await this.container.Get<IConflictResolver>().ResolveConflictInMainWindowAsync(command.LorvinoDescriptor);
+                        }
                     }
                 }
             }
