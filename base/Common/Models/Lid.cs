@@ -1,4 +1,3 @@
-using System;
 using Newtonsoft.Json;
 
 namespace JalleRio.Windows.Common.Models
@@ -7,16 +6,14 @@ namespace JalleRio.Windows.Common.Models
     /// Local id of a presentation: the name of its folder in the local store.
     /// </summary>
     [JsonConverter(typeof(IdJsonConverter))]
-    public sealed class Lid : IEquatable<Lid>
+    public sealed class Lid : TextId<Lid>
     {
         public static readonly Lid Empty = new Lid(string.Empty);
 
         private Lid(string value)
+            : base(value)
         {
-            Value = value;
         }
-
-        public string Value { get; }
 
         /// <summary>
         /// Returns null for a null or blank value, so a missing id stays missing.
@@ -29,46 +26,6 @@ namespace JalleRio.Windows.Common.Models
             }
 
             return new Lid(value.Trim());
-        }
-
-        public bool Equals(Lid other)
-        {
-            if (ReferenceEquals(other, null))
-            {
-                return false;
-            }
-
-            return string.Equals(Value, other.Value, StringComparison.Ordinal);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as Lid);
-        }
-
-        public override int GetHashCode()
-        {
-            return StringComparer.Ordinal.GetHashCode(Value);
-        }
-
-        public override string ToString()
-        {
-            return Value;
-        }
-
-        public static bool operator ==(Lid left, Lid right)
-        {
-            if (ReferenceEquals(left, null))
-            {
-                return ReferenceEquals(right, null);
-            }
-
-            return left.Equals(right);
-        }
-
-        public static bool operator !=(Lid left, Lid right)
-        {
-            return !(left == right);
         }
     }
 }

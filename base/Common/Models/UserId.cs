@@ -8,7 +8,7 @@ namespace JalleRio.Windows.Common.Models
     /// Id of a user account on the server; the server's ids are whole numbers kept as text.
     /// </summary>
     [JsonConverter(typeof(IdJsonConverter))]
-    public sealed class UserId : IEquatable<UserId>
+    public sealed class UserId : TextId<UserId>
     {
         /// <summary>
         /// Stands for someone who has no account, such as an invitee who is not a user yet.
@@ -16,11 +16,9 @@ namespace JalleRio.Windows.Common.Models
         public static readonly UserId Invalid = new UserId(string.Empty);
 
         private UserId(string value)
+            : base(value)
         {
-            Value = value;
         }
-
-        public string Value { get; }
 
         /// <summary>
         /// The id as a number, or 0 when the value is not a whole number.
@@ -45,46 +43,6 @@ namespace JalleRio.Windows.Common.Models
             }
 
             return new UserId(value.Trim());
-        }
-
-        public bool Equals(UserId other)
-        {
-            if (ReferenceEquals(other, null))
-            {
-                return false;
-            }
-
-            return string.Equals(Value, other.Value, StringComparison.Ordinal);
-        }
-
-        public override bool Equals(object obj)
-        {
-            return Equals(obj as UserId);
-        }
-
-        public override int GetHashCode()
-        {
-            return StringComparer.Ordinal.GetHashCode(Value);
-        }
-
-        public override string ToString()
-        {
-            return Value;
-        }
-
-        public static bool operator ==(UserId left, UserId right)
-        {
-            if (ReferenceEquals(left, null))
-            {
-                return ReferenceEquals(right, null);
-            }
-
-            return left.Equals(right);
-        }
-
-        public static bool operator !=(UserId left, UserId right)
-        {
-            return !(left == right);
         }
     }
 }
