@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reactive.Subjects;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Interfaces.Platform;
@@ -10,6 +11,7 @@ using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.Models.Sync;
+using JalleRio.Windows.Core.ViewModels;
 using JalleRio.Windows.Desktop.Interfaces;
 using Lorvino.Desktop.Tests.Store;
 using Lorvino.Desktop.Utils.Sync;
@@ -45,6 +47,20 @@ namespace Lorvino.Desktop.Tests.Sync
             }
 
             Assert.Same(presentation, StoreFake.Behind(resolver).CallsOf("ResolveConflictInMainWindowAsync").Single()[0]);
+        }
+
+        [Fact]
+        public void SyncIsInProgressFromACommandsStartUntilItsEnd()
+        {
+            var commandStarted = new Subject<ISyncCommand>();
+            var progress = new Subject<double>();
+            var status = new SyncStatusViewModel(StoreFake.Of<ISyncManager>(fake => fake.Returns("get_CommandStarted", commandStarted)));
+
+            commandStarted.OnNext(StoreFake.Of<ISyncCommand>(fake => fake.Returns("get_Progress", progress)));
+            Assert.True(status.IsLorvinoSyncInProgress);
+
+            progress.OnCompleted();
+            Assert.False(status.IsLorvinoSyncInProgress);
         }
     }
 }

@@ -4,20 +4,23 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using Caliburn.Micro;
 using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
+using JalleRio.Windows.Core.ViewModels.Interfaces.LorvinoStatus;
 
 namespace JalleRio.Windows.Core.ViewModels
 {
     /// <summary>
     /// Keeps one card per presentation, newest change first, and shows those that the current
-    /// filter lets through and whose title or description holds every word of the search text.
+    /// filter lets through and whose title or description holds every word of the search text;
+    /// finds the card of a presentation by its Lid.
     /// </summary>
     [PartCreationPolicy(CreationPolicy.Shared)]
-    public class LorvinoListViewModel : PropertyChangedBase, ILorvinoListViewModel
+    public class LorvinoListViewModel : PropertyChangedBase, ILorvinoListViewModel, ILorvinoStatusViewModelGetter<ILorvinoCardViewModel, Lid>
     {
         private readonly IObjectFactory objectFactory;
         private readonly ILorvinoFilterProvider lorvinoFilterProvider;
@@ -130,6 +133,14 @@ namespace JalleRio.Windows.Core.ViewModels
 
             (lorvinoCard as IDisposable)?.Dispose();
             RefreshShownCards();
+        }
+
+        public ILorvinoCardViewModel GetViewModel(Lid key)
+        {
+            lock (this.cardsLock)
+            {
+                return this.lorvinoCards.FirstOrDefault(card => card.LorvinoDescriptor.Lid == key);
+            }
         }
 
         private ILorvinoCardViewModel FindCard(LorvinoDescriptor lorvinoDescriptor)

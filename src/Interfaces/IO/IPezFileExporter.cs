@@ -8,7 +8,6 @@ namespace Lorvino.Desktop.Interfaces.IO
     /// <summary>
     /// Exports presentations to portable files.
     /// </summary>
-    [InheritedExport]
     public interface IPezFileExporter : IFunctionality
     {
         /// <summary>

@@ -7,7 +7,6 @@ namespace Lorvino.Desktop.Interfaces.IO
     /// <summary>
     /// Imports portable files, either chosen by the user or dropped.
     /// </summary>
-    [InheritedExport]
     public interface IPezFileImporter : IFunctionality
     {
         Task Import();

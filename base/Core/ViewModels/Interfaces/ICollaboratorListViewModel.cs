@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.ComponentModel.Composition;
 using System.Linq.Expressions;
 using System.Reactive;
 
@@ -8,6 +9,7 @@ namespace JalleRio.Windows.Core.ViewModels.Interfaces
     /// <summary>
     /// The list of people a presentation is shared with.
     /// </summary>
+    [InheritedExport]
     public interface ICollaboratorListViewModel : INotifyPropertyChanged, IDisposable
     {
         /// <summary>

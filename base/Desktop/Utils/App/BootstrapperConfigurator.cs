@@ -38,9 +38,11 @@ namespace JalleRio.Windows.Desktop.Utils.App
             // Parts are non-shared unless they say [PartCreationPolicy] (the attribute wins over the convention).
             var conventions = new PartConventions(this.assembly);
             conventions.ForTypesMatching(type => type.IsClass && !type.IsAbstract)
-                       .SelectConstructor(constructors => constructors.OrderByDescending(constructor => constructor.GetParameters().Length).FirstOrDefault())
+                       .SelectConstructor(
+                           constructors => constructors.OrderByDescending(constructor => constructor.GetParameters().Length).FirstOrDefault(),
+                           (parameter, import) => import.AsMany(IsImportOfMany(parameter.ParameterType)))
                        .SetCreationPolicy(CreationPolicy.NonShared);
-            var assemblyCatalog = new AssemblyCatalog(this.assembly, conventions);
+            var assemblyCatalog = new TypeCatalog(GetLoadableTypes(this.assembly), conventions);
 
             var replacedTypeNames = new HashSet<string>();
             var replacedContractNames = new HashSet<string>();
@@ -82,6 +84,30 @@ namespace JalleRio.Windows.Desktop.Utils.App
         }
 
         /// <summary>
+        /// Only an array or an IEnumerable&lt;T&gt; parameter takes all the exports of its contract; a type that is
+        /// also a collection (a view model holding a list) is imported as one part.
+        /// </summary>
+        private static bool IsImportOfMany(Type parameterType)
+        {
+            return parameterType.IsArray || (parameterType.IsGenericType && parameterType.GetGenericTypeDefinition() == typeof(IEnumerable<>));
+        }
+
+        /// <summary>
+        /// The assembly's types, but for those whose framework this platform lacks (WPF off Windows).
+        /// </summary>
+        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        {
+            try
+            {
+                return assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException ex)
+            {
+                return ex.Types.Where(type => type != null);
+            }
+        }
+
+        /// <summary>
         /// Also exports each part under the interfaces it implements that its assembly declares or that an
         /// [Export("IName")] names, unless an [InheritedExport] or [Export] of its own already exports them
         /// (the conventions of a RegistrationBuilder skip types with an [Export]).
@@ -92,7 +118,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
             public PartConventions(Assembly assembly)
             {
-                this.partTypes = new HashSet<Type>(new AssemblyCatalog(assembly).Parts.Select(part => ReflectionModelServices.GetPartType(part).Value));
+                this.partTypes = new HashSet<Type>(new TypeCatalog(GetLoadableTypes(assembly)).Parts.Select(part => ReflectionModelServices.GetPartType(part).Value));
             }
 
             protected override IEnumerable<object> GetCustomAttributes(MemberInfo member, IEnumerable<object> declaredAttributes)

@@ -1,0 +1,11 @@
+using JalleRio.Windows.Core.Interfaces;
+
+namespace JalleRio.Windows.Core.Utils
+{
+    /// <summary>
+    /// Measures how long the editor takes to load a presentation.
+    /// </summary>
+    public class EditorLoadingTimeMonitoring : IEditorLoadingTimeMonitoring
+    {
+    }
+}
