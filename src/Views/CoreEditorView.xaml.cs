@@ -38,8 +38,11 @@ namespace Lorvino.Desktop.Views
       IDialogDisplayer dialogDisplayer = IoC.Get<IDialogDisplayer>();
       LorvinoCefContextMenuHandler contextMenuHandler = new LorvinoCefContextMenuHandler();
 
+      var lorvinoDescriptor = editorViewModel.LorvinoDescriptor;
+
       return new CoreCefWebBrowser(RequestHandler, dialogDisplayer, contextMenuHandler, editorViewModel.WindowId)
       {
+        StartUrl = string.Format("https://lorvino.com/{0}/edit/", (object)lorvinoDescriptor.Oid ?? lorvinoDescriptor.Lid),
         Dock = System.Windows.Forms.DockStyle.Fill,
         Padding = new System.Windows.Forms.Padding(0)
       };

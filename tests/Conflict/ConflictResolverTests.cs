@@ -155,7 +155,7 @@ namespace Lorvino.Desktop.Tests.Conflict
                                             new LorvinoService(ServiceRoot(world)),
                                             dialogDisplayer,
                                             new KeyGenerator(),
-                                            new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n),
+                                            new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n, world.CreateList(), world.Counts, world.Counts),
                                             new RemoteLorvinoProcessor(),
                                             store);
         }

@@ -7,13 +7,16 @@ using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Models.Platform;
 using JalleRio.Windows.Core.Utils;
 using JalleRio.Windows.Desktop.Utils;
 using Lorvino.Desktop.Interfaces;
 using Lorvino.Desktop.Models;
 using Lorvino.Desktop.Tests.Store;
+using Lorvino.Desktop.Utils.Cef.RequestHandling.Follow;
 using Lorvino.Desktop.ViewModels;
 using OnlineService;
+using Xilium.CefGlue;
 using Xunit;
 
 namespace Lorvino.Desktop.Tests.Follow
@@ -21,7 +24,7 @@ namespace Lorvino.Desktop.Tests.Follow
     public class JoinPresentationTests
     {
         [Fact]
-        public async Task JoinLink_OfAStartedPresentation_OpensItsFollowPageWithTheFullScreenCalls()
+        public async Task JoinLink_OfAStartedPresentation_OpensItsFollowPageWhoseFullScreenCallsAreAnswered()
         {
             using (var world = new StoreWorld())
             {
@@ -37,6 +40,19 @@ namespace Lorvino.Desktop.Tests.Follow
                 Assert.Equal("Quarterly review", followHtml.Title);
                 Assert.Contains("charset=\"utf-8\">\nwindow.enterFullScreen", followHtml.Content.Replace("\r", ""));
                 Assert.Contains("\"https://presenter.example/fullscreen/leave\"", followHtml.Content);
+
+                var followLoader = new FlashFollowLorvinoLoader(viewManager);
+                followLoader.SetFollowHtml(followHtml);
+                CefRequest enterFullScreen = CefRequest.Create();
+                enterFullScreen.Url = "https://presenter.example/fullscreen/enter";
+                Assert.True(followLoader.IsProcessingRequest(enterFullScreen));
+                await followLoader.ProcessRequestAsync(enterFullScreen);
+                for (int i = 0; i < 100 && !StoreFake.Behind(viewManager).CallsOf("ShowLorvinoEditorWindowInFullScreen").Any(); i++)
+                {
+                    await Task.Delay(20);
+                }
+
+                Assert.Equal(WindowId.CreateFollowWindowId(followHtml), StoreFake.Behind(viewManager).CallsOf("ShowLorvinoEditorWindowInFullScreen").Single()[0]);
 
                 var pageTitledFirst = new FollowHtml { Content = "<title>First</title>" };
                 join.ParseAndUpdateFollowHtmlScripts(pageTitledFirst);

@@ -1,16 +1,13 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces.Platform;
 using JalleRio.Windows.Common.Logging.Interfaces;
 using JalleRio.Windows.Common.Models;
-using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Utils.Lorvino;
 using JalleRio.Windows.Core.Utils.Sync;
-using JalleRio.Windows.Core.ViewModels.Interfaces.LorvinoStatus;
 using JalleRio.Windows.Desktop.Utils;
 using Lorvino.Desktop.Tests.Store;
 using Lorvino.Desktop.Utils.Lorvino;
@@ -33,16 +30,13 @@ namespace Lorvino.Desktop.Tests.Follow
                 var list = world.CreateList();
                 list.LoadLorvinoDescriptors(new[] { synced });
                 world.Counts.SyncedLorvinoCount = 1;
-                var cards = new Dictionary<Lid, ILorvinoCardViewModel>();
                 var syncManager = StoreFake.Of<ISyncManager>();
                 var relocator = new LorvinoRelocator(StoreFake.Of<IStructuredLogging>(),
                     StoreFake.Of<IConnectionHealthChecker>(fake => fake.Returns("get_IsOnline", true)),
                     syncManager, world.FilterProvider,
                     new LorvinoRemover(store, list, new UnneededRemoteLorvinoRemover(new LorvinoService(world.Root)), world.Counts, world.Counts),
                     world.Counts, world.Counts,
-                    StoreFake.Of<ILorvinoStatusViewModelGetter<ILorvinoCardViewModel, Lid>>(fake => fake.Answer("GetViewModel",
-                        arguments => cards.TryGetValue((Lid)arguments[0], out var card) ? card : cards[(Lid)arguments[0]] = world.CreateCard(store.GetByLidOrOid((Lid)arguments[0], null)))),
-                    store, new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n));
+                    list, store, new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n, list, world.Counts, world.Counts));
 
                 await relocator.MoveToLocalAsync(synced);
 
@@ -53,8 +47,9 @@ namespace Lorvino.Desktop.Tests.Follow
                 Assert.True(local.IsLocal());
                 Assert.Equal("<zuiprezi>budget</zuiprezi>", await store.GetLorvinoXmlContent(local.Lid));
                 Assert.Equal(0, world.Counts.SyncedLorvinoCount);
+                Assert.Equal(1, world.Counts.LocalLorvinoCount);
+                Assert.Same(local, list.GetViewModel(local.Lid).LorvinoDescriptor);
 
-                world.Counts.LocalLorvinoCount = 1;
                 await relocator.MoveToSyncedAsync(local);
 
                 var reloaded = world.CreateStore();
@@ -62,7 +57,7 @@ namespace Lorvino.Desktop.Tests.Follow
                 Assert.True(reloaded.GetByLidOrOid(local.Lid, null).ForceSynchronization);
                 Assert.Same(local, StoreFake.Behind(syncManager).CallsOf("AddPrioritySynchronizationAsync").Single()[0]);
                 Assert.Equal(LorvinoListView.SyncedPrezis, world.FilterProvider.CurrentFilter.LorvinoListView);
-                Assert.True(cards[local.Lid].IsSelected);
+                Assert.True(list.GetViewModel(local.Lid).IsSelected);
                 Assert.Equal(1, world.Counts.SyncedLorvinoCount);
                 Assert.Equal(0, world.Counts.LocalLorvinoCount);
             }

@@ -30,7 +30,7 @@ namespace Lorvino.Desktop.Tests.Share
     public class ShareTests
     {
         [Fact]
-        public async Task SharingPublicly_ChangesPrivacyInTheService_AndGoesOnToThePresentDialog()
+        public async Task SharingPublicly_ChangesPrivacyInTheService_AndPresentOpensThePresentDialog()
         {
             using (var world = new StoreWorld())
             {
@@ -42,7 +42,8 @@ namespace Lorvino.Desktop.Tests.Share
                     Assert.Equal(OnlinePrivacyLevels.Private, dialog.SelectedOnlinePrivacy);
                     await dialog.ApplyNewPrivacyAndCopyright(OnlinePrivacyLevels.Public, true);
                     Assert.Equal("https", dialog.CopyLink.Scheme);
-                    return new ShareDialogResult { Action = ShareDialogUserAction.SharePublic };
+                    dialog.Present();
+                    return dialog.Result;
                 }
 
                 var displayer = StoreFake.Of<ICoreDialogDisplayer>(fake => fake

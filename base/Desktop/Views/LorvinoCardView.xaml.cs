@@ -2,12 +2,16 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Markup;
+using Caliburn.Micro;
+using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.ViewModels;
 
 namespace JalleRio.Windows.Desktop.Views
 {
     /// <summary>
-    /// The view of a presentation's card. It tells the card when the pointer is over it, and merges
+    /// The view of a presentation's card. It tells the card when the pointer is over it, opens the
+    /// presentation in the editor on a double click, and merges
     /// the application's card styles (its ResourceDictionary named *LorvinoCardStyles) into the
     /// application's resources the first time a card shows.
     /// </summary>
@@ -21,6 +25,16 @@ namespace JalleRio.Windows.Desktop.Views
             InitializeComponent();
             MouseEnter += (sender, e) => SetMouseOver(true);
             MouseLeave += (sender, e) => SetMouseOver(false);
+            MouseDoubleClick += (sender, e) => OpenLorvinoCard();
+        }
+
+        private void OpenLorvinoCard()
+        {
+            var lorvinoCard = DataContext as LorvinoCardViewModel;
+            if (lorvinoCard != null)
+            {
+                IoC.Get<ILorvinoOpener>().OpenLorvinoCard(lorvinoCard);
+            }
         }
 
         private void SetMouseOver(bool isMouseOver)
@@ -47,7 +61,10 @@ namespace JalleRio.Windows.Desktop.Views
                                         && type.GetConstructor(Type.EmptyTypes) != null);
             if (cardStylesType != null)
             {
-                application.Resources.MergedDictionaries.Add((ResourceDictionary)Activator.CreateInstance(cardStylesType));
+                // A dictionary of its own class loads its markup only when its InitializeComponent runs.
+                var cardStyles = (ResourceDictionary)Activator.CreateInstance(cardStylesType);
+                (cardStyles as IComponentConnector)?.InitializeComponent();
+                application.Resources.MergedDictionaries.Add(cardStyles);
             }
         }
     }

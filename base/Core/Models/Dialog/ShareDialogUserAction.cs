@@ -4,7 +4,7 @@ namespace JalleRio.Windows.Core.Models.Dialog
     {
         Close,
         SharePublic,
-        OpenInPresenter,
+        OpenInPresenter = SharePublic,
         CloseInPresentAndReturnHome,
         MovedToTrash
     }

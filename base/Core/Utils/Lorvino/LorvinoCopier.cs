@@ -7,12 +7,14 @@ using JalleRio.Windows.Common.Logging.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Lorvino;
+using JalleRio.Windows.Core.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Core.Utils.Lorvino
 {
     /// <summary>
     /// Copies the presentation's folder in the store under a new Lid (its content file renamed after it) and
-    /// adds the copy's descriptor to the store, with the title given and no online identity.
+    /// adds the copy's descriptor to the store, with the title given and no online identity; its card goes first in the
+    /// list and its counter goes up.
     /// </summary>
     public class LorvinoCopier : ILorvinoCopier
     {
@@ -22,9 +24,13 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         private readonly ISerializationHelper serializationHelper;
         private readonly IStructuredLogging structuredLogging;
         private readonly I18n i18n;
+        private readonly ILorvinoListViewModel lorvinoListViewModel;
+        private readonly ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer;
+        private readonly ILocalLorvinoCountDisplayer localLorvinoCountDisplayer;
 
         public LorvinoCopier(ILorvinoStore lorvinoStore, IUserStoragePathProvider userStoragePathProvider, IFileManager fileManager,
-            ISerializationHelper serializationHelper, IStructuredLogging structuredLogging, I18n i18n)
+            ISerializationHelper serializationHelper, IStructuredLogging structuredLogging, I18n i18n, ILorvinoListViewModel lorvinoListViewModel,
+            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer localLorvinoCountDisplayer)
         {
             this.lorvinoStore = lorvinoStore;
             this.userStoragePathProvider = userStoragePathProvider;
@@ -32,6 +38,9 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             this.serializationHelper = serializationHelper;
             this.structuredLogging = structuredLogging;
             this.i18n = i18n;
+            this.lorvinoListViewModel = lorvinoListViewModel;
+            this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
+            this.localLorvinoCountDisplayer = localLorvinoCountDisplayer;
         }
 
         public Task<LorvinoDescriptor> MakeASyncedCopyAsync(LorvinoDescriptor lorvinoDescriptor)
@@ -66,7 +75,22 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             // A synced copy is uploaded as a new online presentation by the next sync.
             copy.ForceSynchronization = synced;
 
-            return await this.lorvinoStore.AddAndSaveLorvinoDescriptorAsync(copy) ? copy : null;
+            if (!await this.lorvinoStore.AddAndSaveLorvinoDescriptorAsync(copy))
+            {
+                return null;
+            }
+
+            this.lorvinoListViewModel.InsertLorvinoDescriptorToBeginning(copy);
+            if (copy.IsLocal())
+            {
+                this.localLorvinoCountDisplayer.LocalLorvinoCount++;
+            }
+            else
+            {
+                this.syncedLorvinoCountDisplayer.SyncedLorvinoCount++;
+            }
+
+            return copy;
         }
     }
 }
