@@ -11,12 +11,13 @@ using JalleRio.Windows.Common.Services.Models.Tokens;
 namespace OnlineService
 {
     /// <summary>
-    /// Each upload gets an id and the URL https://media.lorvino.com/{id}/{file name}, a file of the stand-in's
-    /// folder (see OnlineServiceFolder.PathOf) that the binary downloader serves.
+    /// Each upload gets an id and the URL https://content.uploads.example/media/{id}/{file name}, a storage-host URL
+    /// that the program's media manager knows, and a file of the stand-in's folder (see OnlineServiceFolder.PathOf)
+    /// that the binary downloader serves.
     /// </summary>
     public class MediaUploaderService : IMediaUploaderService
     {
-        public const string MediaHost = "https://media.lorvino.com/";
+        public const string MediaUrlPrefix = "https://content.uploads.example/media/";
 
         private readonly string root;
 
@@ -32,7 +33,7 @@ namespace OnlineService
 
         public Task<ServiceRequestResult<MediaUploadToken>> InitializeUploadAsync(MediaUploadFile uploadFile)
         {
-            string uploadUrl = MediaHost + Guid.NewGuid().ToString("N") + "/" + Uri.EscapeDataString(uploadFile.Name);
+            string uploadUrl = MediaUrlPrefix + Guid.NewGuid().ToString("N") + "/" + Uri.EscapeDataString(uploadFile.Name);
             return Task.FromResult(ServiceResult.Of(new MediaUploadToken
             {
                 UploadUrl = uploadUrl,
@@ -64,7 +65,7 @@ namespace OnlineService
             {
                 IsSucceeded = true,
                 StatusCode = 200,
-                MediaId = new Uri(uploadToken.UploadUrl).Segments[1].TrimEnd('/'),
+                MediaId = new Uri(uploadToken.UploadUrl).Segments[2].TrimEnd('/'),
                 MediaUrl = uploadToken.UploadUrl,
                 OriginalFileName = uploadFile.Name
             };

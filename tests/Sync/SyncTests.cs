@@ -4,10 +4,12 @@ using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Interfaces.Platform;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.IO;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
+using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Models.Sync;
@@ -30,8 +32,6 @@ namespace Lorvino.Desktop.Tests.Sync
     /// </summary>
     public sealed class SyncTests : IDisposable
     {
-        private const string LocalMedia = "http://local.media.example/";
-
         private static readonly byte[] Photo = { 137, 80, 78, 71, 1, 2, 3 };
 
         private readonly string serviceRoot = Path.Combine(Path.GetTempPath(), "lorvino-sync-" + Guid.NewGuid().ToString("N"));
@@ -64,8 +64,8 @@ namespace Lorvino.Desktop.Tests.Sync
             string xml = await this.there.Store.GetLorvinoXmlContent(copy.Lid);
             Assert.Equal(await this.here.Store.GetLorvinoXmlContent(presentation.Lid), xml);
             var media = this.there.Processor.CollectMediaObjects(xml).Single();
-            Assert.StartsWith(MediaUploaderService.MediaHost, media.Url);
-            Assert.Equal(Photo, File.ReadAllBytes(Path.Combine(this.there.MediaLibraryOf(copy.Lid), media.FileName)));
+            Assert.StartsWith(MediaUploaderService.MediaUrlPrefix, media.Url);
+            Assert.Equal(Photo, this.there.MediaStore.LoadIfDownloadedMedia(copy.Lid, media));
             Assert.True(copy.IsDownloaded);
             Assert.Equal(presentation.Title, copy.Title);
             Assert.Equal(presentation.SyncedVersion, copy.SyncedVersion);
@@ -126,33 +126,21 @@ namespace Lorvino.Desktop.Tests.Sync
         }
 
         /// <summary>
-        /// A machine's store and sync over the stand-in, with a media manager that names a media file after
-        /// its URL's path and downloads through the stand-in.
+        /// A machine's store and sync over the stand-in, with the program's media store and manager.
         /// </summary>
         private sealed class Machine
         {
             private readonly string serviceRoot;
-            private readonly IMediaManager mediaManager;
-            private readonly IMediaStore mediaStore;
+            private readonly CoreMediaManager mediaManager;
 
             public Machine(string serviceRoot)
             {
                 this.serviceRoot = serviceRoot;
-                var downloader = new BinaryDownloaderService(serviceRoot);
                 World = new StoreWorld();
                 Store = World.CreateStore();
-                this.mediaStore = StoreFake.Of<IMediaStore>(fake => fake.Answer("GetMediaLibraryPath", arguments => MediaLibraryOf((Lid)arguments[0])));
-                this.mediaManager = StoreFake.Of<IMediaManager>(fake => fake
-                    .Answer("CreateMediaEntity", arguments => new MediaEntity
-                    {
-                        Url = (string)arguments[0],
-                        UnifiedUrl = new Uri((string)arguments[0]).AbsolutePath,
-                        FileName = new Uri((string)arguments[0]).AbsolutePath.Trim('/').Replace('/', '-')
-                    })
-                    .Answer("IsLocalUrl", arguments => ((string)arguments[0]).StartsWith(LocalMedia, StringComparison.Ordinal))
-                    .Answer("DownloadMediaIfNotExistingAsync", arguments => downloader.DownloadMediaAsync(
-                        ((MediaEntity)arguments[1]).Url,
-                        Path.Combine(MediaLibraryOf((Lid)arguments[0]), ((MediaEntity)arguments[1]).FileName))));
+                MediaStore = new CoreMediaStore(World.FileManager, new SerializationHelper(), StoreFake.Of<ICachedResourceLocator>(), World.Paths);
+                this.mediaManager = new CoreMediaManager(MediaStore, new HashProvider(), new BinaryDownloaderService(serviceRoot),
+                    StoreFake.Of<IConnectionHealthChecker>(fake => fake.Returns("get_IsOnline", true)));
                 Processor = new CoreLorvinoXmlProcessor(new CompressionLibrary(), World.Logging, this.mediaManager, new HashProvider(), new KeyGenerator());
                 Manager = new CoreSyncCommandManager(new SyncCommandList(), new LorvinoDescriptorFilter(Store), World.Logging, World.ChildWindows, Store,
                     StoreFake.Of<IObjectFactory>(fake => fake
@@ -172,10 +160,7 @@ namespace Lorvino.Desktop.Tests.Sync
 
             public LorvinoDescriptorSyncManager DescriptorSync { get; }
 
-            public string MediaLibraryOf(Lid lid)
-            {
-                return Path.Combine(World.LorvinosRoot, lid.Value, "media");
-            }
+            public CoreMediaStore MediaStore { get; }
 
             /// <summary>
             /// A presentation with a photo from the media library; unless it is to be synced it stays local.
@@ -183,9 +168,8 @@ namespace Lorvino.Desktop.Tests.Sync
             public async Task<LorvinoDescriptor> CreateLocalPresentationAsync(bool syncIt)
             {
                 var presentation = await Store.CreateNewLocalLorvino();
-                Directory.CreateDirectory(MediaLibraryOf(presentation.Lid));
-                File.WriteAllBytes(Path.Combine(MediaLibraryOf(presentation.Lid), "photo.png"), Photo);
-                string photoUrl = LocalMedia + "photo.png";
+                string photoUrl = "http://" + CoreMediaManager.CoreLocalMediaHostName + "/photo.png";
+                await MediaStore.AddLocalMediaBytes(presentation.Lid, Photo, this.mediaManager.CreateMediaEntity(photoUrl));
                 await Store.SaveLorvinoXmlAsync(presentation.Lid,
                     "<zuiprezi><hash>hash-" + presentation.Lid.Value + "</hash><zui-table>" +
                     "<object id=\"img1\" type=\"image\"><source>res1<url>" + photoUrl + "</url></source><resource><id>res1</id><url>" + photoUrl + "</url></resource></object>" +
@@ -212,7 +196,7 @@ namespace Lorvino.Desktop.Tests.Sync
                 var mediaUploaderService = new MediaUploaderService(this.serviceRoot);
                 var compressionLibrary = new CompressionLibrary();
                 return new CoreUploadCommand(lorvinoService, Store, lorvinoXmlService, new PreviewUploaderService(this.serviceRoot), mediaUploaderService, Processor,
-                    this.mediaManager, this.mediaStore, compressionLibrary, World.FileManager, World.Thumbnails, World.Logging, new MeetingService(this.serviceRoot),
+                    this.mediaManager, MediaStore, compressionLibrary, World.FileManager, World.Thumbnails, World.Logging, new MeetingService(this.serviceRoot),
                     World.Folders, new KeyGenerator(), new LorvinoSyncUtility(lorvinoXmlService, compressionLibrary), new UnneededRemoteLorvinoRemover(lorvinoService),
                     new MediaUploader(mediaUploaderService), new CoreRemoteLorvinoFilter(), presentation, forceUpload, StoreFake.Of<IFlvConverter>(),
                     new BinaryDownloaderService(this.serviceRoot));
