@@ -410,6 +410,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
 
                 if (this.LorvinoDescriptor.LorvinoState.IsCoeditEnabledAndOnline)
                 {
+                    this.mediaUploadFileProvider.DeleteTemporaryFileIfAny(uploadFile, this.LorvinoDescriptor.Lid);
                     return await this.FinalizeMediaUploadWithoutConversionOnline(uploadFile);
                 }
 
