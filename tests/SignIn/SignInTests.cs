@@ -9,6 +9,7 @@ using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Logging;
 using JalleRio.Windows.Core.Interfaces.Platform;
+using JalleRio.Windows.Core.Utils.Preferences;
 using Lorvino.Desktop.Interfaces.Migration;
 using Lorvino.Desktop.Utils;
 using Lorvino.Desktop.Utils.App;
@@ -156,6 +157,26 @@ namespace Lorvino.Desktop.Tests.SignIn
                     Assert.False(await CreateInitializer(nextStart).InitializeUser());
                     Assert.Null(nextStart.PreferencesDataStorage.UserAccount);
                     Assert.Null(new CorePreferencesDataStorage(world.PreferencesStorage, world.RegistryStorage).InitializeUserAccount());
+                }
+            }
+        }
+
+        [Fact]
+        public async Task OfflineStart_AnOldFormatLicenceRecordWithoutADateCountsAsExpired()
+        {
+            using (var world = new SignInWorld())
+            {
+                await world.Authenticator.LoginAsync(SignInWorld.Email, SignInWorld.Password);
+                world.PreferencesStorage.Remove(PreferencesStorageKeys.LicenseInformation);
+                world.PreferencesStorage.StoreSecure(PreferencesStorageKeys.IsCoreEnabled, true);
+                world.TakeServiceOffline();
+
+                using (var nextStart = world.NextStart())
+                {
+                    await nextStart.ConnectionHealthChecker.CheckAsync();
+
+                    Assert.False(await CreateInitializer(nextStart).InitializeUser());
+                    Assert.True(nextStart.PreferencesDataStorage.UserAccount.Core.IsExpired);
                 }
             }
         }

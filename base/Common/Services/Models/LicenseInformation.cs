@@ -29,22 +29,12 @@ namespace JalleRio.Windows.Common.Services.Models
         public string OrganizationId { get; set; }
 
         /// <summary>
-        /// ValidUntil as a date, or null when it is missing or cannot be read.
+        /// ValidUntil as a date; DateTime.MinValue, a date long past, when it is missing or cannot be read.
         /// </summary>
-        public DateTime? ValidUntilDateTime()
+        public DateTime ValidUntilDateTime()
         {
-            if (string.IsNullOrWhiteSpace(ValidUntil))
-            {
-                return null;
-            }
-
             DateTime result;
-            if (DateTime.TryParse(ValidUntil, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out result))
-            {
-                return result;
-            }
-
-            return null;
+            return DateTime.TryParse(ValidUntil, CultureInfo.InvariantCulture, DateTimeStyles.AllowWhiteSpaces, out result) ? result : DateTime.MinValue;
         }
     }
 }
