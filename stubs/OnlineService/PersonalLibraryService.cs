@@ -82,9 +82,9 @@ namespace OnlineService
 
             objects.Remove(libraryObject);
             OnlineServiceFolder.Write(this.root, ObjectsFileName, objects);
-            foreach (var url in libraryObject["content_access_urls"].Values<string>())
+            foreach (var url in ((JObject)libraryObject["content_access_urls"]).PropertyValues())
             {
-                File.Delete(OnlineServiceFolder.PathOf(this.root, url));
+                File.Delete(OnlineServiceFolder.PathOf(this.root, (string)url));
             }
 
             return Task.FromResult(libraryObject.ToString());

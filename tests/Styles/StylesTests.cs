@@ -64,6 +64,20 @@ namespace Lorvino.Desktop.Tests.Styles
         }
 
         [Fact]
+        public async Task PersonalLibrary_ADeletedObjectGoesFromTheListAndItsFilesFromTheService()
+        {
+            var handler = CreateLibraryHandler();
+            var posted = new JObject { ["object_xml"] = "<object/>", ["object_thumbnail"] = Convert.ToBase64String(new byte[] { 1, 2 }) };
+            var saved = JObject.Parse(await Ask(handler, "https://objectlibrary.lorvino.com/object/create/", posted.ToString()));
+
+            var deleted = JObject.Parse(await Ask(handler, "https://objectlibrary.lorvino.com/object/delete/" + (string)saved["id"] + "/"));
+
+            Assert.Equal((string)saved["id"], (string)deleted["id"]);
+            Assert.Empty(JObject.Parse(await Ask(handler, "https://objectlibrary.lorvino.com/object/user/"))["user_objects"]);
+            Assert.Empty(Directory.GetFiles(Path.Combine(Service, "objectlibrary.lorvino.com", "objects")));
+        }
+
+        [Fact]
         public async Task FrameSuggestions_TheirThumbnailsAreServedOnceListed()
         {
             const string thumbnailUrl = "https://search.lorvino.com/thumbnails/circle.png";
