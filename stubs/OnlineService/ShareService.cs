@@ -77,6 +77,9 @@ namespace OnlineService
             }));
         }
 
+        /// <summary>
+        /// The answer gives an address without an account the invalid id: the program takes a valid one for an account's.
+        /// </summary>
         public Task<SetSharePermissionResult> SetCollaboratorPermissionsAsync(Oid oid, string email, LorvinoSharePermissions permissions, bool isNew)
         {
             var account = Accounts().Find(a => string.Equals(a.Email, email, StringComparison.OrdinalIgnoreCase));
@@ -100,7 +103,11 @@ namespace OnlineService
 
             return Task.FromResult(new SetSharePermissionResult
             {
-                Collaborator = changed == null ? null : new SetSharePermissionResult.LorvinoCollaborator { Id = changed.Id(), Name = changed.Name }
+                Collaborator = changed == null ? null : new SetSharePermissionResult.LorvinoCollaborator
+                {
+                    Id = string.IsNullOrEmpty(changed.UserId) ? UserId.Invalid : changed.Id(),
+                    Name = changed.Name
+                }
             });
         }
 
@@ -172,9 +179,13 @@ namespace OnlineService
 
             public bool IsEditor { get; set; }
 
+            /// <summary>
+            /// The account's id; an address without an account has the id of its invitation, "invitation-" and the
+            /// address, so that each invitee is told apart.
+            /// </summary>
             public UserId Id()
             {
-                return string.IsNullOrEmpty(UserId) ? JalleRio.Windows.Common.Models.UserId.Invalid : JalleRio.Windows.Common.Models.UserId.Create(UserId);
+                return JalleRio.Windows.Common.Models.UserId.Create(string.IsNullOrEmpty(UserId) ? "invitation-" + Email : UserId);
             }
 
             public SharingInformation.LorvinoCollaborator ToCollaborator()

@@ -68,9 +68,7 @@ namespace Lorvino.Desktop.Tests.Share
             using (var world = new StoreWorld())
             {
                 var service = Service(world, out LorvinoDescriptor descriptor);
-                var list = CollaboratorList(world, service);
-                Assert.True(await ((ICollaboratorListViewModel<JalleRio.Windows.Common.Services.Models.Share.SharingInformation>)list)
-                    .InitializeCollaboratorList(descriptor, false, await service.GetSharingInformationAsync(descriptor.Oid)));
+                var list = await OpenCollaboratorList(world, service, descriptor);
 
                 list.UserToAdd = "not an address";
                 await list.InviteCollaborator();
@@ -92,6 +90,29 @@ namespace Lorvino.Desktop.Tests.Share
                 var after = await service.GetSharingInformationAsync(descriptor.Oid);
                 Assert.DoesNotContain(after.Editors.Concat(after.Viewers), c => c.Email == "bob@example.com");
                 Assert.Equal(1, list.NumberOfCollaborators);
+            }
+        }
+
+        [Fact]
+        public async Task InviteesWithoutAnAccount_AreBothListedWhenTheListOpensAgain_AndRemovedOneByOne()
+        {
+            using (var world = new StoreWorld())
+            {
+                var service = Service(world, out LorvinoDescriptor descriptor);
+                var list = await OpenCollaboratorList(world, service, descriptor);
+                foreach (string email in new[] { "carl@example.com", "dora@example.com" })
+                {
+                    list.UserToAdd = email;
+                    await list.InviteCollaborator();
+                    Assert.False(list.CollaboratorItems.Single(item => item.Email == email).IsLorvinoUser);
+                }
+
+                var reopened = await OpenCollaboratorList(world, service, descriptor);
+                Assert.Equal(3, reopened.CollaboratorItems.Count);
+
+                await reopened.RemoveCollaborator(reopened.CollaboratorItems.Single(item => item.Email == "carl@example.com"));
+                var after = await service.GetSharingInformationAsync(descriptor.Oid);
+                Assert.Equal("dora@example.com", after.Editors.Concat(after.Viewers).Single(c => !c.IsOwner).Email);
             }
         }
 
@@ -130,6 +151,14 @@ namespace Lorvino.Desktop.Tests.Share
         {
             return new CoreCollaboratorListViewModel(StoreFake.Of<IConnectionHealthChecker>(), world.ChildWindows, new CoreLorvinoContactListStore(service),
                 world.I18n, service, world.Logging, world.Preferences, StoreFake.Of<IDialogDisplayer>());
+        }
+
+        private static async Task<CoreCollaboratorListViewModel> OpenCollaboratorList(StoreWorld world, ShareService service, LorvinoDescriptor descriptor)
+        {
+            var list = CollaboratorList(world, service);
+            Assert.True(await ((ICollaboratorListViewModel<JalleRio.Windows.Common.Services.Models.Share.SharingInformation>)list)
+                .InitializeCollaboratorList(descriptor, false, await service.GetSharingInformationAsync(descriptor.Oid)));
+            return list;
         }
 
         private static CoreShareDialogViewModel ShareDialog(StoreWorld world, ShareService service)
