@@ -28,8 +28,8 @@ namespace OnlineService
 
         /// <summary>
         /// The file a URL of the stand-in names: a path relative to its folder, a file URI or path of its own,
-        /// or a web URL, whose host is a folder in the stand-in's folder (https://media.lorvino.com/a/b.png is
-        /// media.lorvino.com/a/b.png there).
+        /// or a web URL, whose host is a folder in the stand-in's folder (https://content.uploads.example/media/a/b.png is
+        /// content.uploads.example/media/a/b.png there).
         /// </summary>
         public static string PathOf(string root, string url)
         {
