@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reactive;
 using System.Threading.Tasks;
+using System.Xml;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Interfaces.IO;
 using JalleRio.Windows.Common.Interfaces.Platform;
@@ -103,6 +104,10 @@ namespace JalleRio.Windows.Desktop.Utils.IO
                 catch (OperationCanceledException)
                 {
                     return PortableCreationResultKind.Cancelled;
+                }
+                catch (XmlException)
+                {
+                    return PortableCreationResultKind.PdomConversionError;
                 }
                 catch (IOException exception) when (exception.IsNoAvailableSpace())
                 {
