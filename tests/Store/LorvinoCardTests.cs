@@ -101,7 +101,7 @@ namespace Lorvino.Desktop.Tests.Store
         [Fact]
         public void CardMenuOffersTheAvailableFunctionalitiesAndItsExportItemExportsThePresentation()
         {
-            var exporter = StoreFake.Of<ILorvinoFileExporter>(fake => fake.Returns("get_Extension", ".pez"));
+            var exporter = StoreFake.Of<ILorvinoFileExporter>(fake => fake.Returns("get_TargetName", ".pez"));
             var services = new object[] { StoreFake.Of<ILorvinoShareFunctionality>(), StoreFake.Of<ILorvinoRelocator>(fake => fake.Returns("get_IsAvailable", true)) };
             var getInstance = IoC.GetInstance;
             var getAllInstances = IoC.GetAllInstances;

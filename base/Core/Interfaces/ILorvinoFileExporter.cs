@@ -12,6 +12,11 @@ namespace JalleRio.Windows.Core.Interfaces
     {
         string Extension { get; }
 
+        /// <summary>
+        /// What the card's menu offers to export to.
+        /// </summary>
+        string TargetName { get; }
+
         Task ExportLorvinoFileAsync(LorvinoDescriptor lorvinoDescriptor);
     }
 }

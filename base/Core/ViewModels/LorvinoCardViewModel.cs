@@ -308,7 +308,7 @@ namespace JalleRio.Windows.Core.ViewModels
             var descriptor = LorvinoDescriptor;
             var items = IoC.GetAll<ILorvinoFileExporter>()
                            .Where(exporter => (exporter as IFunctionality)?.IsAvailable != false)
-                           .Select(exporter => new LorvinoCardMenuItem(this.i18n.CardMenuExportTo(exporter.Extension).Value, () => exporter.ExportLorvinoFileAsync(descriptor)))
+                           .Select(exporter => new LorvinoCardMenuItem(this.i18n.CardMenuExportTo(exporter.TargetName).Value, () => exporter.ExportLorvinoFileAsync(descriptor)))
                            .ToList();
             var share = IoC.Get<ILorvinoShareFunctionality>("ILorvinoShareFunctionality");
             if (share.IsAvailable)

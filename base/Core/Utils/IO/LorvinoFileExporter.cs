@@ -49,6 +49,11 @@ namespace JalleRio.Windows.Core.Utils.IO
         public abstract string Extension { get; }
 
         /// <summary>
+        /// The extension, unless the exporter names its target further.
+        /// </summary>
+        public virtual string TargetName => Extension;
+
+        /// <summary>
         /// The file type filter of the save dialog.
         /// </summary>
         public abstract I18nString GetFilterName();
