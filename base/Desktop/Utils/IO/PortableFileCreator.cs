@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel.Composition;
 using System.IO;
 using System.Reactive;
 using System.Threading.Tasks;
@@ -24,6 +25,7 @@ namespace JalleRio.Windows.Desktop.Utils.IO
     /// content XML, a JSON of its details and its media in a temporary folder, then the player's files are added
     /// and the folder is packed into the archive.
     /// </summary>
+    [InheritedExport]
     public abstract class PortableFileCreator
     {
         /// <summary>
