@@ -72,7 +72,7 @@ namespace Lorvino.Desktop.Tests.App
                 objectFactory.CreateDownloadCommand(lorvinoDescriptor),
             };
             Assert.DoesNotContain(null, made);
-            Assert.NotEmpty(container.GetExportedValues<ILorvinoFileExporter>());
+            Assert.Equal(new[] { ".pez", ".zip (HTML5)", ".zip (Windows)" }, container.GetExportedValues<ILorvinoFileExporter>().Select(exporter => exporter.TargetName).OrderBy(name => name));
         }
 
         /// <summary>

@@ -11,9 +11,12 @@ using System.Xml;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Interfaces.Platform;
 using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Services.Interfaces;
+using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Font;
 using JalleRio.Windows.Core.Interfaces.IO;
 using JalleRio.Windows.Core.Interfaces.Localization;
+using JalleRio.Windows.Core.Interfaces.Logging;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models;
@@ -21,6 +24,7 @@ using JalleRio.Windows.Core.Models.Dialog;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Utils.Localization;
+using JalleRio.Windows.Core.ViewModels.LorvinoStatus;
 using JalleRio.Windows.Desktop.Utils;
 using JalleRio.Windows.Desktop.Utils.IO;
 using JalleRio.Windows.Desktop.Utils.Resources;
@@ -185,13 +189,7 @@ namespace Lorvino.Desktop.Tests.Pez
             using (var world = new PezWorld())
             {
                 var source = await world.AddSourceLorvinoAsync("Trip to Rome", null, "photo.png", "song.mp3");
-                var fileManager = world.Source.FileManager;
-                var creator = new CorePortableFileCreator(new LocalResourceManager(StoreFake.Of<ICachedResourceLocator>(), InstalledResources(), fileManager),
-                    fileManager, new SevenZipManager(), world.SourceStore, world.MediaManager, world.SourceMediaStore, new SerializationHelper(), world.Source.Paths,
-                    StoreFake.Of<IThumbnailExtractor>(), StoreFake.Of<IConnectionHealthChecker>(), StoreFake.Of<IFontHelper>(), StoreFake.Of<IEnvironmentInfoProvider>(),
-                    StoreFake.Of<IPortableUtility>(), new CorePdomServiceProvider(world.XmlProcessor),
-                    StoreFake.Of<ICoreFlvConverter>(fake => fake.Returns("ConvertAllToMp4Async", Task.FromResult(new Dictionary<string, UploadMediaEntity>()))),
-                    world.XmlProcessor, StoreFake.Of<ISyncManager>());
+                var creator = CreatePortableFileCreator(world);
                 var archivePath = Path.Combine(world.Source.Root, "portable.zip");
                 var progress = new List<double>();
 
@@ -210,6 +208,48 @@ namespace Lorvino.Desktop.Tests.Pez
                     }
                 }
             }
+        }
+
+        [Fact]
+        public async Task PortableExportOfTheCardMenu_WritesThePackageForItsPlayer_DamagedContentEndsInTheFailureMessage()
+        {
+            using (var world = new PezWorld())
+            {
+                var source = await world.AddSourceLorvinoAsync("Trip to Rome", null, "photo.png");
+                var archivePath = Path.Combine(world.Source.Root, "Trip to Rome.zip");
+                IFluentMessageBox messageBox = null;
+                messageBox = StoreFake.Of<IFluentMessageBox>(fake => fake.Answer("WithOkButton", arguments => messageBox).Returns("GetAwaiter", Task.FromResult(MessageBoxResult.DefaultSelected).GetAwaiter()));
+                StoreFake.Behind(world.Dialogs).Returns("ShowMessageBoxAsync", messageBox);
+                ILorvinoFileExporter exporter = new WindowsPortableFileExporter(CreatePortableFileCreator(world), world.Dialogs, StoreFake.Of<IViewManager>(fake => fake.Returns("PromptUserFileSaveSelection", archivePath)),
+                    StoreFake.Of<IUriNavigator>(), new ExportStatusViewModelGetter(), world.Source.I18n, StoreFake.Of<IExportLoggingHelper>(), new SchedulerHelper(), StoreFake.Of<IFakeProgressCreator>());
+
+                await exporter.ExportLorvinoFileAsync(source);
+
+                using (var archive = ZipFile.OpenRead(archivePath))
+                {
+                    const string Content = "Portable Lorvino/Lorvino.portable-v401/";
+                    Assert.Equal(new[] { "Portable Lorvino/Lorvino.exe", Content + "assets/photo.png", Content + "lorvino.json", Content + "lorvino.xml" },
+                                 archive.Entries.Select(entry => entry.FullName).OrderBy(name => name, StringComparer.Ordinal));
+                }
+
+                File.Delete(archivePath);
+                await world.SourceStore.SaveLorvinoXmlAsync(source.Lid, "<zuiprezi><zui-table>");
+                await exporter.ExportLorvinoFileAsync(source);
+
+                Assert.False(File.Exists(archivePath));
+                Assert.Equal("Export failed", StoreFake.Behind(world.Dialogs).CallsOf("ShowMessageBoxAsync").Single()[1].ToString());
+            }
+        }
+
+        private static CorePortableFileCreator CreatePortableFileCreator(PezWorld world)
+        {
+            var fileManager = world.Source.FileManager;
+            return new CorePortableFileCreator(new LocalResourceManager(StoreFake.Of<ICachedResourceLocator>(), InstalledResources(), fileManager),
+                fileManager, new SevenZipManager(), world.SourceStore, world.MediaManager, world.SourceMediaStore, new SerializationHelper(), world.Source.Paths,
+                StoreFake.Of<IThumbnailExtractor>(), StoreFake.Of<IConnectionHealthChecker>(), StoreFake.Of<IFontHelper>(), StoreFake.Of<IEnvironmentInfoProvider>(),
+                StoreFake.Of<IPortableUtility>(), new CorePdomServiceProvider(world.XmlProcessor),
+                new CoreFlvConverter(StoreFake.Of<IFlvConverter>(), world.XmlProcessor, world.SourceMediaStore, StoreFake.Of<IBinaryDownloaderService>(), world.MediaManager),
+                world.XmlProcessor, StoreFake.Of<ISyncManager>());
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ namespace JalleRio.Windows.Core.Models.Enums
     /// </summary>
     public enum ExportType
     {
-        Pez
+        Pez,
+        Portable
     }
 }
