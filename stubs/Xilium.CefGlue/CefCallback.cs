@@ -5,18 +5,16 @@ using System.Threading;
 namespace Xilium.CefGlue
 {
     /// <summary>
-    /// Lets a handler tell the engine, once, to go on with a request or to drop it.
+    /// Lets a handler tell the engine, once, to go on with a request.
     /// </summary>
     public sealed class CefCallback
     {
         private readonly Action onContinue;
-        private readonly Action onCancel;
         private int used;
 
-        internal CefCallback(Action onContinue, Action onCancel)
+        internal CefCallback(Action onContinue)
         {
             this.onContinue = onContinue;
-            this.onCancel = onCancel;
         }
 
         public void Continue()
@@ -24,14 +22,6 @@ namespace Xilium.CefGlue
             if (Interlocked.Exchange(ref this.used, 1) == 0)
             {
                 this.onContinue();
-            }
-        }
-
-        public void Cancel()
-        {
-            if (Interlocked.Exchange(ref this.used, 1) == 0)
-            {
-                this.onCancel();
             }
         }
     }

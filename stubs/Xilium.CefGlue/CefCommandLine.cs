@@ -45,20 +45,6 @@ namespace Xilium.CefGlue
             return name != null && this.switches.ContainsKey(name);
         }
 
-        /// <summary>
-        /// The switch's value, or an empty string when the switch is absent or has no value.
-        /// </summary>
-        public string GetSwitchValue(string name)
-        {
-            string value;
-            if (name != null && this.switches.TryGetValue(name, out value))
-            {
-                return value;
-            }
-
-            return string.Empty;
-        }
-
         public void AppendSwitch(string name)
         {
             this.AppendSwitch(name, string.Empty);

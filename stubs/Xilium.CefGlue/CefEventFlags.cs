@@ -9,7 +9,6 @@ namespace Xilium.CefGlue
     [Flags]
     public enum CefEventFlags
     {
-        None = 0,
         ShiftDown = 2,
         ControlDown = 4,
         AltDown = 8

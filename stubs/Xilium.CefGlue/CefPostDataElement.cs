@@ -16,28 +16,9 @@ namespace Xilium.CefGlue
 
         public CefPostDataElementType ElementType { get; private set; }
 
-        public long BytesCount
-        {
-            get { return this.bytes == null ? 0 : this.bytes.Length; }
-        }
-
         public static CefPostDataElement Create()
         {
             return new CefPostDataElement();
-        }
-
-        public void SetToEmpty()
-        {
-            this.bytes = null;
-            this.fileName = null;
-            this.ElementType = CefPostDataElementType.Empty;
-        }
-
-        public void SetToFile(string fileName)
-        {
-            this.bytes = null;
-            this.fileName = fileName;
-            this.ElementType = CefPostDataElementType.File;
         }
 
         /// <summary>

@@ -8,7 +8,7 @@ namespace Xilium.CefGlue
     /// </summary>
     public sealed class CefRequest
     {
-        private NameValueCollection headerMap = new NameValueCollection();
+        private readonly NameValueCollection headerMap = new NameValueCollection();
 
         private CefRequest()
         {
@@ -35,11 +35,6 @@ namespace Xilium.CefGlue
         public NameValueCollection GetHeaderMap()
         {
             return new NameValueCollection(this.headerMap);
-        }
-
-        public void SetHeaderMap(NameValueCollection headerMap)
-        {
-            this.headerMap = headerMap == null ? new NameValueCollection() : new NameValueCollection(headerMap);
         }
     }
 }

@@ -14,8 +14,8 @@ namespace Xilium.CefGlue
         private const int ReadBlockSize = 64 * 1024;
 
         /// <summary>
-        /// Return true and call callback.Continue() once the headers are known (or callback.Cancel()
-        /// to drop the request); return false to drop it at once.
+        /// Return true and call callback.Continue() once the headers are known; return false to drop
+        /// the request at once.
         /// </summary>
         protected abstract bool ProcessRequest(CefRequest request, CefCallback callback);
 
@@ -100,13 +100,13 @@ namespace Xilium.CefGlue
         }
 
         /// <summary>
-        /// Runs a hook that is given a callback; true once the callback continues, false when it
-        /// cancels or the hook returns false.
+        /// Runs a hook that is given a callback; true once the callback continues, false when the hook
+        /// returns false.
         /// </summary>
         private Task<bool> WaitForCallbackAsync(Func<CefCallback, bool> hook)
         {
             var completion = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-            var callback = new CefCallback(() => completion.TrySetResult(true), () => completion.TrySetResult(false));
+            var callback = new CefCallback(() => completion.TrySetResult(true));
             if (!hook(callback))
             {
                 completion.TrySetResult(false);

@@ -28,14 +28,6 @@ namespace Xilium.CefGlue
             return new CefResponse();
         }
 
-        /// <summary>
-        /// A copy of the headers.
-        /// </summary>
-        public NameValueCollection GetHeaderMap()
-        {
-            return new NameValueCollection(this.headerMap);
-        }
-
         public void SetHeaderMap(NameValueCollection headerMap)
         {
             this.headerMap = headerMap == null ? new NameValueCollection() : new NameValueCollection(headerMap);
