@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Threading;
 
@@ -99,23 +98,6 @@ namespace Caliburn.Micro
         protected void DisplayRootViewFor<TViewModel>(IDictionary<string, object> settings = null)
         {
             DisplayRootViewFor(typeof(TViewModel), settings);
-        }
-
-        /// <summary>
-        /// DisplayRootViewFor on the UI thread; completes once the window is shown.
-        /// </summary>
-        protected Task DisplayRootViewForAsync(Type viewModelType, IDictionary<string, object> settings = null)
-        {
-            return Execute.OnUIThreadAsync(() =>
-            {
-                DisplayRootViewFor(viewModelType, settings);
-                return Task.CompletedTask;
-            });
-        }
-
-        protected Task DisplayRootViewForAsync<TViewModel>(IDictionary<string, object> settings = null)
-        {
-            return DisplayRootViewForAsync(typeof(TViewModel), settings);
         }
     }
 }

@@ -2,7 +2,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Threading.Tasks;
 
 namespace Mindscape.Raygun4Net
 {
@@ -47,11 +46,6 @@ namespace Mindscape.Raygun4Net
             {
                 this.sentReports.Add(report);
             }
-        }
-
-        public Task SendInBackground(Exception exception, IList<string> tags, IDictionary userCustomData)
-        {
-            return Task.Run(() => this.Send(exception, tags, userCustomData));
         }
     }
 }
