@@ -15,8 +15,6 @@ namespace JalleRio.Windows.Desktop.Utils.CEF.Interfaces
         /// </summary>
         IObservable<FileDialogInformation> FileDialogRequested { get; }
 
-        IObservable<KeyboardHandlingType> KeyboardHandlingChangeRequested { get; }
-
         void SetLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor);
 
         void SetOpeningMode(LorvinoOpeningMode openingMode);

@@ -25,11 +25,6 @@ namespace JalleRio.Windows.Desktop.Utils.CEF.RequestHandling
             get { return this.resourceHandler.FileDialogRequested; }
         }
 
-        public IObservable<KeyboardHandlingType> KeyboardHandlingChangeRequested
-        {
-            get { return this.resourceHandler.KeyboardHandlingChangeRequested; }
-        }
-
         public void SetLorvinoDescriptor(LorvinoDescriptor lorvinoDescriptor)
         {
             this.resourceHandler.SetLorvinoDescriptor(lorvinoDescriptor);
