@@ -17,13 +17,8 @@ namespace OnlineService
         private readonly string root;
 
         public BinaryDownloaderService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public BinaryDownloaderService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<byte[]> DownloadBytesAsync(string url)

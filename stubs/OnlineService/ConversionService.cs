@@ -29,13 +29,8 @@ namespace OnlineService
         private readonly string root;
 
         public ConversionService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public ConversionService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         /// <summary>

@@ -20,13 +20,8 @@ namespace OnlineService
         private readonly string root;
 
         public CoreUpdateService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public CoreUpdateService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<string> DownloadAppCastAsync(string appCastUrl, CancellationToken cancellationToken)

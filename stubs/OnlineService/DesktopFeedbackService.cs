@@ -1,5 +1,4 @@
 // Stand-in for the online service's feedback call (IDesktopFeedbackService): each message is kept in a file in its folder.
-using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Services.Interfaces;
@@ -18,13 +17,8 @@ namespace OnlineService
         private readonly string root;
 
         public DesktopFeedbackService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public DesktopFeedbackService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task SendFeedbackAsync(string feedbackMessage)

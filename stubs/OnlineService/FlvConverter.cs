@@ -18,13 +18,8 @@ namespace OnlineService
         private readonly string root;
 
         public FlvConverter()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public FlvConverter(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public async Task<MediaUploadResult> UploadFlvWithConversionAsync(MediaUploadFile uploadFile, CancellationToken cancellationToken, IObserver<double> progressObserver)

@@ -1,5 +1,4 @@
 // Stand-in for the online service's font list (IFontService): the font files in its folder.
-using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -19,13 +18,8 @@ namespace OnlineService
         private readonly string root;
 
         public FontService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public FontService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<IList<FontInformation>> DownloadFontInformationAsync()

@@ -1,5 +1,4 @@
 // Stand-in for the online service's health check (IHealthCheckService): a flag file in its folder takes it offline.
-using System;
 using System.IO;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Services.Interfaces;
@@ -16,13 +15,8 @@ namespace OnlineService
         private readonly string root;
 
         public HealthCheckService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public HealthCheckService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<bool> PingAsync()

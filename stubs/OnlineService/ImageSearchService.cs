@@ -24,13 +24,8 @@ namespace OnlineService
         private readonly string root;
 
         public ImageSearchService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public ImageSearchService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         /// <summary>

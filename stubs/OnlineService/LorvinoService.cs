@@ -21,13 +21,8 @@ namespace OnlineService
         private readonly string root;
 
         public LorvinoService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public LorvinoService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<RemoteLorvino> GetRemoteLorvinoAsync(Oid oid)

@@ -18,13 +18,8 @@ namespace OnlineService
         private readonly string root;
 
         public LorvinoXmlService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public LorvinoXmlService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<OnlineLorvinoXmlHashResult> GetOnlineLorvinoXmlHashAsync(Oid oid)

@@ -22,13 +22,8 @@ namespace OnlineService
         private readonly string root;
 
         public MediaUploaderService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public MediaUploaderService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<ServiceRequestResult<MediaUploadToken>> InitializeUploadAsync(MediaUploadFile uploadFile)

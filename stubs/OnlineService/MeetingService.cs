@@ -24,13 +24,8 @@ namespace OnlineService
         private readonly string root;
 
         public MeetingService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public MeetingService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<ServiceRequestResult<CollabPolicy>> GetCollabPolicy(Oid oid)

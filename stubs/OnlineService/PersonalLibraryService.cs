@@ -25,13 +25,8 @@ namespace OnlineService
         private readonly string root;
 
         public PersonalLibraryService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public PersonalLibraryService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<string> GetObjectsJson()

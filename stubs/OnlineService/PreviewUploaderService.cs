@@ -1,5 +1,4 @@
 // Stand-in for the online service's preview upload (IPreviewUploaderService), kept with the presentation in its folder.
-using System;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
@@ -13,13 +12,8 @@ namespace OnlineService
         private readonly string root;
 
         public PreviewUploaderService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public PreviewUploaderService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         /// <summary>

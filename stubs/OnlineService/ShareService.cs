@@ -21,13 +21,8 @@ namespace OnlineService
         private readonly string root;
 
         public ShareService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public ShareService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         /// <summary>

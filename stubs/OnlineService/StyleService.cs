@@ -1,5 +1,4 @@
 // Stand-in for the online service's built-in styles (IStyleService), files in its folder.
-using System;
 using System.Globalization;
 using System.IO;
 using System.Threading;
@@ -17,13 +16,8 @@ namespace OnlineService
         private readonly string root;
 
         public StyleService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public StyleService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<string> DownloadStyleListJson(CultureInfo culture, CancellationToken cancellationToken)

@@ -26,13 +26,8 @@ namespace OnlineService
         private readonly string root;
 
         public UserService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public UserService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<LoginResult> LoginAsync(string email, string password, string version)

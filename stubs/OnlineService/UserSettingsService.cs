@@ -1,5 +1,4 @@
 // Stand-in for the online service's user settings calls (IUserSettingsService), kept in a file in its folder.
-using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Services.Interfaces;
@@ -16,13 +15,8 @@ namespace OnlineService
         private readonly string root;
 
         public UserSettingsService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public UserSettingsService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<string> GetUserSettingsAsync(string settingsName)

@@ -23,13 +23,8 @@ namespace OnlineService
         private readonly string root;
 
         public UserStyleService()
-            : this(OnlineServiceFolder.Root)
         {
-        }
-
-        public UserStyleService(string root)
-        {
-            this.root = root ?? throw new ArgumentNullException(nameof(root));
+            this.root = OnlineServiceFolder.Root;
         }
 
         public Task<UserThemeList> DownloadUserStylesListAsync()

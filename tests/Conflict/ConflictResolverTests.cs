@@ -152,7 +152,7 @@ namespace Lorvino.Desktop.Tests.Conflict
             return new CoreConflictResolver(this.syncManager,
                                             this.commandFactory,
                                             world.Logging,
-                                            new LorvinoService(ServiceRoot(world)),
+                                            OnlineServiceAt.Folder<LorvinoService>(ServiceRoot(world)),
                                             dialogDisplayer,
                                             new KeyGenerator(),
                                             new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n, world.CreateList(), world.Counts, world.Counts),

@@ -23,7 +23,7 @@ namespace Lorvino.Desktop.Tests.Feedback
                 .Returns("get_StatusChanged", Observable.Never<bool>()));
             try
             {
-                using (var dialog = new FeedbackDialogViewModel(new LocalizableViewModelHelper(), new DesktopFeedbackService(root), connection))
+                using (var dialog = new FeedbackDialogViewModel(new LocalizableViewModelHelper(), OnlineServiceAt.Folder<DesktopFeedbackService>(root), connection))
                 {
                     Assert.True(dialog.IsOnline);
 

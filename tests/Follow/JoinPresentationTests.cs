@@ -88,7 +88,7 @@ namespace Lorvino.Desktop.Tests.Follow
                 return records;
             });
             viewManager = StoreFake.Of<ICoreViewManager>();
-            return new JoinPresentationViewModel(new UrlValidator(), viewManager, new MeetingService(serviceRoot), StoreFake.Of<IClipboard>(),
+            return new JoinPresentationViewModel(new UrlValidator(), viewManager, OnlineServiceAt.Folder<MeetingService>(serviceRoot), StoreFake.Of<IClipboard>(),
                 new EmbeddedResourceManager(), StoreFake.Of<IStructuredLogging>(), StoreFake.Of<ILorvinoDescriptorFilter>(), StoreFake.Of<ILorvinoOpener>());
         }
     }

@@ -55,7 +55,7 @@ namespace Lorvino.Desktop.Tests.Media
                 .Answer("GetCachePath", arguments => Path.Combine(root, "cache")));
             resourceLocator = StoreFake.Of<ICachedResourceLocator>(fake => fake.Returns("GetStylesFolderPath", Path.Combine(root, "styles")));
             mediaStore = new CoreMediaStore(fileManager, new SerializationHelper(), resourceLocator, paths);
-            mediaManager = new CoreMediaManager(mediaStore, new HashProvider(), new BinaryDownloaderService(ServiceRoot), offline);
+            mediaManager = new CoreMediaManager(mediaStore, new HashProvider(), OnlineServiceAt.Folder<BinaryDownloaderService>(ServiceRoot), offline);
         }
 
         private string ServiceRoot => Path.Combine(root, "service");
@@ -119,7 +119,7 @@ namespace Lorvino.Desktop.Tests.Media
             string videoObject = "<source>res1<url>" + FlvUrl + "</url></source><resource><id>res1</id><url>" + FlvUrl + "</url></resource></object>";
             string lorvinoXml = "<zuiprezi><zui-table><object id=\"v1\" type=\"video\">" + videoObject + "<object id=\"v2\" type=\"video\">" + videoObject + "</zui-table></zuiprezi>";
             var xmlProcessor = new CoreLorvinoXmlProcessor(new CompressionLibrary(), new StructuredLogging(new LoggingManager()), mediaManager, new HashProvider(), new KeyGenerator());
-            var converter = new CoreFlvConverter(new FlvConverter(ServiceRoot), xmlProcessor, mediaStore, new BinaryDownloaderService(ServiceRoot), mediaManager);
+            var converter = new CoreFlvConverter(OnlineServiceAt.Folder<FlvConverter>(ServiceRoot), xmlProcessor, mediaStore, OnlineServiceAt.Folder<BinaryDownloaderService>(ServiceRoot), mediaManager);
             var progress = new List<double>();
 
             Dictionary<string, UploadMediaEntity> converted = await converter.ConvertAllToMp4Async(descriptor, lorvinoXml, CancellationToken.None, Observer.Create<double>(progress.Add));
@@ -143,7 +143,7 @@ namespace Lorvino.Desktop.Tests.Media
                 File.WriteAllBytes(Path.Combine(images, name), new byte[] { 1 });
             }
 
-            var searcher = new FlashImageSearcher(null, new ImageSearchService(ServiceRoot), StoreFake.Of<IStructuredLogging>());
+            var searcher = new FlashImageSearcher(null, OnlineServiceAt.Folder<ImageSearchService>(ServiceRoot), StoreFake.Of<IStructuredLogging>());
 
             JObject google = JObject.Parse(await Answer(searcher, "http://ajax.googleapis.com/ajax/services/search/images?v=1.0&q=apple", null));
             var flickr = new XmlDocument();
@@ -185,8 +185,8 @@ namespace Lorvino.Desktop.Tests.Media
         private FlashMediaInserter CreateInserter()
         {
             var inserter = new FlashMediaInserter(null, fileManager, offline, new SerializationHelper(), new I18n(), new DummyEditorTokenGenerator(),
-                mediaStore, mediaManager, new MediaUploaderService(ServiceRoot), new ConversionService(ServiceRoot), new MediaUploadUtility(),
-                dialogDisplayer, new VideoThumbnailUrlProvider(), new BinaryDownloaderService(ServiceRoot),
+                mediaStore, mediaManager, OnlineServiceAt.Folder<MediaUploaderService>(ServiceRoot), OnlineServiceAt.Folder<ConversionService>(ServiceRoot), new MediaUploadUtility(),
+                dialogDisplayer, new VideoThumbnailUrlProvider(), OnlineServiceAt.Folder<BinaryDownloaderService>(ServiceRoot),
                 new MediaUploadFileProvider(fileManager, paths, new ContentFromMultipartUpload()));
             inserter.SetLorvinoDescriptor(descriptor);
             return inserter;

@@ -141,10 +141,10 @@ namespace Lorvino.Desktop.Tests.Share
                 new AccountRecord { Email = "bob@example.com", UserId = "user-2", FirstName = "Bob" }
             }));
             File.WriteAllText(Path.Combine(world.Root, UserService.SessionsFileName), JsonConvert.SerializeObject(new Dictionary<string, string> { ["s"] = world.User.UserName }));
-            var remote = new LorvinoService(world.Root).CreateRemoteLorvinoAsync("Talk", "1", DesktopPrivacyLevel.Private).Result.Content;
+            var remote = OnlineServiceAt.Folder<LorvinoService>(world.Root).CreateRemoteLorvinoAsync("Talk", "1", DesktopPrivacyLevel.Private).Result.Content;
             descriptor = world.SyncedDescriptor("talk", "Talk");
             descriptor.Oid = remote.Oid;
-            return new ShareService(world.Root);
+            return OnlineServiceAt.Folder<ShareService>(world.Root);
         }
 
         private static CoreCollaboratorListViewModel CollaboratorList(StoreWorld world, ShareService service)

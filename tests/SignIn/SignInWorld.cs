@@ -58,8 +58,8 @@ namespace Lorvino.Desktop.Tests.SignIn
             this.PreferencesStorage = preferencesStorage;
             this.RegistryStorage = registryStorage;
             this.I18n = new I18n();
-            this.UserService = new UserService(serviceRoot);
-            this.ConnectionHealthChecker = new ConnectionHealthChecker(new HealthCheckService(serviceRoot), SchedulerHelper);
+            this.UserService = OnlineServiceAt.Folder<UserService>(serviceRoot);
+            this.ConnectionHealthChecker = new ConnectionHealthChecker(OnlineServiceAt.Folder<HealthCheckService>(serviceRoot), SchedulerHelper);
             this.PreferencesDataStorage = new CorePreferencesDataStorage(preferencesStorage, registryStorage);
             this.ServiceTokenStore = new ServiceTokenStore(preferencesStorage);
             this.Authenticator = new CoreUserAuthenticator(

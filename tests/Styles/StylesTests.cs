@@ -121,13 +121,13 @@ namespace Lorvino.Desktop.Tests.Styles
             Directory.CreateDirectory(stylesFolder);
             File.WriteAllText(Path.Combine(stylesFolder, "1.css"), "body {}");
             File.WriteAllText(Path.Combine(stylesFolder, "1.swf"), "swf 1");
-            var service = new StyleService(Service);
+            var service = OnlineServiceAt.Folder<StyleService>(Service);
             var styleService = StoreFake.Of<IStyleService>(fake => fake
                 .Answer("DownloadStyleListJson", arguments => service.DownloadStyleListJson((CultureInfo)arguments[0], CancellationToken.None))
                 .Answer("DownloadStyleCss", arguments => service.DownloadStyleCss((CultureInfo)arguments[0], (int)arguments[1], CancellationToken.None)));
             var fileManager = new FileManager();
-            var downloader = new BinaryDownloaderService(Service);
-            var fontUpdater = new FontUpdater(new FontService(Service), downloader, new FontHelper(cached, installed, fileManager), cached, fileManager);
+            var downloader = OnlineServiceAt.Folder<BinaryDownloaderService>(Service);
+            var fontUpdater = new FontUpdater(OnlineServiceAt.Folder<FontService>(Service), downloader, new FontHelper(cached, installed, fileManager), cached, fileManager);
             var updater = new StyleUpdater(styleService, fileManager, new SerializationHelper(), downloader,
                                            StoreFake.Of<ILocalizationManager>(fake => fake.Returns("get_CurrentUICulture", culture)),
                                            new LocalResourceManager(cached, installed, fileManager), StoreFake.Of<ILocalCancellationCoordinatorFactory>(),
@@ -144,14 +144,14 @@ namespace Lorvino.Desktop.Tests.Styles
 
         private FlashPersonalLibraryHandler CreateLibraryHandler()
         {
-            return new FlashPersonalLibraryHandler(null, new FileManager(), new PersonalLibraryService(Service), new BinaryDownloaderService(Service), new HashProvider(),
+            return new FlashPersonalLibraryHandler(null, new FileManager(), OnlineServiceAt.Folder<PersonalLibraryService>(Service), OnlineServiceAt.Folder<BinaryDownloaderService>(Service), new HashProvider(),
                                                    StoreFake.Of<IStructuredLogging>(),
                                                    StoreFake.Of<IUserStoragePathProvider>(fake => fake.Returns("GetPersonalLibraryCacheFolder", Path.Combine(Storage, "library"))));
         }
 
         private FlashStylesHandler CreateStylesHandler()
         {
-            return new FlashStylesHandler(null, new FileManager(), null, null, new UserStyleService(Service), new BinaryDownloaderService(Service),
+            return new FlashStylesHandler(null, new FileManager(), null, null, OnlineServiceAt.Folder<UserStyleService>(Service), OnlineServiceAt.Folder<BinaryDownloaderService>(Service),
                                           new SerializationHelper(), StoreFake.Of<IMediaManager>(), null, null);
         }
 

@@ -95,7 +95,7 @@ namespace Lorvino.Desktop.Tests.Sync
             var presentation = await this.here.CreateLocalPresentationAsync(syncIt: true);
             await this.here.SyncAsync(presentation);
             presentation.LorvinoState.IsCoeditEnabled = true;
-            var checker = new CoreCoeditConflictChecker(new LorvinoXmlService(this.serviceRoot));
+            var checker = new CoreCoeditConflictChecker(OnlineServiceAt.Folder<LorvinoXmlService>(this.serviceRoot));
             Assert.Equal(CoreCoeditConflictState.NoConflict, await checker.CheckForOnlineChanges(presentation));
 
             ChangeOnline(presentation, "online-hash");
@@ -139,14 +139,14 @@ namespace Lorvino.Desktop.Tests.Sync
                 World = new StoreWorld();
                 Store = World.CreateStore();
                 MediaStore = new CoreMediaStore(World.FileManager, new SerializationHelper(), StoreFake.Of<ICachedResourceLocator>(), World.Paths);
-                this.mediaManager = new CoreMediaManager(MediaStore, new HashProvider(), new BinaryDownloaderService(serviceRoot),
+                this.mediaManager = new CoreMediaManager(MediaStore, new HashProvider(), OnlineServiceAt.Folder<BinaryDownloaderService>(serviceRoot),
                     StoreFake.Of<IConnectionHealthChecker>(fake => fake.Returns("get_IsOnline", true)));
                 Processor = new CoreLorvinoXmlProcessor(new CompressionLibrary(), World.Logging, this.mediaManager, new HashProvider(), new KeyGenerator());
                 Manager = new CoreSyncCommandManager(new SyncCommandList(), new LorvinoDescriptorFilter(Store), World.Logging, World.ChildWindows, Store,
                     StoreFake.Of<IObjectFactory>(fake => fake
                         .Answer("CreateUploadCommand", arguments => CreateUploadCommand((LorvinoDescriptor)arguments[0], (bool)arguments[1]))
                         .Answer("CreateDownloadCommand", arguments => CreateDownloadCommand((LorvinoDescriptor)arguments[0]))));
-                DescriptorSync = new LorvinoDescriptorSyncManager(new LorvinoService(serviceRoot), Store, new LorvinoDescriptorFilter(Store),
+                DescriptorSync = new LorvinoDescriptorSyncManager(OnlineServiceAt.Folder<LorvinoService>(serviceRoot), Store, new LorvinoDescriptorFilter(Store),
                     new LorvinoDescriptorFactory(World.Preferences, new CoreDefaultLorvinoTitleProvider()), new CoreRemoteLorvinoFilter(), new RemoteLorvinoProcessor());
             }
 
@@ -191,20 +191,20 @@ namespace Lorvino.Desktop.Tests.Sync
 
             private CoreUploadCommand CreateUploadCommand(LorvinoDescriptor presentation, bool forceUpload)
             {
-                var lorvinoService = new LorvinoService(this.serviceRoot);
-                var lorvinoXmlService = new LorvinoXmlService(this.serviceRoot);
-                var mediaUploaderService = new MediaUploaderService(this.serviceRoot);
+                var lorvinoService = OnlineServiceAt.Folder<LorvinoService>(this.serviceRoot);
+                var lorvinoXmlService = OnlineServiceAt.Folder<LorvinoXmlService>(this.serviceRoot);
+                var mediaUploaderService = OnlineServiceAt.Folder<MediaUploaderService>(this.serviceRoot);
                 var compressionLibrary = new CompressionLibrary();
-                return new CoreUploadCommand(lorvinoService, Store, lorvinoXmlService, new PreviewUploaderService(this.serviceRoot), mediaUploaderService, Processor,
-                    this.mediaManager, MediaStore, compressionLibrary, World.FileManager, World.Thumbnails, World.Logging, new MeetingService(this.serviceRoot),
+                return new CoreUploadCommand(lorvinoService, Store, lorvinoXmlService, OnlineServiceAt.Folder<PreviewUploaderService>(this.serviceRoot), mediaUploaderService, Processor,
+                    this.mediaManager, MediaStore, compressionLibrary, World.FileManager, World.Thumbnails, World.Logging, OnlineServiceAt.Folder<MeetingService>(this.serviceRoot),
                     World.Folders, new KeyGenerator(), new LorvinoSyncUtility(lorvinoXmlService, compressionLibrary), new UnneededRemoteLorvinoRemover(lorvinoService),
                     new MediaUploader(mediaUploaderService), new CoreRemoteLorvinoFilter(), presentation, forceUpload, StoreFake.Of<IFlvConverter>(),
-                    new BinaryDownloaderService(this.serviceRoot));
+                    OnlineServiceAt.Folder<BinaryDownloaderService>(this.serviceRoot));
             }
 
             private CoreDownloadCommand CreateDownloadCommand(LorvinoDescriptor presentation)
             {
-                var lorvinoXmlService = new LorvinoXmlService(this.serviceRoot);
+                var lorvinoXmlService = OnlineServiceAt.Folder<LorvinoXmlService>(this.serviceRoot);
                 var flvConverter = StoreFake.Of<ICoreFlvConverter>(fake => fake.Returns("ConvertAllToMp4Async",
                     Task.FromResult(new Dictionary<string, UploadMediaEntity>())));
                 return new CoreDownloadCommand(lorvinoXmlService, Store, new CorePdomServiceProvider(Processor), this.mediaManager, World.Logging, new KeyGenerator(),

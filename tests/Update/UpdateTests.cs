@@ -184,14 +184,14 @@ namespace Lorvino.Desktop.Tests.Update
         private CoreApplicationUpdater CreateUpdater()
         {
             return new CoreApplicationUpdater(this.logging,
-                                              new CoreUpdateService(this.ServiceRoot),
+                                              OnlineServiceAt.Folder<CoreUpdateService>(this.ServiceRoot),
                                               new AppCastParser(),
                                               this.paths,
                                               new FileManager(),
                                               new KeyGenerator(),
                                               new SingleExecutor(),
                                               new EmbeddedResourceManager(),
-                                              new BinaryDownloaderService(this.ServiceRoot),
+                                              OnlineServiceAt.Folder<BinaryDownloaderService>(this.ServiceRoot),
                                               StoreFake.Of<IEnvironmentInfoProvider>(fake => fake.Returns("get_AppVersion", "6.0.0")),
                                               StoreFake.Of<ILocalCancellationCoordinatorFactory>())
             {
