@@ -70,7 +70,8 @@ namespace Lorvino.Desktop.Tests.Store
                 var home = CreateHome(world);
                 await home.ShowViewModel(HomePages.DefaultContentPage);
                 home.SyncedPrezisSelected();
-                home.OpenSidebar();
+                home.ToggleSidebar();
+                Assert.True(home.IsSidebarOpen);
                 world.Search.SearchText = "budget";
 
                 world.LoginStateChanged.OnNext(false);

@@ -128,11 +128,6 @@ namespace JalleRio.Windows.Core.ViewModels
             IsSidebarOpen = !IsSidebarOpen;
         }
 
-        public void OpenSidebar()
-        {
-            IsSidebarOpen = true;
-        }
-
         public void CloseSidebar()
         {
             IsSidebarOpen = false;
