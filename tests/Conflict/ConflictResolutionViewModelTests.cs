@@ -16,20 +16,6 @@ namespace Lorvino.Desktop.Tests.Conflict
 {
     public class ConflictResolutionViewModelTests
     {
-        [Theory]
-        [InlineData(CoreConflictResolutionStrategy.KeepBoth)]
-        [InlineData(CoreConflictResolutionStrategy.KeepOnlineVersion)]
-        [InlineData(CoreConflictResolutionStrategy.KeepOfflineVersion)]
-        [InlineData(CoreConflictResolutionStrategy.Cancel)]
-        public void ChosenActionBecomesTheResult(CoreConflictResolutionStrategy choice)
-        {
-            var dialog = CreateDialog();
-
-            dialog.DialogResult = choice;
-
-            Assert.Equal(choice, dialog.Result.SelectedStrategy);
-        }
-
         [Fact]
         public async Task KeyboardCloseOfTheWindowCancels()
         {

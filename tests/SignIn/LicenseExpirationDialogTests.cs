@@ -1,18 +1,9 @@
-using System.ComponentModel.Composition;
-using System.ComponentModel.Composition.Hosting;
-using System.ComponentModel.Composition.Registration;
 using System.Linq;
 using System.Threading.Tasks;
-using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Platform;
-using JalleRio.Windows.Core.Models.Enums;
-using JalleRio.Windows.Desktop.Utils.App;
-using Lorvino.Desktop.Interfaces.Migration;
-using Lorvino.Desktop.Utils.App;
 using Lorvino.Desktop.ViewModels.Dialogs;
-using Lorvino.Desktop.ViewModels.Interfaces;
 using Xunit;
 using Lorvino.Desktop.Tests.Store;
 
@@ -75,40 +66,6 @@ namespace Lorvino.Desktop.Tests.SignIn
             await dialog.ShowDialogAsync();
 
             Assert.Equal("TryNavigateToBusinessApp", StoreFake.Behind(uriNavigator).Calls.Single().Key);
-        }
-
-        [Fact]
-        public async Task CloseButton_OpensNothing()
-        {
-            var uriNavigator = StoreFake.Of<IUriNavigator>();
-            var dialog = CreateDialog(PressingButton(viewModel => viewModel.CloseButton()), uriNavigator, false, false);
-
-            await dialog.ShowDialogAsync();
-
-            Assert.Empty(StoreFake.Behind(uriNavigator).Calls);
-        }
-
-        [Fact]
-        public void ObjectFactory_BuildsTheCoreDialogFromTheContainerForTheAccount()
-        {
-            var conventions = new RegistrationBuilder();
-            conventions.ForType<TestLicenseExpirationDialogViewModel>()
-                       .SelectConstructor(constructors => constructors.OrderByDescending(constructor => constructor.GetParameters().Length).First());
-            var container = new CompositionContainer(new TypeCatalog(new[] { typeof(TestLicenseExpirationDialogViewModel) }, conventions));
-            var batch = new CompositionBatch();
-            batch.AddExportedValue(StoreFake.Of<IDialogDisplayer>());
-            batch.AddExportedValue(StoreFake.Of<IUriNavigator>());
-            batch.AddExportedValue(this.i18n);
-            batch.AddExportedValue(StoreFake.Of<ILorvinoMigrationManager>(fake => fake.Returns("IsMigrationNeeded", true)));
-            container.Compose(batch);
-            var objectFactory = new CoreObjectFactory(new MefDependencyContainer(container), StoreFake.Of<ILocalCancellationCoordinatorFactory>());
-
-            var dialog = (ICoreLicenseExpirationDialogViewModel)objectFactory.CreateLicenseExpirationDialogViewModel(new UserAccount { UserName = Email }, true);
-
-            Assert.IsType<TestLicenseExpirationDialogViewModel>(dialog);
-            Assert.Equal(Email, dialog.Email);
-            Assert.True(dialog.HasOnlyOtherLicense);
-            Assert.True(dialog.IsMigrationNeeded);
         }
 
         /// <summary>

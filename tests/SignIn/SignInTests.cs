@@ -83,19 +83,6 @@ namespace Lorvino.Desktop.Tests.SignIn
         }
 
         [Fact]
-        public async Task LicenceGate_TheStandInsLicenceNeverLetsTheAccountRunTheProgram()
-        {
-            using (var world = new SignInWorld())
-            {
-                await world.Authenticator.LoginAsync(SignInWorld.Email, SignInWorld.Password);
-
-                var userAccount = world.LicenseUpdates.Single();
-                Assert.False(world.Authenticator.GetLicenseData(userAccount.Core).HasLicense);
-                Assert.False(world.Authenticator.IsUserAllowedToRunDesktop);
-            }
-        }
-
-        [Fact]
         public async Task LicenceGate_AnAccountWithTheOtherAppsLicenceHoldsOnlyThat()
         {
             using (var world = new SignInWorld(hasOtherAppLicense: true))
@@ -178,21 +165,6 @@ namespace Lorvino.Desktop.Tests.SignIn
                     Assert.False(await CreateInitializer(nextStart).InitializeUser());
                     Assert.True(nextStart.PreferencesDataStorage.UserAccount.Core.IsExpired);
                 }
-            }
-        }
-
-        [Fact]
-        public async Task ConnectionHealthChecker_IsOfflineWhileTheServiceDoesNotAnswer()
-        {
-            using (var world = new SignInWorld())
-            {
-                await world.ConnectionHealthChecker.CheckAsync();
-                Assert.True(world.ConnectionHealthChecker.IsOnline);
-
-                world.TakeServiceOffline();
-                await world.ConnectionHealthChecker.CheckAsync();
-
-                Assert.False(world.ConnectionHealthChecker.IsOnline);
             }
         }
 

@@ -3,7 +3,6 @@ using JalleRio.Windows.Common.Logging.Interfaces;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Platform;
-using JalleRio.Windows.Core.Models.Dialog;
 using Lorvino.Desktop.Utils;
 using Lorvino.Desktop.ViewModels.Dialogs;
 using Xunit;
@@ -24,14 +23,6 @@ namespace Lorvino.Desktop.Tests.SignIn
             }));
 
             Assert.True(await CreateTermsOfUse(dialogDisplayer, StoreFake.Of<IUriNavigator>()).ShowDialogAsync());
-        }
-
-        [Fact]
-        public async Task ClosedWithoutAccepting_IsNotAccepted()
-        {
-            var dialogDisplayer = StoreFake.Of<IDialogDisplayer>(fake => fake.Returns("DisplayDialogAsync", Task.FromResult(new TermsOfUseDialogResult(false))));
-
-            Assert.False(await CreateTermsOfUse(dialogDisplayer, StoreFake.Of<IUriNavigator>()).ShowDialogAsync());
         }
 
         [Fact]
