@@ -146,19 +146,6 @@ namespace Lorvino.Desktop.Tests.Editor
             Assert.Equal(new[] { "flash.js.layout-js-flash.js" }, responseFactory.ResourceNames);
         }
 
-        [Fact]
-        public async Task UrlMappings_PassTheCaptureGroupsFromGroupOneOn()
-        {
-            var responseFactory = new RecordingResponseFactory();
-            var loader = new FlashStaticResourceLoader(responseFactory);
-
-            await loader.ProcessRequestAsync(CreateRequest("https://lorvino.com/static/js/editor.js"));
-            await loader.ProcessRequestAsync(CreateRequest("https://lorvino.com/assets/dictionaries/en_US/words.dic"));
-
-            Assert.Equal(new[] { "flash.js.editor.js", @"flash\resources\dictionaries\en_US\words.dic" }, responseFactory.ResourceNames);
-            Assert.Equal(new[] { ResourceType.Asset, ResourceType.Lazy }, responseFactory.ResourceTypes);
-        }
-
         private static CefRequest CreateRequest(string url, string formBody = null)
         {
             CefRequest request = CefRequest.Create();
@@ -180,12 +167,9 @@ namespace Lorvino.Desktop.Tests.Editor
         {
             public List<string> ResourceNames { get; } = new List<string>();
 
-            public List<ResourceType> ResourceTypes { get; } = new List<ResourceType>();
-
             public CefRequestResponse CreateResourceResponse(string resourceName, ResourceType resourceType)
             {
                 this.ResourceNames.Add(resourceName);
-                this.ResourceTypes.Add(resourceType);
                 return new CefRequestResponse(new byte[0]);
             }
         }

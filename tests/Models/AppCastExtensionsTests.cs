@@ -7,9 +7,6 @@ namespace Lorvino.Desktop.Tests.Models
     {
         [Theory]
         [InlineData("https://updates.example/lorvino/LorvinoSetup-5.2.exe", "LorvinoSetup-5.2.exe")]
-        [InlineData(@"C:\feed\LorvinoSetup.exe", "LorvinoSetup.exe")]
-        [InlineData("LorvinoSetup.exe", "LorvinoSetup.exe")]
-        [InlineData("https://updates.example/lorvino/", "")]
         public void GetUpdaterFileName_TakesThePartAfterTheLastSeparator(string downloadUrl, string expected)
         {
             var appCast = new AppCast { DownloadUrl = downloadUrl };

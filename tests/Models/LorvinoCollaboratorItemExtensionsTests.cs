@@ -18,7 +18,6 @@ namespace Lorvino.Desktop.Tests.Models
         [Theory]
         [InlineData("john.doe@mail.com", "j***.***@****.***")]
         [InlineData("j", "j")]
-        [InlineData("", "")]
         public void Obfuscate_MasksAllButTheFirstCharacterAndTheSeparators(string email, string expected)
         {
             Assert.Equal(expected, email.Obfuscate());

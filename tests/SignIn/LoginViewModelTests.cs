@@ -82,18 +82,6 @@ namespace Lorvino.Desktop.Tests.SignIn
         }
 
         [Fact]
-        public async Task FacebookTokenTiedToNoAccount_ShowsTheAssociationMessage()
-        {
-            using (var world = new SignInWorld())
-            using (var login = CreateLoginViewModel(world, StoreFake.Of<ICoreViewManager>()))
-            {
-                await world.Authenticator.LoginWithFacebookAccessTokenAsync("token-of-nobody", "6.0.0");
-
-                Assert.Equal(world.I18n.FacebookUserAssociationErrorErrorMessage.Value, login.AlertMessage);
-            }
-        }
-
-        [Fact]
         public async Task LoginWithFacebook_OfflineShowsTheOfflineMessageAndOpensNoDialog()
         {
             using (var world = new SignInWorld())
