@@ -13,16 +13,6 @@ namespace MahApps.Metro
 
         public Accent(string name, Uri resourceAddress)
         {
-            if (name == null)
-            {
-                throw new ArgumentNullException("name");
-            }
-
-            if (resourceAddress == null)
-            {
-                throw new ArgumentNullException("resourceAddress");
-            }
-
             this.Name = name;
             this.ResourceAddress = resourceAddress;
         }

@@ -25,16 +25,6 @@ namespace MahApps.Metro
         /// </summary>
         public static bool AddAccent(string name, Uri resourceAddress)
         {
-            if (name == null)
-            {
-                throw new ArgumentNullException("name");
-            }
-
-            if (resourceAddress == null)
-            {
-                throw new ArgumentNullException("resourceAddress");
-            }
-
             lock (SyncRoot)
             {
                 if (FindAccent(name) != null)
@@ -52,11 +42,6 @@ namespace MahApps.Metro
         /// </summary>
         public static Accent GetAccent(string accentName)
         {
-            if (accentName == null)
-            {
-                throw new ArgumentNullException("accentName");
-            }
-
             lock (SyncRoot)
             {
                 return FindAccent(accentName);
@@ -68,11 +53,6 @@ namespace MahApps.Metro
         /// </summary>
         public static AppTheme GetAppTheme(string appThemeName)
         {
-            if (appThemeName == null)
-            {
-                throw new ArgumentNullException("appThemeName");
-            }
-
             lock (SyncRoot)
             {
                 return AppThemes.Find(theme => string.Equals(theme.Name, appThemeName, StringComparison.OrdinalIgnoreCase));
@@ -85,21 +65,6 @@ namespace MahApps.Metro
         /// </summary>
         public static void ChangeAppStyle(Application app, Accent newAccent, AppTheme newTheme)
         {
-            if (app == null)
-            {
-                throw new ArgumentNullException("app");
-            }
-
-            if (newAccent == null)
-            {
-                throw new ArgumentNullException("newAccent");
-            }
-
-            if (newTheme == null)
-            {
-                throw new ArgumentNullException("newTheme");
-            }
-
             Collection<ResourceDictionary> merged = app.Resources.MergedDictionaries;
 
             List<Accent> accents;

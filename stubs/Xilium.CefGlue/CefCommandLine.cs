@@ -52,11 +52,6 @@ namespace Xilium.CefGlue
 
         public void AppendSwitch(string name, string value)
         {
-            if (string.IsNullOrEmpty(name))
-            {
-                throw new ArgumentNullException("name");
-            }
-
             this.switches[name] = value ?? string.Empty;
         }
     }

@@ -1,5 +1,4 @@
 // Stand-in for Xilium.CefGlue (the Chromium Embedded Framework binding): no rendering, plain managed objects.
-using System;
 using System.Threading.Tasks;
 
 namespace Xilium.CefGlue
@@ -26,11 +25,6 @@ namespace Xilium.CefGlue
         /// </summary>
         public Task<byte[]> LoadResourceAsync(CefBrowser browser, CefFrame frame, CefRequest request, CefResponse response)
         {
-            if (request == null)
-            {
-                throw new ArgumentNullException("request");
-            }
-
             CefResourceHandler resourceHandler = this.GetResourceHandler(browser, frame, request);
             if (resourceHandler == null)
             {

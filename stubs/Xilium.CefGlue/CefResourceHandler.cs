@@ -44,16 +44,6 @@ namespace Xilium.CefGlue
         /// </summary>
         public async Task<byte[]> LoadAsync(CefRequest request, CefResponse response)
         {
-            if (request == null)
-            {
-                throw new ArgumentNullException("request");
-            }
-
-            if (response == null)
-            {
-                throw new ArgumentNullException("response");
-            }
-
             if (!await this.WaitForCallbackAsync(callback => this.ProcessRequest(request, callback)))
             {
                 this.Cancel();

@@ -34,11 +34,6 @@ namespace Xilium.CefGlue
         /// </summary>
         public static int ExecuteProcess(CefMainArgs args, CefApp application, IntPtr windowsSandboxInfo)
         {
-            if (args == null)
-            {
-                throw new ArgumentNullException("args");
-            }
-
             LoadIfNeeded();
 
             CefCommandLine processCommandLine = new CefCommandLine(args.Args);
@@ -52,16 +47,6 @@ namespace Xilium.CefGlue
 
         public static void Initialize(CefMainArgs args, CefSettings settings, CefApp application, IntPtr windowsSandboxInfo)
         {
-            if (args == null)
-            {
-                throw new ArgumentNullException("args");
-            }
-
-            if (settings == null)
-            {
-                throw new ArgumentNullException("settings");
-            }
-
             LoadIfNeeded();
 
             lock (SyncRoot)

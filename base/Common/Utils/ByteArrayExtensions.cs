@@ -13,11 +13,6 @@ namespace JalleRio.Windows.Common.Utils
         /// </summary>
         public static byte[] ChangeEndianness(this byte[] bytes)
         {
-            if (bytes == null)
-            {
-                throw new ArgumentNullException(nameof(bytes));
-            }
-
             var result = (byte[])bytes.Clone();
             Array.Reverse(result);
             return result;

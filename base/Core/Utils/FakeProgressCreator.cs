@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.ViewModels.Interfaces.LorvinoStatus;
@@ -11,7 +10,7 @@ namespace JalleRio.Windows.Core.Utils
 
         public FakeProgressCreator(ISchedulerHelper schedulerHelper)
         {
-            this.schedulerHelper = schedulerHelper ?? throw new ArgumentNullException(nameof(schedulerHelper));
+            this.schedulerHelper = schedulerHelper;
         }
 
         public IFakeProgress Create(ILorvinoStatusViewModel statusViewModel, int maximumPercentage, int percentagePerStep)

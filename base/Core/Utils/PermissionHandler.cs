@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
@@ -16,7 +15,7 @@ namespace JalleRio.Windows.Core.Utils
 
         public PermissionHandler(IPreferencesDataStorage preferencesDataStorage)
         {
-            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
+            this.preferencesDataStorage = preferencesDataStorage;
         }
 
         public bool CanEdit(LorvinoDescriptor lorvinoDescriptor)

@@ -49,16 +49,16 @@ namespace JalleRio.Windows.Core.Utils
                                     IFolderStore folderStore, IServiceTokenStore serviceTokenStore, IConnectionHealthChecker connectionHealthChecker,
                                     ISchedulerHelper schedulerHelper, ISingleExecutor loginExecutor)
         {
-            this.userService = userService ?? throw new ArgumentNullException(nameof(userService));
-            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
-            this.loginLoggingHelper = loginLoggingHelper ?? throw new ArgumentNullException(nameof(loginLoggingHelper));
-            this.csrfTokenProvider = csrfTokenProvider ?? throw new ArgumentNullException(nameof(csrfTokenProvider));
-            this.environmentInfoProvider = environmentInfoProvider ?? throw new ArgumentNullException(nameof(environmentInfoProvider));
-            this.globalCancellationCoordinator = globalCancellationCoordinator ?? throw new ArgumentNullException(nameof(globalCancellationCoordinator));
-            this.serviceTokenStore = serviceTokenStore ?? throw new ArgumentNullException(nameof(serviceTokenStore));
-            this.connectionHealthChecker = connectionHealthChecker ?? throw new ArgumentNullException(nameof(connectionHealthChecker));
-            this.schedulerHelper = schedulerHelper ?? throw new ArgumentNullException(nameof(schedulerHelper));
-            this.loginExecutor = loginExecutor ?? throw new ArgumentNullException(nameof(loginExecutor));
+            this.userService = userService;
+            this.preferencesDataStorage = preferencesDataStorage;
+            this.loginLoggingHelper = loginLoggingHelper;
+            this.csrfTokenProvider = csrfTokenProvider;
+            this.environmentInfoProvider = environmentInfoProvider;
+            this.globalCancellationCoordinator = globalCancellationCoordinator;
+            this.serviceTokenStore = serviceTokenStore;
+            this.connectionHealthChecker = connectionHealthChecker;
+            this.schedulerHelper = schedulerHelper;
+            this.loginExecutor = loginExecutor;
 
             this.authenticationResultStream = new Subject<AuthenticationResult>();
             this.loginStateChanged = new Subject<bool>();

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
@@ -17,14 +16,7 @@ namespace JalleRio.Windows.Core.ViewModels
         /// </summary>
         public Task ShowViewModel(TPage page)
         {
-            IConductorItemViewModel viewModel;
-            var viewModels = GetViewModels();
-            if (viewModels == null || !viewModels.TryGetValue(page, out viewModel) || viewModel == null)
-            {
-                throw new ArgumentException(string.Format("{0} has no view model for the page {1}.", GetType().Name, page), nameof(page));
-            }
-
-            return ActivateItemAsync(viewModel, CancellationToken.None);
+            return ActivateItemAsync(GetViewModels()[page], CancellationToken.None);
         }
 
         /// <summary>

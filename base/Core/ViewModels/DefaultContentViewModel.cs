@@ -31,13 +31,13 @@ namespace JalleRio.Windows.Core.ViewModels
                                        ILocalLorvinoCountDisplayer localLorvinoCountDisplayer,
                                        ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer)
         {
-            this.lorvinoStore = lorvinoStore ?? throw new ArgumentNullException(nameof(lorvinoStore));
-            LorvinoListViewModel = lorvinoListViewModel ?? throw new ArgumentNullException(nameof(lorvinoListViewModel));
-            HeaderViewModel = headerViewModel ?? throw new ArgumentNullException(nameof(headerViewModel));
-            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
-            this.lorvinoCountDisplayer = lorvinoCountDisplayer ?? throw new ArgumentNullException(nameof(lorvinoCountDisplayer));
-            this.localLorvinoCountDisplayer = localLorvinoCountDisplayer ?? throw new ArgumentNullException(nameof(localLorvinoCountDisplayer));
-            this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer ?? throw new ArgumentNullException(nameof(syncedLorvinoCountDisplayer));
+            this.lorvinoStore = lorvinoStore;
+            LorvinoListViewModel = lorvinoListViewModel;
+            HeaderViewModel = headerViewModel;
+            this.preferencesDataStorage = preferencesDataStorage;
+            this.lorvinoCountDisplayer = lorvinoCountDisplayer;
+            this.localLorvinoCountDisplayer = localLorvinoCountDisplayer;
+            this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
         }
 
         public LorvinoListHeaderViewModel HeaderViewModel { get; }

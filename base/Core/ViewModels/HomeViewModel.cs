@@ -50,17 +50,12 @@ namespace JalleRio.Windows.Core.ViewModels
                                 ISyncManager syncManager,
                                 IProductCapabilities productCapabilities)
         {
-            this.defaultContentViewModel = defaultContentViewModel ?? throw new ArgumentNullException(nameof(defaultContentViewModel));
-            this.settingsViewModel = settingsViewModel ?? throw new ArgumentNullException(nameof(settingsViewModel));
-            this.lorvinoFilterProvider = lorvinoFilterProvider ?? throw new ArgumentNullException(nameof(lorvinoFilterProvider));
-            this.searchTextProvider = searchTextProvider ?? throw new ArgumentNullException(nameof(searchTextProvider));
-            this.syncManager = syncManager ?? throw new ArgumentNullException(nameof(syncManager));
-            Filters = lorvinoFilterListViewModel ?? throw new ArgumentNullException(nameof(lorvinoFilterListViewModel));
-            if (userAuthenticator == null)
-            {
-                throw new ArgumentNullException(nameof(userAuthenticator));
-            }
-
+            this.defaultContentViewModel = defaultContentViewModel;
+            this.settingsViewModel = settingsViewModel;
+            this.lorvinoFilterProvider = lorvinoFilterProvider;
+            this.searchTextProvider = searchTextProvider;
+            this.syncManager = syncManager;
+            Filters = lorvinoFilterListViewModel;
             this.viewModels = new Dictionary<HomePages, IConductorItemViewModel>
             {
                 { HomePages.DefaultContentPage, defaultContentViewModel },

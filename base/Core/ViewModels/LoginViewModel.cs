@@ -35,10 +35,10 @@ namespace JalleRio.Windows.Core.ViewModels
         protected LoginViewModel(ILoginLoggingHelper loginLoggingHelper, IConnectionHealthChecker connectionHealthChecker, IUriNavigator uriNavigator,
                                  IUserAuthenticator userAuthenticator, IProductCapabilities productCapabilities, I18n i18n)
         {
-            this.loginLoggingHelper = loginLoggingHelper ?? throw new ArgumentNullException(nameof(loginLoggingHelper));
-            this.connectionHealthChecker = connectionHealthChecker ?? throw new ArgumentNullException(nameof(connectionHealthChecker));
-            this.userAuthenticator = userAuthenticator ?? throw new ArgumentNullException(nameof(userAuthenticator));
-            this.i18n = i18n ?? throw new ArgumentNullException(nameof(i18n));
+            this.loginLoggingHelper = loginLoggingHelper;
+            this.connectionHealthChecker = connectionHealthChecker;
+            this.userAuthenticator = userAuthenticator;
+            this.i18n = i18n;
         }
 
         /// <summary>

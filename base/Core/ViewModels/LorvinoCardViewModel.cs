@@ -77,18 +77,13 @@ namespace JalleRio.Windows.Core.ViewModels
                                        ILocalCancellationCoordinator cancellationCoordinatorForExit,
                                        IProductCapabilities productCapabilities)
         {
-            LorvinoDescriptor = lorvinoDescriptor ?? throw new ArgumentNullException(nameof(lorvinoDescriptor));
-            this.lorvinoThumbnailLoader = lorvinoThumbnailLoader ?? throw new ArgumentNullException(nameof(lorvinoThumbnailLoader));
-            this.permissionHandler = permissionHandler ?? throw new ArgumentNullException(nameof(permissionHandler));
-            this.customIntervalFormatter = customIntervalFormatter ?? throw new ArgumentNullException(nameof(customIntervalFormatter));
-            this.childWindowStatusMonitor = childWindowStatusMonitor ?? throw new ArgumentNullException(nameof(childWindowStatusMonitor));
-            this.folderStore = folderStore ?? throw new ArgumentNullException(nameof(folderStore));
+            LorvinoDescriptor = lorvinoDescriptor;
+            this.lorvinoThumbnailLoader = lorvinoThumbnailLoader;
+            this.permissionHandler = permissionHandler;
+            this.customIntervalFormatter = customIntervalFormatter;
+            this.childWindowStatusMonitor = childWindowStatusMonitor;
+            this.folderStore = folderStore;
             this.i18n = i18n;
-            if (schedulerHelper == null)
-            {
-                throw new ArgumentNullException(nameof(schedulerHelper));
-            }
-
             this.thumbnail = this.lorvinoThumbnailLoader.GetThumbnailUri(lorvinoDescriptor);
 
             PropertyChangedEventHandler descriptorChanged = (sender, e) => HandleLorvinoDescriptorChanged(e.PropertyName);

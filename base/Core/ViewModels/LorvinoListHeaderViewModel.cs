@@ -21,9 +21,9 @@ namespace JalleRio.Windows.Core.ViewModels
 
         public LorvinoListHeaderViewModel(ISearchTextProvider searchTextProvider, INewLorvinoCreator newLorvinoCreator, ILorvinoCountDisplayer lorvinoCountDisplayer)
         {
-            this.searchTextProvider = searchTextProvider ?? throw new ArgumentNullException(nameof(searchTextProvider));
-            this.newLorvinoCreator = newLorvinoCreator ?? throw new ArgumentNullException(nameof(newLorvinoCreator));
-            LorvinoCountDisplayer = lorvinoCountDisplayer ?? throw new ArgumentNullException(nameof(lorvinoCountDisplayer));
+            this.searchTextProvider = searchTextProvider;
+            this.newLorvinoCreator = newLorvinoCreator;
+            LorvinoCountDisplayer = lorvinoCountDisplayer;
 
             this.searchTextProvider.SearchTextChanged.Subscribe(_ => NotifyOfPropertyChange(() => SearchText));
         }

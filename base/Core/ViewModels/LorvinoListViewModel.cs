@@ -37,11 +37,11 @@ namespace JalleRio.Windows.Core.ViewModels
                                     IPreferencesDataStorage preferencesDataStorage,
                                     I18n i18n)
         {
-            this.objectFactory = objectFactory ?? throw new ArgumentNullException(nameof(objectFactory));
-            this.lorvinoFilterProvider = lorvinoFilterProvider ?? throw new ArgumentNullException(nameof(lorvinoFilterProvider));
-            this.searchTextProvider = searchTextProvider ?? throw new ArgumentNullException(nameof(searchTextProvider));
-            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
-            this.i18n = i18n ?? throw new ArgumentNullException(nameof(i18n));
+            this.objectFactory = objectFactory;
+            this.lorvinoFilterProvider = lorvinoFilterProvider;
+            this.searchTextProvider = searchTextProvider;
+            this.preferencesDataStorage = preferencesDataStorage;
+            this.i18n = i18n;
             LorvinoThumbnailItems = new BindableCollection<ILorvinoCardViewModel>();
 
             this.lorvinoFilterProvider.CurrentFilterChanged.Subscribe(_ => RefreshShownCards());
@@ -87,11 +87,6 @@ namespace JalleRio.Windows.Core.ViewModels
 
         public ILorvinoCardViewModel InsertLorvinoDescriptorToBeginning(LorvinoDescriptor lorvinoDescriptor)
         {
-            if (lorvinoDescriptor == null)
-            {
-                throw new ArgumentNullException(nameof(lorvinoDescriptor));
-            }
-
             ILorvinoCardViewModel lorvinoCard;
             lock (this.cardsLock)
             {

@@ -63,20 +63,20 @@ namespace JalleRio.Windows.Core.ViewModels
                                      ISchedulerHelper schedulerHelper,
                                      IObjectFactory objectFactory)
         {
-            this.splashScreenViewModel = splashScreenViewModel ?? throw new ArgumentNullException(nameof(splashScreenViewModel));
-            this.startViewModel = startViewModel ?? throw new ArgumentNullException(nameof(startViewModel));
-            this.fileManager = fileManager ?? throw new ArgumentNullException(nameof(fileManager));
-            this.applicationInitializer = applicationInitializer ?? throw new ArgumentNullException(nameof(applicationInitializer));
-            this.userAuthenticator = userAuthenticator ?? throw new ArgumentNullException(nameof(userAuthenticator));
-            this.viewManager = viewManager ?? throw new ArgumentNullException(nameof(viewManager));
-            this.globalCancellationCoordinator = globalCancellationCoordinator ?? throw new ArgumentNullException(nameof(globalCancellationCoordinator));
-            this.homeViewModel = homeViewModel ?? throw new ArgumentNullException(nameof(homeViewModel));
-            this.autoUpdateManager = autoUpdateManager ?? throw new ArgumentNullException(nameof(autoUpdateManager));
-            this.DialogStack = dialogStackViewModel ?? throw new ArgumentNullException(nameof(dialogStackViewModel));
-            this.structuredLogging = structuredLogging ?? throw new ArgumentNullException(nameof(structuredLogging));
-            this.schedulerHelper = schedulerHelper ?? throw new ArgumentNullException(nameof(schedulerHelper));
-            this.objectFactory = objectFactory ?? throw new ArgumentNullException(nameof(objectFactory));
-            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
+            this.splashScreenViewModel = splashScreenViewModel;
+            this.startViewModel = startViewModel;
+            this.fileManager = fileManager;
+            this.applicationInitializer = applicationInitializer;
+            this.userAuthenticator = userAuthenticator;
+            this.viewManager = viewManager;
+            this.globalCancellationCoordinator = globalCancellationCoordinator;
+            this.homeViewModel = homeViewModel;
+            this.autoUpdateManager = autoUpdateManager;
+            this.DialogStack = dialogStackViewModel;
+            this.structuredLogging = structuredLogging;
+            this.schedulerHelper = schedulerHelper;
+            this.objectFactory = objectFactory;
+            this.preferencesDataStorage = preferencesDataStorage;
             this.subscriptions = new CompositeDisposable();
         }
 

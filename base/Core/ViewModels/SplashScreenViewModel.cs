@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
@@ -11,16 +10,6 @@ namespace JalleRio.Windows.Core.ViewModels
     {
         protected SplashScreenViewModel(IDialogStackViewModel dialogStackViewModel, IDialogDisplayer dialogDisplayer)
         {
-            if (dialogStackViewModel == null)
-            {
-                throw new ArgumentNullException(nameof(dialogStackViewModel));
-            }
-
-            if (dialogDisplayer == null)
-            {
-                throw new ArgumentNullException(nameof(dialogDisplayer));
-            }
-
             this.DialogStack = dialogStackViewModel;
             this.DialogDisplayer = dialogDisplayer;
         }

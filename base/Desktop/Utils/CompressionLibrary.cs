@@ -15,11 +15,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public string CompressWithZlibAndConvertToBase64(string content)
         {
-            if (content == null)
-            {
-                throw new ArgumentNullException(nameof(content));
-            }
-
             using (var output = new MemoryStream())
             {
                 using (var zlibStream = new ZLibStream(output, CompressionLevel.Optimal, true))
@@ -34,11 +29,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public string DecompressWithZlib(byte[] compressedData)
         {
-            if (compressedData == null)
-            {
-                throw new ArgumentNullException(nameof(compressedData));
-            }
-
             if (compressedData.Length == 0)
             {
                 return string.Empty;

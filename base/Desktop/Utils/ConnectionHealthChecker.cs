@@ -25,8 +25,8 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public ConnectionHealthChecker(IHealthCheckService healthCheckService, ISchedulerHelper schedulerHelper)
         {
-            this.healthCheckService = healthCheckService ?? throw new ArgumentNullException(nameof(healthCheckService));
-            this.schedulerHelper = schedulerHelper ?? throw new ArgumentNullException(nameof(schedulerHelper));
+            this.healthCheckService = healthCheckService;
+            this.schedulerHelper = schedulerHelper;
             this.status = new BehaviorSubject<bool>(true);
         }
 

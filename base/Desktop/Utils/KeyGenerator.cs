@@ -35,11 +35,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         private static string GenerateRandomString(string characters, int length)
         {
-            if (length < 0)
-            {
-                throw new ArgumentOutOfRangeException(nameof(length));
-            }
-
             var result = new char[length];
             for (int i = 0; i < length; i++)
             {

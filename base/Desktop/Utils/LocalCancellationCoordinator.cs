@@ -27,11 +27,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public async Task ExecuteUntilCompletionOrCancellationAsync(Func<CancellationToken, Task> action)
         {
-            if (action == null)
-            {
-                throw new ArgumentNullException(nameof(action));
-            }
-
             CancellationToken token = this.Token;
             if (token.IsCancellationRequested)
             {

@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel.Composition;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Utils;
@@ -15,16 +14,7 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public LocalCancellationCoordinatorFactory(IGlobalCancellationCoordinator globalCancellationCoordinator)
         {
-            if (globalCancellationCoordinator == null)
-            {
-                throw new ArgumentNullException(nameof(globalCancellationCoordinator));
-            }
-
-            this.globalCancellationCoordinator = globalCancellationCoordinator as GlobalCancellationCoordinator;
-            if (this.globalCancellationCoordinator == null)
-            {
-                throw new ArgumentException("The global cancellation coordinator must derive from GlobalCancellationCoordinator.", nameof(globalCancellationCoordinator));
-            }
+            this.globalCancellationCoordinator = (GlobalCancellationCoordinator)globalCancellationCoordinator;
         }
 
         public ILocalCancellationCoordinator GetLocalCancellationCoordinator(CancellationReason reason)

@@ -24,11 +24,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public PreferencesStorage(IStorageIdentifierProvider storageIdentifierProvider)
         {
-            if (storageIdentifierProvider == null)
-            {
-                throw new ArgumentNullException(nameof(storageIdentifierProvider));
-            }
-
             string folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), storageIdentifierProvider.RootFolderName);
             this.filePath = Path.Combine(folder, FileName);
         }

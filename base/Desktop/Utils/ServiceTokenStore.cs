@@ -1,4 +1,3 @@
-using System;
 using System.ComponentModel.Composition;
 using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Platform;
@@ -16,7 +15,7 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public ServiceTokenStore(IPreferencesStorage preferencesStorage)
         {
-            this.preferencesStorage = preferencesStorage ?? throw new ArgumentNullException(nameof(preferencesStorage));
+            this.preferencesStorage = preferencesStorage;
         }
 
         public string SessionToken

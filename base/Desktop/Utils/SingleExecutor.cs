@@ -16,11 +16,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public async Task ExecuteAsync(Func<Task> operation)
         {
-            if (operation == null)
-            {
-                throw new ArgumentNullException(nameof(operation));
-            }
-
             await this.gate.WaitAsync();
             try
             {
@@ -34,11 +29,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public async Task<T> ExecuteAsync<T>(Func<Task<T>> operation)
         {
-            if (operation == null)
-            {
-                throw new ArgumentNullException(nameof(operation));
-            }
-
             await this.gate.WaitAsync();
             try
             {

@@ -13,11 +13,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public TemporaryDirectory(string parentFolderPath)
         {
-            if (string.IsNullOrEmpty(parentFolderPath))
-            {
-                throw new ArgumentNullException(nameof(parentFolderPath));
-            }
-
             this.Path = System.IO.Path.Combine(parentFolderPath, Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(this.Path);
         }

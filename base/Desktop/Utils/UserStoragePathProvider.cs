@@ -22,27 +22,7 @@ namespace JalleRio.Windows.Desktop.Utils
         protected UserStoragePathProvider(IPreferencesDataStorage preferencesDataStorage, IStorageIdentifierProvider storageIdentifierProvider,
                                           IFileManager fileManager, IRegistryStorage registryStorage, IStructuredLogging structuredLogging)
         {
-            if (storageIdentifierProvider == null)
-            {
-                throw new ArgumentNullException(nameof(storageIdentifierProvider));
-            }
-
-            if (fileManager == null)
-            {
-                throw new ArgumentNullException(nameof(fileManager));
-            }
-
-            if (registryStorage == null)
-            {
-                throw new ArgumentNullException(nameof(registryStorage));
-            }
-
-            if (structuredLogging == null)
-            {
-                throw new ArgumentNullException(nameof(structuredLogging));
-            }
-
-            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
+            this.preferencesDataStorage = preferencesDataStorage;
 
             string defaultStorageRoot = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), storageIdentifierProvider.RootFolderName);
             string registryStorageRoot = registryStorage.GetValue(StorageRootRegistryValue);
@@ -72,11 +52,6 @@ namespace JalleRio.Windows.Desktop.Utils
 
         public virtual string GetLorvinoFilesRootPath(Lid lid)
         {
-            if (lid == null)
-            {
-                throw new ArgumentNullException(nameof(lid));
-            }
-
             return Path.Combine(GetLorvinosRootPath(), lid.Value);
         }
 

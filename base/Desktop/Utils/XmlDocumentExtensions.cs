@@ -1,4 +1,3 @@
-using System;
 using System.Text;
 using System.Xml;
 
@@ -15,11 +14,6 @@ namespace JalleRio.Windows.Desktop.Utils
         /// </summary>
         public static void LoadNormalizedXmlContent(this XmlDocument xmlDocument, string xmlContent)
         {
-            if (xmlContent == null)
-            {
-                throw new ArgumentNullException(nameof(xmlContent));
-            }
-
             xmlDocument.LoadXml(Normalize(xmlContent));
         }
 

@@ -1,5 +1,3 @@
-using System;
-
 namespace JalleRio.Windows.Core.Models.Lorvino
 {
     /// <summary>
@@ -9,11 +7,6 @@ namespace JalleRio.Windows.Core.Models.Lorvino
     {
         public LorvinoFolder(string fid, string name)
         {
-            if (string.IsNullOrEmpty(fid))
-            {
-                throw new ArgumentException("A folder needs an id.", nameof(fid));
-            }
-
             Fid = fid;
             Name = name ?? string.Empty;
         }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
@@ -35,10 +34,10 @@ namespace JalleRio.Windows.Core.Utils.IO
         protected LorvinoFileExporter(IViewManager viewManager, IUriNavigator uriNavigator, ILorvinoStatusViewModelGetter<IExportStatusViewModel, Lid> exportStatusViewModelGetter,
                                       I18n i18n, IExportLoggingHelper exportLoggingHelper, ISchedulerHelper schedulerHelper, IFakeProgressCreator fakeProgressCreator)
         {
-            this.viewManager = viewManager ?? throw new ArgumentNullException(nameof(viewManager));
-            this.exportStatusViewModelGetter = exportStatusViewModelGetter ?? throw new ArgumentNullException(nameof(exportStatusViewModelGetter));
-            this.exportLoggingHelper = exportLoggingHelper ?? throw new ArgumentNullException(nameof(exportLoggingHelper));
-            this.fakeProgressCreator = fakeProgressCreator ?? throw new ArgumentNullException(nameof(fakeProgressCreator));
+            this.viewManager = viewManager;
+            this.exportStatusViewModelGetter = exportStatusViewModelGetter;
+            this.exportLoggingHelper = exportLoggingHelper;
+            this.fakeProgressCreator = fakeProgressCreator;
         }
 
         public abstract ExportType ExportType { get; }

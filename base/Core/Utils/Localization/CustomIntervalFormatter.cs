@@ -17,8 +17,8 @@ namespace JalleRio.Windows.Core.Utils.Localization
 
         public CustomIntervalFormatter(I18n i18n, ILocalizationManager localizationManager)
         {
-            this.i18n = i18n ?? throw new ArgumentNullException(nameof(i18n));
-            this.localizationManager = localizationManager ?? throw new ArgumentNullException(nameof(localizationManager));
+            this.i18n = i18n;
+            this.localizationManager = localizationManager;
         }
 
         public string GetCustomTranslatedIntervalText(DateTime utcTime)

@@ -24,7 +24,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public FolderStore(IKeyGenerator keyGenerator)
         {
-            this.keyGenerator = keyGenerator ?? throw new ArgumentNullException(nameof(keyGenerator));
+            this.keyGenerator = keyGenerator;
         }
 
         public IReadOnlyList<LorvinoFolder> Folders

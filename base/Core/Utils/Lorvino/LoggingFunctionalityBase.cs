@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Common.Logging.Interfaces;
 
 namespace JalleRio.Windows.Core.Utils.Lorvino
@@ -11,10 +10,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
     {
         protected LoggingFunctionalityBase(IStructuredLogging structuredLogging)
         {
-            if (structuredLogging == null)
-            {
-                throw new ArgumentNullException(nameof(structuredLogging));
-            }
         }
     }
 }

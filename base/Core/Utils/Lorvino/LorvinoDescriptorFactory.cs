@@ -16,8 +16,8 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public LorvinoDescriptorFactory(IPreferencesDataStorage preferencesDataStorage, IDefaultLorvinoTitleProvider defaultLorvinoTitleProvider)
         {
-            this.preferencesDataStorage = preferencesDataStorage ?? throw new ArgumentNullException(nameof(preferencesDataStorage));
-            this.defaultLorvinoTitleProvider = defaultLorvinoTitleProvider ?? throw new ArgumentNullException(nameof(defaultLorvinoTitleProvider));
+            this.preferencesDataStorage = preferencesDataStorage;
+            this.defaultLorvinoTitleProvider = defaultLorvinoTitleProvider;
         }
 
         public LorvinoDescriptor CreateLocal(Lid lid)
@@ -37,11 +37,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         /// </summary>
         public LorvinoDescriptor CreateEmpty(Lid lid)
         {
-            if (lid == null)
-            {
-                throw new ArgumentNullException(nameof(lid));
-            }
-
             var userAccount = this.preferencesDataStorage.UserAccount;
             return new LorvinoDescriptor
             {

@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Lorvino;
@@ -14,7 +13,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public LorvinoDescriptorFilter(ILorvinoStore lorvinoStore)
         {
-            this.lorvinoStore = lorvinoStore ?? throw new ArgumentNullException(nameof(lorvinoStore));
+            this.lorvinoStore = lorvinoStore;
         }
 
         public LorvinoDescriptor GetLorvinoDescriptorByLid(Lid lid)

@@ -24,11 +24,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public LorvinoFilterProvider(IAppDependentI18n appDependentI18n)
         {
-            if (appDependentI18n == null)
-            {
-                throw new ArgumentNullException(nameof(appDependentI18n));
-            }
-
             this.allPrezisFilter = new LorvinoFilterViewModel(appDependentI18n.I18n.AllPrezis, LorvinoFilterType.All, LorvinoListView.LocalAndNonDeletedSyncedPrezis);
             this.localPrezisFilter = new LorvinoFilterViewModel(appDependentI18n.I18n.LocalPrezis, LorvinoFilterType.All, LorvinoListView.LocalPrezis);
             this.syncedPrezisFilter = new LorvinoFilterViewModel(appDependentI18n.SyncedPrezisFilterName, LorvinoFilterType.All, LorvinoListView.SyncedPrezis);

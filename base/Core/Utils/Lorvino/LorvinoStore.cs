@@ -49,13 +49,13 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
                                IRobustFileManager robustFileManager,
                                ILorvinoDescriptorFactory lorvinoDescriptorFactory)
         {
-            this.fileManager = fileManager ?? throw new ArgumentNullException(nameof(fileManager));
-            this.serializationHelper = serializationHelper ?? throw new ArgumentNullException(nameof(serializationHelper));
-            this.userStoragePathProvider = userStoragePathProvider ?? throw new ArgumentNullException(nameof(userStoragePathProvider));
-            this.thumbnailImageCache = thumbnailImageCache ?? throw new ArgumentNullException(nameof(thumbnailImageCache));
-            this.structuredLogging = structuredLogging ?? throw new ArgumentNullException(nameof(structuredLogging));
-            this.keyGenerator = keyGenerator ?? throw new ArgumentNullException(nameof(keyGenerator));
-            this.robustFileManager = robustFileManager ?? throw new ArgumentNullException(nameof(robustFileManager));
+            this.fileManager = fileManager;
+            this.serializationHelper = serializationHelper;
+            this.userStoragePathProvider = userStoragePathProvider;
+            this.thumbnailImageCache = thumbnailImageCache;
+            this.structuredLogging = structuredLogging;
+            this.keyGenerator = keyGenerator;
+            this.robustFileManager = robustFileManager;
         }
 
         public IReadOnlyList<LorvinoDescriptor> LorvinoDescriptors
@@ -146,11 +146,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public async Task<bool> AddAndSaveLorvinoDescriptorAsync(LorvinoDescriptor lorvinoDescriptor)
         {
-            if (lorvinoDescriptor?.Lid == null)
-            {
-                throw new ArgumentException("The descriptor has no Lid.", nameof(lorvinoDescriptor));
-            }
-
             lock (this.descriptorsLock)
             {
                 this.lorvinoDescriptors[lorvinoDescriptor.Lid] = lorvinoDescriptor;
@@ -161,11 +156,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public async Task<bool> SaveLorvinoDescriptorAsync(LorvinoDescriptor lorvinoDescriptor)
         {
-            if (lorvinoDescriptor?.Lid == null)
-            {
-                throw new ArgumentException("The descriptor has no Lid.", nameof(lorvinoDescriptor));
-            }
-
             var lorvinoDescriptorJson = this.serializationHelper.Serialize(lorvinoDescriptor);
             if (lorvinoDescriptorJson == null)
             {
@@ -220,11 +210,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         /// </summary>
         public Task<bool> RemoveLorvinoAsync(Lid lid)
         {
-            if (lid == null)
-            {
-                throw new ArgumentNullException(nameof(lid));
-            }
-
             lock (this.descriptorsLock)
             {
                 this.lorvinoDescriptors.Remove(lid);

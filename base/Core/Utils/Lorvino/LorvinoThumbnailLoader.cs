@@ -13,7 +13,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public LorvinoThumbnailLoader(IThumbnailImageCache thumbnailImageCache)
         {
-            this.thumbnailImageCache = thumbnailImageCache ?? throw new ArgumentNullException(nameof(thumbnailImageCache));
+            this.thumbnailImageCache = thumbnailImageCache;
         }
 
         public Uri GetThumbnailUri(LorvinoDescriptor lorvinoDescriptor)

@@ -23,10 +23,10 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         protected NewLorvinoCreatorBase(ILorvinoStore lorvinoStore, ILorvinoListViewModel lorvinoListViewModel, ISchedulerHelper schedulerHelper, IStructuredLogging structuredLogging)
         {
-            this.lorvinoStore = lorvinoStore ?? throw new ArgumentNullException(nameof(lorvinoStore));
-            this.lorvinoListViewModel = lorvinoListViewModel ?? throw new ArgumentNullException(nameof(lorvinoListViewModel));
-            this.schedulerHelper = schedulerHelper ?? throw new ArgumentNullException(nameof(schedulerHelper));
-            this.structuredLogging = structuredLogging ?? throw new ArgumentNullException(nameof(structuredLogging));
+            this.lorvinoStore = lorvinoStore;
+            this.lorvinoListViewModel = lorvinoListViewModel;
+            this.schedulerHelper = schedulerHelper;
+            this.structuredLogging = structuredLogging;
         }
 
         public abstract Task CreateNewLorvinoAsync();
@@ -37,11 +37,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         /// </summary>
         public virtual void SetEditorClosingAndSavingBehaviour(LorvinoDescriptor lorvinoDescriptor)
         {
-            if (lorvinoDescriptor == null)
-            {
-                throw new ArgumentNullException(nameof(lorvinoDescriptor));
-            }
-
             lorvinoDescriptor.LorvinoState.SaveStateStream
                 .Where(saveState => saveState == LorvinoSaveState.Saved)
                 .ObserveOn(this.schedulerHelper.UIScheduler)

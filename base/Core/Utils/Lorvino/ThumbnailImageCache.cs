@@ -26,8 +26,8 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         public ThumbnailImageCache(IFileManager fileManager, IUserStoragePathProvider userStoragePathProvider)
         {
-            this.fileManager = fileManager ?? throw new ArgumentNullException(nameof(fileManager));
-            this.userStoragePathProvider = userStoragePathProvider ?? throw new ArgumentNullException(nameof(userStoragePathProvider));
+            this.fileManager = fileManager;
+            this.userStoragePathProvider = userStoragePathProvider;
         }
 
         public string GetNewThumbnailCacheFilePath(Lid lid)
@@ -79,11 +79,6 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
 
         private string GetThumbnailFolder(Lid lid)
         {
-            if (lid == null)
-            {
-                throw new ArgumentNullException(nameof(lid));
-            }
-
             return Path.Combine(this.userStoragePathProvider.GetCachePath(), ThumbnailsFolderName, lid.Value);
         }
 

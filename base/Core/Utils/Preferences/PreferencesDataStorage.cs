@@ -20,8 +20,8 @@ namespace JalleRio.Windows.Core.Utils.Preferences
 
         protected PreferencesDataStorage(IPreferencesStorage preferencesStorage, IRegistryStorage registryStorage)
         {
-            this.preferencesStorage = preferencesStorage ?? throw new ArgumentNullException(nameof(preferencesStorage));
-            this.registryStorage = registryStorage ?? throw new ArgumentNullException(nameof(registryStorage));
+            this.preferencesStorage = preferencesStorage;
+            this.registryStorage = registryStorage;
             this.userAccountChanges = new Subject<UserAccount>();
         }
 

@@ -26,10 +26,6 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
 
         protected CommonDialogViewModel(ILocalizableViewModelHelper localizableViewModelHelper)
         {
-            if (localizableViewModelHelper == null)
-            {
-                throw new ArgumentNullException(nameof(localizableViewModelHelper));
-            }
         }
 
         /// <summary>

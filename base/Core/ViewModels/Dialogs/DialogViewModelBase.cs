@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Models.Dialog;
 using JalleRio.Windows.Core.Models.Platform;
@@ -17,11 +16,6 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
 
         protected DialogViewModelBase(ILocalizableViewModelHelper localizableViewModelHelper)
         {
-            if (localizableViewModelHelper == null)
-            {
-                throw new ArgumentNullException(nameof(localizableViewModelHelper));
-            }
-
             // The dialog shows its own title; the window gets none rather than the type's name.
             DisplayName = string.Empty;
         }

@@ -1,4 +1,3 @@
-using System;
 using System.Threading.Tasks;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Platform;
@@ -23,8 +22,8 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
 
         protected LicenseExpirationDialogViewModel(IDialogDisplayer dialogDisplayer, I18n i18n)
         {
-            this.dialogDisplayer = dialogDisplayer ?? throw new ArgumentNullException(nameof(dialogDisplayer));
-            this.i18n = i18n ?? throw new ArgumentNullException(nameof(i18n));
+            this.dialogDisplayer = dialogDisplayer;
+            this.i18n = i18n;
         }
 
         public string Email

@@ -23,10 +23,10 @@ namespace JalleRio.Windows.Core.ViewModels.Dialogs
 
         protected TermsOfUseViewModel(IStructuredLogging structuredLogging, IUriNavigator uriNavigator, IDialogDisplayer dialogDisplayer, I18n i18n)
         {
-            this.structuredLogging = structuredLogging ?? throw new ArgumentNullException(nameof(structuredLogging));
-            this.uriNavigator = uriNavigator ?? throw new ArgumentNullException(nameof(uriNavigator));
-            this.dialogDisplayer = dialogDisplayer ?? throw new ArgumentNullException(nameof(dialogDisplayer));
-            this.i18n = i18n ?? throw new ArgumentNullException(nameof(i18n));
+            this.structuredLogging = structuredLogging;
+            this.uriNavigator = uriNavigator;
+            this.dialogDisplayer = dialogDisplayer;
+            this.i18n = i18n;
         }
 
         /// <summary>

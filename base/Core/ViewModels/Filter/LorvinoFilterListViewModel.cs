@@ -39,17 +39,7 @@ namespace JalleRio.Windows.Core.ViewModels.Filter
                                              IUserAuthenticator userAuthenticator,
                                              ISchedulerHelper schedulerHelper)
         {
-            if (appDependentI18n == null)
-            {
-                throw new ArgumentNullException(nameof(appDependentI18n));
-            }
-
-            if (userAuthenticator == null)
-            {
-                throw new ArgumentNullException(nameof(userAuthenticator));
-            }
-
-            this.folderStore = folderStore ?? throw new ArgumentNullException(nameof(folderStore));
+            this.folderStore = folderStore;
             this.i18n = appDependentI18n.I18n;
             PredefinedFilters = new ILorvinoFilterViewModel[]
             {

@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
@@ -16,11 +15,6 @@ namespace JalleRio.Windows.Core.ViewModels.Filter
         public LorvinoFilterViewModelFolder(LorvinoFolder folder)
             : base(folder?.Name, LorvinoFilterType.Folder, LorvinoListView.SyncedPrezis)
         {
-            if (folder == null)
-            {
-                throw new ArgumentNullException(nameof(folder));
-            }
-
             this.fid = folder.Fid;
         }
 

@@ -23,17 +23,13 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         public BootstrapperConfigurator(Assembly assembly, CompositionContainer container)
         {
-            this.assembly = assembly ?? throw new ArgumentNullException(nameof(assembly));
-            this.container = container ?? throw new ArgumentNullException(nameof(container));
+            this.assembly = assembly;
+            this.container = container;
         }
 
         public void Configure()
         {
-            var aggregateCatalog = this.container.Catalog as AggregateCatalog;
-            if (aggregateCatalog == null)
-            {
-                throw new InvalidOperationException("The container's catalog must be an AggregateCatalog.");
-            }
+            var aggregateCatalog = (AggregateCatalog)this.container.Catalog;
 
             // Parts are non-shared unless they say [PartCreationPolicy] (the attribute wins over the convention).
             var conventions = new PartConventions(this.assembly);

@@ -28,11 +28,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         public void ReportCrash(Exception exception, IEnumerable<string> tags)
         {
-            if (exception == null)
-            {
-                throw new ArgumentNullException(nameof(exception));
-            }
-
             if (this.structuredLogging != null)
             {
                 this.structuredLogging.LogException(exception);

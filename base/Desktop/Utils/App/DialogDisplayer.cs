@@ -30,8 +30,8 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         protected DialogDisplayer(I18n i18n, ILocalizationManager localizationManager, IDependencyContainer container, IFluentMessageBoxFactory fluentMessageBoxFactory)
         {
-            this.container = container ?? throw new ArgumentNullException(nameof(container));
-            this.fluentMessageBoxFactory = fluentMessageBoxFactory ?? throw new ArgumentNullException(nameof(fluentMessageBoxFactory));
+            this.container = container;
+            this.fluentMessageBoxFactory = fluentMessageBoxFactory;
             this.i18n = i18n;
         }
 

@@ -60,11 +60,7 @@ namespace JalleRio.Windows.Desktop.Utils.App
                 return base.EnsureWindow(model, view, isDialog);
             }
 
-            var window = lorvinoWindow as Window;
-            if (window == null)
-            {
-                throw new InvalidOperationException(string.Format("{0} is not a window.", lorvinoWindow.GetType().FullName));
-            }
+            var window = (Window)lorvinoWindow;
 
             TrackChildWindow(childViewModel.WindowId, window);
 
@@ -73,11 +69,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         private void TrackChildWindow(WindowId windowId, Window window)
         {
-            if (windowId == null)
-            {
-                throw new InvalidOperationException("A child view model shown in a window needs a window id.");
-            }
-
             this.childWindows[windowId] = window;
 
             EventHandler closed = null;

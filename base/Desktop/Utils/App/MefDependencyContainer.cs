@@ -21,11 +21,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         public MefDependencyContainer(CompositionContainer container)
         {
-            if (container == null)
-            {
-                throw new ArgumentNullException(nameof(container));
-            }
-
             this.container = container;
         }
 
@@ -142,11 +137,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         private Type FindPartType(Type type)
         {
-            if (this.container.Catalog == null)
-            {
-                throw new InvalidOperationException("The composition container has no catalog.");
-            }
-
             foreach (var contractName in new[] { type.Name, AttributedModelServices.GetContractName(type) })
             {
                 var candidates = this.container.Catalog.Parts

@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Core.Interfaces;
@@ -18,11 +17,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         protected ObjectFactory(IDependencyContainer container)
         {
-            if (container == null)
-            {
-                throw new ArgumentNullException(nameof(container));
-            }
-
             this.container = container;
         }
 
@@ -76,16 +70,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         protected virtual void SetupLicenseExpirationDialogViewModel(ILicenseExpirationDialogViewModel viewModel, UserAccount userAccount, bool hasOnlyOtherLicense)
         {
-            if (viewModel == null)
-            {
-                throw new ArgumentNullException(nameof(viewModel));
-            }
-
-            if (userAccount == null)
-            {
-                throw new ArgumentNullException(nameof(userAccount));
-            }
-
             viewModel.Email = userAccount.UserName;
             viewModel.HasOnlyOtherLicense = hasOnlyOtherLicense;
         }

@@ -28,11 +28,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
 
         public SingleInstance(string uniqueId, string appName)
         {
-            if (string.IsNullOrEmpty(uniqueId))
-            {
-                throw new ArgumentNullException(nameof(uniqueId));
-            }
-
             // Named for the program, its id and the user, so each user runs a copy of their own.
             this.mutexName = appName + "." + uniqueId + "." + Environment.UserName;
             this.pipeName = this.mutexName + ".pipe";

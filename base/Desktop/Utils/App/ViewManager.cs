@@ -27,27 +27,12 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         protected ViewManager(IObjectFactory objectFactory, ILorvinoWindowManager windowManager)
         {
-            if (objectFactory == null)
-            {
-                throw new ArgumentNullException(nameof(objectFactory));
-            }
-
-            if (windowManager == null)
-            {
-                throw new ArgumentNullException(nameof(windowManager));
-            }
-
             this.objectFactory = objectFactory;
             this.windowManager = windowManager;
         }
 
         public virtual void ShowSplashScreen(ISplashScreenViewModel splashScreenViewModel)
         {
-            if (splashScreenViewModel == null)
-            {
-                throw new ArgumentNullException(nameof(splashScreenViewModel));
-            }
-
             var settings = new Dictionary<string, object>
             {
                 { "WindowStartupLocation", WindowStartupLocation.CenterScreen },
@@ -62,11 +47,6 @@ namespace JalleRio.Windows.Desktop.Utils.App
         /// </summary>
         protected void BringWindowToFrontInUIThread(Window window)
         {
-            if (window == null)
-            {
-                throw new ArgumentNullException(nameof(window));
-            }
-
             Execute.OnUIThread(() => BringWindowToFront(window));
         }
 

@@ -1,4 +1,3 @@
-using System;
 using JalleRio.Windows.Common.Logging.Interfaces;
 using JalleRio.Windows.Common.Logging.Models.LogFields;
 using JalleRio.Windows.Core.Interfaces.Logging;
@@ -16,7 +15,7 @@ namespace JalleRio.Windows.Desktop.Utils.Logging
 
         public ExportLoggingHelper(IStructuredLogging structuredLogging)
         {
-            this.structuredLogging = structuredLogging ?? throw new ArgumentNullException(nameof(structuredLogging));
+            this.structuredLogging = structuredLogging;
         }
 
         public void LogExportProcessStarted(ExportType exportType, LorvinoDescriptor lorvinoDescriptor)
