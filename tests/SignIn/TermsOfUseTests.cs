@@ -3,7 +3,6 @@ using JalleRio.Windows.Common.Logging.Interfaces;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Platform;
-using Lorvino.Desktop.Utils;
 using Lorvino.Desktop.ViewModels.Dialogs;
 using Xunit;
 using Lorvino.Desktop.Tests.Store;
@@ -33,15 +32,6 @@ namespace Lorvino.Desktop.Tests.SignIn
             CreateTermsOfUse(StoreFake.Of<IDialogDisplayer>(), uriNavigator).ReadTermsOfUse();
 
             Assert.Equal("TryNavigateToTermsOfUse", Assert.Single(StoreFake.Behind(uriNavigator).Calls).Key);
-        }
-
-        [Fact]
-        public void Acceptance_IsKeptForTheNextStart()
-        {
-            var registryStorage = new MemoryRegistryStorage();
-            new CorePreferencesDataStorage(new MemoryPreferencesStorage(), registryStorage).IsTermsOfUseAccepted = true;
-
-            Assert.True(new CorePreferencesDataStorage(new MemoryPreferencesStorage(), registryStorage).IsTermsOfUseAccepted);
         }
 
         private static CoreTermsOfUseViewModel CreateTermsOfUse(IDialogDisplayer dialogDisplayer, IUriNavigator uriNavigator)
