@@ -78,7 +78,7 @@ namespace Lorvino.Desktop.Tests.App
         /// <summary>
         /// The program's IoC.Get: AppBootstrapper.GetInstance, with exactly one part for the contract.
         /// </summary>
-        private static object IoCGet(CompositionContainer container, Type service, string key = null)
+        internal static object IoCGet(CompositionContainer container, Type service, string key = null)
         {
             return container.GetExportedValues<object>(key ?? AttributedModelServices.GetContractName(service)).Single();
         }
@@ -88,7 +88,7 @@ namespace Lorvino.Desktop.Tests.App
         /// put the program's two assemblies in (the types of their WPF views do not load here). What needs WPF or the
         /// Windows registry to run is replaced: the window and view managers by fakes, the registry by memory.
         /// </summary>
-        private static CompositionContainer CreateProgramContainer()
+        internal static CompositionContainer CreateProgramContainer()
         {
             var catalog = new AggregateCatalog(new AssemblyCatalog(Path.Combine(AppContext.BaseDirectory, "OnlineService.dll")));
             var container = new CompositionContainer(catalog);

@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Interfaces.Platform;
+using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Common.Services.Interfaces;
 using JalleRio.Windows.Common.Services.Models;
 using JalleRio.Windows.Common.Services.Models.ServiceRequestResults;
@@ -18,9 +21,11 @@ using JalleRio.Windows.Desktop.Utils.CEF.Models;
 using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling;
 using JalleRio.Windows.Desktop.Utils.CEF.RequestHandling.UrlMapping;
 using JalleRio.Windows.Desktop.Utils.Logging;
+using Lorvino.Desktop.Tests.App;
 using Lorvino.Desktop.Tests.Store;
 using Lorvino.Desktop.Utils;
 using Lorvino.Desktop.Utils.Cef.RequestHandling;
+using Lorvino.Desktop.ViewModels.Interfaces;
 using Xilium.CefGlue;
 using Xunit;
 
@@ -135,6 +140,28 @@ namespace Lorvino.Desktop.Tests.Editor
         }
 
         [Fact]
+        public async Task CoeditCallsOfThePage_TurnCoeditingOnAndReachTheEditor()
+        {
+            var container = ContainerTests.CreateProgramContainer();
+            container.GetExportedValue<IPreferencesDataStorage>().UserAccount = new UserAccount { UserId = UserId.Create("user-1"), UserName = "ada@example.com" };
+            var requestHandler = (FlashRequestHandler)ContainerTests.IoCGet(container, typeof(IEditorCefRequestHandler<ICoreEditorViewModel>));
+            var lorvinoDescriptor = new LorvinoDescriptor { Lid = Lid.Create("lid-1"), Title = "Budget" };
+            var editor = StoreFake.Of<ICoreEditorViewModel>();
+            requestHandler.SetLorvinoDescriptor(lorvinoDescriptor);
+            requestHandler.SetEditorViewModel(editor);
+
+            await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://interop_service/collab_connection_online/"), CefResponse.Create());
+            Assert.True(lorvinoDescriptor.LorvinoState.IsCoeditEnabled);
+            CefResponse offlineResponse = CefResponse.Create();
+            await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://interop_service/collab_connection_offline/", "3"), offlineResponse);
+            await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://interop_service/discard_my_changes/"), CefResponse.Create());
+            await Task.Delay(1000);
+
+            Assert.Equal(200, offlineResponse.Status);
+            Assert.Equal(new[] { "SaveLorvinoIfNeeded", "ShowCoeditOfflineSidebar", "DiscardLocalChangesOfCoeditLorvinoAsync" }, StoreFake.Behind(editor).Calls.Select(call => call.Key));
+        }
+
+        [Fact]
         public async Task UrlMappings_TheFirstMatchingMappingWins()
         {
             var responseFactory = new RecordingResponseFactory();
@@ -219,6 +246,10 @@ namespace Lorvino.Desktop.Tests.Editor
             }
 
             public void SetOpeningMode(LorvinoOpeningMode openingMode)
+            {
+            }
+
+            public void SetLorvinoViewModel(ICoreEditorViewModel viewModel)
             {
             }
 

@@ -129,11 +129,14 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
 
         private CefRequestResponse EditorWentOnline(CefRequest request)
         {
+            // The page makes its co-edit connection calls only while it co-edits this presentation.
+            LorvinoDescriptor.LorvinoState.IsCoeditEnabled = true;
             return GetEmptyResponse();
         }
 
         private CefRequestResponse EditorWentOffline(CefRequest request)
         {
+            LorvinoDescriptor.LorvinoState.IsCoeditEnabled = true;
             // A missing or unparsable body leaves the count at zero, so it is treated as nothing
             // to sync.
             int.TryParse(GetPostDataContentAsString(request.PostData), out var numberOfUnsyncedCommands);

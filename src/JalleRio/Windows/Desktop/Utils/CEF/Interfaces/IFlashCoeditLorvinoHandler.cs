@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using Lorvino.Desktop.ViewModels.Interfaces;
 
 namespace JalleRio.Windows.Desktop.Utils.CEF.Interfaces
 {
@@ -7,7 +8,7 @@ namespace JalleRio.Windows.Desktop.Utils.CEF.Interfaces
     /// Answers the editor's co-editing calls.
     /// </summary>
     [InheritedExport]
-    public interface IFlashCoeditLorvinoHandler : IResourceHandler, IDisposable
+    public interface IFlashCoeditLorvinoHandler : IResourceHandler<ICoreEditorViewModel>, IDisposable
     {
     }
 }
