@@ -819,7 +819,7 @@ namespace Lorvino.Desktop.Utils
             // we are converting a PEZ node to a valid online/local lorvino client media object
             // that can be done in the following ways:
             // for online media: leave it as it is
-            // for local media: store the filename in the resource/url tag and provide a suffix as resourceId and apply a proper remplacement in the sourceUrl tag
+            // for local media: point the resource/url and source/url tags at the local media url and provide a suffix as resourceId
 
             // this is actually a file name
             var resourceUrl = GetImageOrVideoResourceUrl(imgOrVid);
@@ -850,6 +850,12 @@ namespace Lorvino.Desktop.Utils
                     {
                         sourceUrlNode.InnerText = mediaEntity.Url;
                     }
+                }
+
+                var resourceUrlNode = imgOrVid.SelectSingleNode(string.Format("{0}/{1}", ImageVideoObjectPropertiesNode, ImageVideoObjectUrlNode));
+                if (resourceUrlNode != null)
+                {
+                    resourceUrlNode.InnerText = mediaEntity.Url;
                 }
             }
 

@@ -78,6 +78,7 @@ namespace Lorvino.Desktop.Tests.Pez
                     var sourceBytes = File.ReadAllBytes(Path.Combine(PezWorld.MediaLibrary(world.Source, source.Lid), fileName));
                     var importedFile = media.Single(file => File.ReadAllBytes(file).SequenceEqual(sourceBytes));
                     Assert.Contains(PezWorld.LocalHost + Path.GetFileName(importedFile), xml);
+                    Assert.Contains(PezWorld.LocalHost + Path.GetFileName(importedFile), world.XmlProcessor.CollectMediaObjects(xml).Select(entity => entity.Url));
                 }
             }
         }
