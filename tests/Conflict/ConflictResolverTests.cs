@@ -95,6 +95,7 @@ namespace Lorvino.Desktop.Tests.Conflict
                 Assert.Equal("Copy of Budget", copy.Title);
                 Assert.Null(copy.Oid);
                 Assert.True(copy.ForceSynchronization);
+                Assert.Equal(1, world.Counts.NumberOfPrezis);
                 Assert.Equal("<zuiprezi>local edits</zuiprezi>", await store.GetLorvinoXmlContent(copy.Lid));
                 Assert.True(File.Exists(Path.Combine(world.LorvinosRoot, copy.Lid.Value, "media", "photo.png")));
                 Assert.IsAssignableFrom<IDownloadCommand>(QueuedCommand());
@@ -155,7 +156,7 @@ namespace Lorvino.Desktop.Tests.Conflict
                                             OnlineServiceAt.Folder<LorvinoService>(ServiceRoot(world)),
                                             dialogDisplayer,
                                             new KeyGenerator(),
-                                            new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n, world.CreateList(), world.Counts, world.Counts),
+                                            new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n, world.CreateList(), world.Counts, world.Counts, world.Counts, world.Preferences),
                                             new RemoteLorvinoProcessor(),
                                             store);
         }

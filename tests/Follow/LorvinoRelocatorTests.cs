@@ -34,9 +34,9 @@ namespace Lorvino.Desktop.Tests.Follow
                 var relocator = new LorvinoRelocator(StoreFake.Of<IStructuredLogging>(),
                     StoreFake.Of<IConnectionHealthChecker>(fake => fake.Returns("get_IsOnline", true)),
                     syncManager, world.FilterProvider,
-                    new LorvinoRemover(store, list, new UnneededRemoteLorvinoRemover(OnlineServiceAt.Folder<LorvinoService>(world.Root)), world.Counts, world.Counts),
+                    new LorvinoRemover(store, list, new UnneededRemoteLorvinoRemover(OnlineServiceAt.Folder<LorvinoService>(world.Root)), world.Counts, world.Counts, world.Counts, world.Preferences),
                     world.Counts, world.Counts,
-                    list, store, new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n, list, world.Counts, world.Counts));
+                    list, store, new LorvinoCopier(store, world.Paths, world.FileManager, new SerializationHelper(), world.Logging, world.I18n, list, world.Counts, world.Counts, world.Counts, world.Preferences));
 
                 await relocator.MoveToLocalAsync(synced);
 

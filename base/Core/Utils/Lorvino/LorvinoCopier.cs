@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Interfaces.IO;
 using JalleRio.Windows.Common.Logging.Interfaces;
+using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Lorvino;
@@ -14,7 +15,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
     /// <summary>
     /// Copies the presentation's folder in the store under a new Lid (its content file renamed after it) and
     /// adds the copy's descriptor to the store, with the title given and no online identity; its card goes first in the
-    /// list and its counter goes up.
+    /// list and its counters go up.
     /// </summary>
     public class LorvinoCopier : ILorvinoCopier
     {
@@ -27,10 +28,13 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         private readonly ILorvinoListViewModel lorvinoListViewModel;
         private readonly ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer;
         private readonly ILocalLorvinoCountDisplayer localLorvinoCountDisplayer;
+        private readonly ILorvinoCountDisplayer lorvinoCountDisplayer;
+        private readonly IPreferencesDataStorage preferencesDataStorage;
 
         public LorvinoCopier(ILorvinoStore lorvinoStore, IUserStoragePathProvider userStoragePathProvider, IFileManager fileManager,
             ISerializationHelper serializationHelper, IStructuredLogging structuredLogging, I18n i18n, ILorvinoListViewModel lorvinoListViewModel,
-            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer localLorvinoCountDisplayer)
+            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer localLorvinoCountDisplayer,
+            ILorvinoCountDisplayer lorvinoCountDisplayer, IPreferencesDataStorage preferencesDataStorage)
         {
             this.lorvinoStore = lorvinoStore;
             this.userStoragePathProvider = userStoragePathProvider;
@@ -41,6 +45,8 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             this.lorvinoListViewModel = lorvinoListViewModel;
             this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
             this.localLorvinoCountDisplayer = localLorvinoCountDisplayer;
+            this.lorvinoCountDisplayer = lorvinoCountDisplayer;
+            this.preferencesDataStorage = preferencesDataStorage;
         }
 
         public Task<LorvinoDescriptor> MakeASyncedCopyAsync(LorvinoDescriptor lorvinoDescriptor)
@@ -81,6 +87,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             }
 
             this.lorvinoListViewModel.InsertLorvinoDescriptorToBeginning(copy);
+            this.lorvinoCountDisplayer.NumberOfPrezis++;
             if (copy.IsLocal())
             {
                 this.localLorvinoCountDisplayer.LocalLorvinoCount++;
@@ -88,6 +95,10 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             else
             {
                 this.syncedLorvinoCountDisplayer.SyncedLorvinoCount++;
+                if (!copy.OwnerId.IsValid() || copy.OwnerId == this.preferencesDataStorage.UserAccount?.UserId)
+                {
+                    this.syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount++;
+                }
             }
 
             return copy;

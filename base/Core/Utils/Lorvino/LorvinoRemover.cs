@@ -1,4 +1,6 @@
 using System.Threading.Tasks;
+using JalleRio.Windows.Common.Interfaces;
+using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Sync;
@@ -8,7 +10,7 @@ using JalleRio.Windows.Core.ViewModels.Interfaces;
 namespace JalleRio.Windows.Core.Utils.Lorvino
 {
     /// <summary>
-    /// Takes the card off the list and the presentation out of the store and its counter; its online
+    /// Takes the card off the list and the presentation out of the store and its counters; its online
     /// copy, if any, is deleted by the next sync.
     /// </summary>
     public class LorvinoRemover : ILorvinoRemover
@@ -18,15 +20,20 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
         private readonly IUnneededRemoteLorvinoRemover unneededRemoteLorvinoRemover;
         private readonly ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer;
         private readonly ILocalLorvinoCountDisplayer localLorvinoCountDisplayer;
+        private readonly ILorvinoCountDisplayer lorvinoCountDisplayer;
+        private readonly IPreferencesDataStorage preferencesDataStorage;
 
         public LorvinoRemover(ILorvinoStore lorvinoStore, ILorvinoListViewModel lorvinoListViewModel, IUnneededRemoteLorvinoRemover unneededRemoteLorvinoRemover,
-            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer localLorvinoCountDisplayer)
+            ISyncedLorvinoCountDisplayer syncedLorvinoCountDisplayer, ILocalLorvinoCountDisplayer localLorvinoCountDisplayer,
+            ILorvinoCountDisplayer lorvinoCountDisplayer, IPreferencesDataStorage preferencesDataStorage)
         {
             this.lorvinoStore = lorvinoStore;
             this.lorvinoListViewModel = lorvinoListViewModel;
             this.unneededRemoteLorvinoRemover = unneededRemoteLorvinoRemover;
             this.syncedLorvinoCountDisplayer = syncedLorvinoCountDisplayer;
             this.localLorvinoCountDisplayer = localLorvinoCountDisplayer;
+            this.lorvinoCountDisplayer = lorvinoCountDisplayer;
+            this.preferencesDataStorage = preferencesDataStorage;
         }
 
         public async Task DeleteLorvinoAsync(ILorvinoCardViewModel lorvinoCard)
@@ -34,6 +41,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             LorvinoDescriptor lorvinoDescriptor = lorvinoCard.LorvinoDescriptor;
             this.lorvinoListViewModel.RemoveLorvinoDescriptor(lorvinoDescriptor);
             await this.lorvinoStore.RemoveLorvinoAsync(lorvinoDescriptor.Lid);
+            this.lorvinoCountDisplayer.NumberOfPrezis--;
             if (lorvinoDescriptor.IsLocal())
             {
                 this.localLorvinoCountDisplayer.LocalLorvinoCount--;
@@ -41,6 +49,11 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             }
 
             this.syncedLorvinoCountDisplayer.SyncedLorvinoCount--;
+            if (!lorvinoDescriptor.OwnerId.IsValid() || lorvinoDescriptor.OwnerId == this.preferencesDataStorage.UserAccount?.UserId)
+            {
+                this.syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount--;
+            }
+
             if (!lorvinoDescriptor.IsCurrentlyLocal())
             {
                 this.unneededRemoteLorvinoRemover.Add(lorvinoDescriptor.Oid);
