@@ -21,6 +21,13 @@ namespace Xilium.CefGlue
             return new CefPostDataElement();
         }
 
+        public void SetToFile(string fileName)
+        {
+            this.bytes = null;
+            this.fileName = fileName;
+            this.ElementType = CefPostDataElementType.File;
+        }
+
         /// <summary>
         /// The element keeps a copy of the bytes.
         /// </summary>
