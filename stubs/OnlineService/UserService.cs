@@ -13,7 +13,8 @@ namespace OnlineService
     /// <summary>
     /// Checks the credentials against accounts.json and keeps the open sessions in sessions.json (token to
     /// e-mail address), both in the stand-in's folder. A failure carries the server's error code:
-    /// "invalid_credentials", "1001" for a Facebook token tied to no account, "invalid_session".
+    /// "invalid_credentials", "1001" for a Facebook token tied to no account, "invalid_session". While
+    /// HealthCheckService finds the "offline" file, it answers as an unreachable server: no result, nothing changed.
     /// </summary>
     public class UserService : IUserService
     {
@@ -24,14 +25,21 @@ namespace OnlineService
         public const string InvalidSessionErrorCode = "invalid_session";
 
         private readonly string root;
+        private readonly HealthCheckService healthCheckService;
 
         public UserService()
         {
             this.root = OnlineServiceFolder.Root;
+            this.healthCheckService = new HealthCheckService();
         }
 
         public Task<LoginResult> LoginAsync(string email, string password, string version)
         {
+            if (!this.healthCheckService.PingAsync().Result)
+            {
+                return Task.FromResult<LoginResult>(null);
+            }
+
             var account = ReadAccounts().FirstOrDefault(candidate =>
                 string.Equals(candidate.Email, email, StringComparison.OrdinalIgnoreCase) && candidate.Password == password);
 
@@ -40,6 +48,11 @@ namespace OnlineService
 
         public Task<LoginResult> LoginWithFacebookAsync(string facebookAccessToken, string version)
         {
+            if (!this.healthCheckService.PingAsync().Result)
+            {
+                return Task.FromResult<LoginResult>(null);
+            }
+
             var account = ReadAccounts().FirstOrDefault(candidate =>
                 !string.IsNullOrEmpty(facebookAccessToken) && candidate.FacebookTokens != null && candidate.FacebookTokens.Contains(facebookAccessToken));
 
@@ -51,6 +64,11 @@ namespace OnlineService
         /// </summary>
         public Task<LoginResult> RefreshSessionAsync(string sessionToken)
         {
+            if (!this.healthCheckService.PingAsync().Result)
+            {
+                return Task.FromResult<LoginResult>(null);
+            }
+
             var sessions = ReadSessions();
             string email;
             AccountRecord account = null;
@@ -70,7 +88,7 @@ namespace OnlineService
         public Task LogoutAsync(string sessionToken)
         {
             var sessions = ReadSessions();
-            if (sessionToken != null && sessions.Remove(sessionToken))
+            if (this.healthCheckService.PingAsync().Result && sessionToken != null && sessions.Remove(sessionToken))
             {
                 OnlineServiceFolder.Write(this.root, SessionsFileName, sessions);
             }
