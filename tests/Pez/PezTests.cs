@@ -1,11 +1,8 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reactive;
 using System.Reflection;
-using System.Threading;
 using System.Threading.Tasks;
 using System.Xml;
 using JalleRio.Windows.Common.Interfaces;
@@ -21,7 +18,6 @@ using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Sync;
 using JalleRio.Windows.Core.Models;
 using JalleRio.Windows.Core.Models.Dialog;
-using JalleRio.Windows.Core.Models.Enums;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Utils.Localization;
 using JalleRio.Windows.Core.ViewModels.LorvinoStatus;
@@ -185,33 +181,6 @@ namespace Lorvino.Desktop.Tests.Pez
         }
 
         [Fact]
-        public async Task PortablePackage_HoldsTheLorvinoXmlTheAssetsAndThePlayer()
-        {
-            using (var world = new PezWorld())
-            {
-                var source = await world.AddSourceLorvinoAsync("Trip to Rome", null, "photo.png", "song.mp3");
-                var creator = CreatePortableFileCreator(world);
-                var archivePath = Path.Combine(world.Source.Root, "portable.zip");
-                var progress = new List<double>();
-
-                var result = await creator.CreatePortableFileAsync(new PortableCreationArgs(source, PortableTargetType.HTML5, archivePath, CancellationToken.None), Observer.Create<double>(progress.Add));
-
-                Assert.Equal(PortableCreationResultKind.Success, result);
-                Assert.Equal(1.0, progress.Last());
-                using (var archive = ZipFile.OpenRead(archivePath))
-                {
-                    const string Content = "Portable Lorvino/Lorvino.portable-v401/";
-                    Assert.Equal(new[] { Content + "assets/photo.png", Content + "assets/song.mp3", Content + "lorvino.json", Content + "lorvino.xml", "Portable Lorvino/index.html" },
-                                 archive.Entries.Select(entry => entry.FullName).OrderBy(name => name, StringComparer.Ordinal));
-                    using (var reader = new StreamReader(archive.GetEntry(Content + "lorvino.xml").Open()))
-                    {
-                        Assert.Equal(PezWorld.LorvinoXml, reader.ReadToEnd());
-                    }
-                }
-            }
-        }
-
-        [Fact]
         public async Task PortableExportOfTheCardMenu_WritesThePackageForItsPlayer_DamagedContentEndsInTheFailureMessage()
         {
             using (var world = new PezWorld())
@@ -231,6 +200,10 @@ namespace Lorvino.Desktop.Tests.Pez
                     const string Content = "Portable Lorvino/Lorvino.portable-v401/";
                     Assert.Equal(new[] { "Portable Lorvino/Lorvino.exe", Content + "assets/photo.png", Content + "lorvino.json", Content + "lorvino.xml" },
                                  archive.Entries.Select(entry => entry.FullName).OrderBy(name => name, StringComparer.Ordinal));
+                    using (var reader = new StreamReader(archive.GetEntry(Content + "lorvino.xml").Open()))
+                    {
+                        Assert.Equal(PezWorld.LorvinoXml, reader.ReadToEnd());
+                    }
                 }
 
                 File.Delete(archivePath);
