@@ -1,5 +1,4 @@
 using JalleRio.Windows.Common.Interfaces;
-using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Models.Lorvino;
 
@@ -25,7 +24,7 @@ namespace JalleRio.Windows.Core.Utils
                 return false;
             }
 
-            var isOwner = !lorvinoDescriptor.OwnerId.IsValid() || lorvinoDescriptor.OwnerId == this.preferencesDataStorage.UserAccount?.UserId;
+            var isOwner = lorvinoDescriptor.IsOwnedBy(this.preferencesDataStorage.UserAccount?.UserId);
             return isOwner || lorvinoDescriptor.CanEdit;
         }
     }

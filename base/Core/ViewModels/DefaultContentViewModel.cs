@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using System.Linq;
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
-using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.ViewModels.Interfaces;
 
@@ -64,7 +63,7 @@ namespace JalleRio.Windows.Core.ViewModels
 
                 var userId = this.preferencesDataStorage.UserAccount?.UserId;
                 var syncedDescriptors = lorvinoDescriptors.Where(descriptor => !descriptor.IsLocal() && !descriptor.IsDeleted).ToList();
-                var ownedSyncedCount = syncedDescriptors.Count(descriptor => !descriptor.OwnerId.IsValid() || descriptor.OwnerId == userId);
+                var ownedSyncedCount = syncedDescriptors.Count(descriptor => descriptor.IsOwnedBy(userId));
                 this.localLorvinoCountDisplayer.LocalLorvinoCount = lorvinoDescriptors.Count(descriptor => descriptor.IsLocal());
                 this.syncedLorvinoCountDisplayer.SyncedLorvinoCount = syncedDescriptors.Count;
                 this.syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount = ownedSyncedCount;

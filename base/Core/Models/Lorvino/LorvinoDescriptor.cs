@@ -311,6 +311,14 @@ namespace JalleRio.Windows.Core.Models.Lorvino
             return !Oid.IsValid();
         }
 
+        /// <summary>
+        /// A presentation without an owner is the signed-in user's own.
+        /// </summary>
+        public bool IsOwnedBy(UserId userId)
+        {
+            return !OwnerId.IsValid() || OwnerId == userId;
+        }
+
         public void UpdateLastModifiedAtFromOnlineIfExist()
         {
             if (LastModifiedAtOnline.HasValue)

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
 using JalleRio.Windows.Common.Interfaces.IO;
 using JalleRio.Windows.Common.Logging.Interfaces;
-using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces.Localization;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Models.Lorvino;
@@ -95,7 +94,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             else
             {
                 this.syncedLorvinoCountDisplayer.SyncedLorvinoCount++;
-                if (!copy.OwnerId.IsValid() || copy.OwnerId == this.preferencesDataStorage.UserAccount?.UserId)
+                if (copy.IsOwnedBy(this.preferencesDataStorage.UserAccount?.UserId))
                 {
                     this.syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount++;
                 }

@@ -1,6 +1,5 @@
 using System.Threading.Tasks;
 using JalleRio.Windows.Common.Interfaces;
-using JalleRio.Windows.Common.Models;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
 using JalleRio.Windows.Core.Interfaces.Sync;
@@ -49,7 +48,7 @@ namespace JalleRio.Windows.Core.Utils.Lorvino
             }
 
             this.syncedLorvinoCountDisplayer.SyncedLorvinoCount--;
-            if (!lorvinoDescriptor.OwnerId.IsValid() || lorvinoDescriptor.OwnerId == this.preferencesDataStorage.UserAccount?.UserId)
+            if (lorvinoDescriptor.IsOwnedBy(this.preferencesDataStorage.UserAccount?.UserId))
             {
                 this.syncedLorvinoCountDisplayer.OwnedSyncedLorvinoCount--;
             }

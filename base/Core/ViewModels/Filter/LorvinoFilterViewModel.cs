@@ -46,9 +46,9 @@ namespace JalleRio.Windows.Core.ViewModels.Filter
                 case LorvinoFilterType.All:
                     return true;
                 case LorvinoFilterType.OwnedByMe:
-                    return IsOwnedBy(lorvinoDescriptor, userId);
+                    return lorvinoDescriptor.IsOwnedBy(userId);
                 case LorvinoFilterType.SharedWithMe:
-                    return !IsOwnedBy(lorvinoDescriptor, userId);
+                    return !lorvinoDescriptor.IsOwnedBy(userId);
                 default:
                     return false;
             }
@@ -72,11 +72,6 @@ namespace JalleRio.Windows.Core.ViewModels.Filter
                 default:
                     throw new ArgumentOutOfRangeException(nameof(LorvinoListView));
             }
-        }
-
-        private static bool IsOwnedBy(LorvinoDescriptor lorvinoDescriptor, UserId userId)
-        {
-            return !lorvinoDescriptor.OwnerId.IsValid() || lorvinoDescriptor.OwnerId == userId;
         }
     }
 }
