@@ -74,7 +74,10 @@ namespace Lorvino.Desktop.Tests.Media
                 dialog.SelectedFilesStream.OnCompleted();
             });
 
+            File.WriteAllText(Path.Combine(root, "notes.txt"), "not chosen");
+            Assert.Empty(await Answer(inserter, "https://interop_service/file_load/?path=" + Uri.EscapeDataString(Path.Combine(root, "notes.txt")), null));
             JObject browsed = JObject.Parse(await Answer(inserter, "https://interop_service/file_browse/", Form("filters=*.png&multiple=0")));
+            Assert.Equal(image, (await inserter.ProcessRequestAsync(Request("https://interop_service/file_load/?path=" + Uri.EscapeDataString(imagePath), null))).Data);
             JObject upload = JObject.Parse(await Answer(inserter, "https://media.vendor.example/api/v1/job/",
                 Form("filename=" + Uri.EscapeDataString(imagePath) + "&size=" + image.Length + "&logo=0")));
             string posted = await Answer(inserter, (string)upload["uploadUrl"], Multipart("photo.png", image));

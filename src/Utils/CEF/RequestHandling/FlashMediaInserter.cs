@@ -78,6 +78,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
         private Dictionary<string, EditorMediaUploadFile> pendingUploads = new Dictionary<string, EditorMediaUploadFile>();
         private HashSet<string> pendingChartUploads = new HashSet<string>();
         private Dictionary<string, string> insertedMediaFiles = new Dictionary<string, string>();
+        private HashSet<string> selectedMediaFiles = new HashSet<string>();
 
         private Dictionary<string, MediaConversionToken> pendingConversions =
             new Dictionary<string, MediaConversionToken>();
@@ -196,6 +197,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
 
             if (selectedFiles != null && selectedFiles.Length > 0)
             {
+                this.selectedMediaFiles.UnionWith(selectedFiles);
                 var result =
                     new FlashFileBrowseResult(
                         selectedFiles.Select(fileName => new FlashFileReference(fileName, this.fileManager.GetFileSize(fileName))).ToArray());
@@ -209,7 +211,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
         {
             string url = request.Url;
             string path = this.GetQueryStringValue(url, "path");
-            if (path != null)
+            if (path != null && (this.selectedMediaFiles.Contains(path) || this.insertedMediaFiles.ContainsValue(path)))
             {
                 return this.fileManager.ReadAllBytes(path).ToResponse();
             }
