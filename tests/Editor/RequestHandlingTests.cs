@@ -153,7 +153,7 @@ namespace Lorvino.Desktop.Tests.Editor
             await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://interop_service/collab_connection_online/"), CefResponse.Create());
             Assert.True(lorvinoDescriptor.LorvinoState.IsCoeditEnabled);
             CefResponse offlineResponse = CefResponse.Create();
-            await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://interop_service/collab_connection_offline/", "3"), offlineResponse);
+            await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://interop_service/collab_connection_offline/", "1"), offlineResponse);
             await requestHandler.LoadResourceAsync(null, null, CreateRequest("https://interop_service/discard_my_changes/"), CefResponse.Create());
             await Task.Delay(1000);
 

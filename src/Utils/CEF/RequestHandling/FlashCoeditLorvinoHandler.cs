@@ -140,9 +140,8 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
             // A missing or unparsable body leaves the count at zero, so it is treated as nothing
             // to sync.
             int.TryParse(GetPostDataContentAsString(request.PostData), out var numberOfUnsyncedCommands);
-            // A single unsynced command does not trigger a save or the offline sidebar; two or
-            // more do.
-            if (numberOfUnsyncedCommands > 1)
+            // Any unsynced command triggers a save and the offline sidebar.
+            if (numberOfUnsyncedCommands > 0)
             {
                 editorViewModel.SaveLorvinoIfNeeded();
                 editorViewModel.ShowCoeditOfflineSidebar();
