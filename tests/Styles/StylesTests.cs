@@ -106,6 +106,14 @@ namespace Lorvino.Desktop.Tests.Styles
         }
 
         [Fact]
+        public async Task Theme_ListWithNoAnswerFromTheService_IsEmpty()
+        {
+            var handler = new FlashStylesHandler(null, new FileManager(), null, null, StoreFake.Of<IUserStyleService>(), null, new SerializationHelper(), null, null, null);
+
+            Assert.Equal("{}", await Ask(handler, "https://themeservice.lorvino.com/theme/list"));
+        }
+
+        [Fact]
         public async Task StyleUpdater_FetchesOnlyTheStylesMissingFromTheCacheWithTheirFonts()
         {
             Write("styles/en/styles.json", "[{\"id\": 1, \"swf\": \"https://static.lorvino.com/styles/1.swf\", \"name\": \"Classic\"}, {\"id\": 2, \"swf\": \"https://static.lorvino.com/styles/2.swf\", \"name\": \"Bold\"}]");

@@ -142,6 +142,11 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
         private async Task<CefRequestResponse> LoadUserStyleListAsync(CefRequest ignored)
         {
             var result = await userStyleService.DownloadUserStylesListAsync();
+            if (result == null)
+            {
+                return this.GetEmptyJsonResponse();
+            }
+
             var json = this.serializationHelper.Serialize(result);
             // Asset URLs are only added here; a stale one stays downloadable until a delete clears
             // the set.
