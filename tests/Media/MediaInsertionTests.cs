@@ -177,6 +177,28 @@ namespace Lorvino.Desktop.Tests.Media
             Assert.Equal("feather.load({\"data\":\"data:image/jpeg;base64,AQID\"})", image);
         }
 
+        [Fact]
+        public async Task CopiedImage_IsPastedIntoAnotherPresentationFromTheCache_AndTextThatIsNoMediaIsPassedOver()
+        {
+            const string ImageUrl = "http://local.assets.example/photo.jpg";
+            await mediaStore.AddLocalMediaBytes(descriptor.Lid, new byte[] { 1, 2, 3 }, mediaManager.CreateMediaEntity(ImageUrl));
+            var clipboard = new FlashClipboardProcessor(null, new SerializationHelper(), StoreFake.Of<IStructuredLogging>(), mediaManager, fileManager, mediaStore);
+            clipboard.SetLorvinoDescriptor(descriptor);
+            byte[] copied = Form("[\"" + ImageUrl + "\", \"some text\"]");
+
+            await Answer(clipboard, "https://interop_service/clipboard_stage/", copied);
+            string cached = mediaStore.GetCachedFilePath(mediaManager.CreateMediaEntity(ImageUrl));
+            for (int wait = 0; wait < 100 && !File.Exists(cached); wait++)
+            {
+                await Task.Delay(20);
+            }
+
+            clipboard.SetLorvinoDescriptor(new LorvinoDescriptor { Lid = Lid.Create("lorvino-2") });
+            JToken pasted = Assert.Single(JArray.Parse(await Answer(clipboard, "https://interop_service/clipboard_refs/", copied)));
+            Assert.Equal(cached, (string)pasted["path"]);
+            Assert.Equal(3, (long)pasted["size"]);
+        }
+
         public void Dispose()
         {
             if (Directory.Exists(root))

@@ -114,9 +114,10 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
                 }
                 
                 // Returns only media the current Lid does not already have, each with the path of
-                // its cached copy and its size.
+                // its cached copy and its size; a URL that is not media is passed over.
                 var clipboardResponse = mediaUrls
                     .Select(mediaUrl => mediaManager.CreateMediaEntity(mediaUrl))
+                    .Where(mediaEntity => mediaEntity != null)
                     .Select(mediaEntity => new { mediaEntity, cachedFile = mediaStore.GetCachedFilePath(mediaEntity) })
                     .Where(d => !currentMediaFiles.Contains(d.mediaEntity.FileName))
                     .Select(d => new ClipboardResponse
