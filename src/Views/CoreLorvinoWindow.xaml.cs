@@ -26,7 +26,7 @@ namespace Lorvino.Desktop.Views
           // The point is first translated to window coordinates and then to screen pixels, because
           // the simulated click uses screen coordinates.
           var topLeft = lorvinoContentElement.TranslatePoint(new System.Windows.Point(3, 3), this);
-          var point = lorvinoContentElement.PointToScreen(topLeft);
+          var point = PointToScreen(topLeft);
 
           MouseSimulator.SendClick((int) point.X, (int) point.Y);
         }
