@@ -63,6 +63,26 @@ namespace Lorvino.Desktop.Tests.Share
         }
 
         [Fact]
+        public async Task PrivacyChangeThatFails_RollsBackAndRaisesTheNetworkErrorTheViewBindsTo()
+        {
+            using (var world = new StoreWorld())
+            {
+                var service = Service(world, out LorvinoDescriptor descriptor);
+                var dialog = ShareDialog(world, service);
+                Assert.True(await dialog.InitializeShareDialogAsync(descriptor, false));
+                await OnlineServiceAt.Folder<LorvinoService>(world.Root).DeleteRemoteLorvinoAsync(descriptor.Oid);
+                var changes = new List<string>();
+                dialog.PropertyChanged += (sender, e) => changes.Add(e.PropertyName);
+
+                await dialog.ApplyNewPrivacyAndCopyright(OnlinePrivacyLevels.Public, true);
+
+                Assert.Equal(OnlinePrivacyLevels.Private, dialog.SelectedOnlinePrivacy);
+                Assert.True(dialog.IsNetworkErrorVisible);
+                Assert.Contains("IsNetworkErrorVisible", changes);
+            }
+        }
+
+        [Fact]
         public async Task Collaborators_AreInvitedReRoledAndRemoved_AndAnInvalidAddressIsRefused()
         {
             using (var world = new StoreWorld())
