@@ -442,7 +442,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
 
             if (newCopyright != previousCopyright)
             {
-                CreateShareLogEntry(ActionLogFieldValues.Load, ObjectLogFieldValues.CoreShareDialog, TriggerLogFieldValues.CodeAction)
+                CreateShareLogEntry(ActionLogFieldValues.Apply, ObjectLogFieldValues.ReusableCheckbox, TriggerLogFieldValues.ButtonClick)
                     .WithField("reusable_checkbox_state", newCopyright ? CheckedLogFieldValues.Checked : CheckedLogFieldValues.Unchecked)
                     .LogWithStatus(isSucceeded);
             }

@@ -18,6 +18,7 @@ namespace JalleRio.Windows.Common.Logging.Models.LogFields
         LorvinoUrl,
         OnlinePrivacyLevel,
         PezFile,
+        ReusableCheckbox,
         StartDialog,
         Updater,
         pezFile,
