@@ -18,6 +18,7 @@ namespace Lorvino.Desktop.Views
     /// </summary>
     private static readonly TimeSpan ProgressRingVisibleForMs = FromSeconds(2);
     private Stopwatch loadingWatch;
+    private IDisposable progressRingTimer;
 
     public FacebookLoginView()
     {
@@ -42,6 +43,7 @@ namespace Lorvino.Desktop.Views
     {
       // Cookies are cleared and the flag reset on close, so the next opening of the shared view
       // model starts logged out and loading.
+      progressRingTimer?.Dispose();
       facebookLoginDialogViewModel.ClearCookies();
       facebookLoginDialogViewModel.FacebookLoginPageLoaded = false;
     }
@@ -61,7 +63,7 @@ namespace Lorvino.Desktop.Views
         loadingWatch.Stop();
         // Waits for whatever remains of the minimum time; for example a page loaded after 0.5 s
         // sets the flag 1.5 s later, and one loaded after more than 2 s sets it at once.
-        Observable.Timer(ProgressRingVisibleForMs - loadingWatch.Elapsed)
+        progressRingTimer = Observable.Timer(ProgressRingVisibleForMs - loadingWatch.Elapsed)
           .Subscribe(_ => facebookLoginDialogViewModel.FacebookLoginPageLoaded = true);
       }
     }
