@@ -15,19 +15,21 @@ namespace Lorvino.Desktop.Views
     {
         private IHomeViewModel homeViewModel;
         private Storyboard storyboard;
+        private IDisposable sidebarSubscription;
 
         public CoreHomeView()
         {
             InitializeComponent();
             DataContextChanged += (s, e) =>
             {
-                // Any DataContext other than an IHomeViewModel leaves this field null and adds no
-                // subscription; each later IHomeViewModel adds another one.
+                // The previous view model's subscription is dropped first. Any DataContext other than
+                // an IHomeViewModel leaves this field null and adds no subscription.
+                sidebarSubscription?.Dispose();
                 homeViewModel = DataContext as IHomeViewModel;
                 if (homeViewModel == null) return;
 
                 // add subscription to sidebar view model observable action to open or close content
-                homeViewModel.IsSidebarOpenObservable.Subscribe(
+                sidebarSubscription = homeViewModel.IsSidebarOpenObservable.Subscribe(
                     isSidebarOpen =>
                     {
                         // True opens to the content's natural width and false shrinks to
