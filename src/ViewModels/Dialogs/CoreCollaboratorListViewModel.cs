@@ -208,6 +208,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
                 {
                     this.CanRemoveCollaborators = false;
                     this.CanInviteForEdit = false;
+                    this.CanInviteForView = false;
                     this.LorvinoDescriptor.CanEdit = false;
                 }
             }
