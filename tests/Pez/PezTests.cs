@@ -215,6 +215,29 @@ namespace Lorvino.Desktop.Tests.Pez
             }
         }
 
+        [Fact]
+        public async Task PortableExportForTheHtml5Player_RenamesEachF4vVideoOnALineToMp4()
+        {
+            using (var world = new PezWorld())
+            {
+                var source = await world.AddSourceLorvinoAsync("Clips", null, "a.f4v", "b.f4v");
+                string Videos(string extension) => "<onlineAssetUrl><string value=\"" + PezWorld.LocalHost + "a" + extension + "\"/></onlineAssetUrl>" +
+                                                   "<onlineAssetUrl><string value=\"" + PezWorld.LocalHost + "b" + extension + "\"/></onlineAssetUrl>";
+                await world.SourceStore.SaveLorvinoXmlAsync(source.Lid, PezWorld.LorvinoXml.Replace("</zui-table>", Videos(".f4v") + "</zui-table>"));
+                var archivePath = Path.Combine(world.Source.Root, "Clips.zip");
+                ILorvinoFileExporter exporter = new HTML5PortableFileExporter(CreatePortableFileCreator(world), world.Dialogs, StoreFake.Of<IViewManager>(fake => fake.Returns("PromptUserFileSaveSelection", archivePath)),
+                    StoreFake.Of<IUriNavigator>(), new ExportStatusViewModelGetter(), world.Source.I18n, StoreFake.Of<IExportLoggingHelper>(), new SchedulerHelper(), StoreFake.Of<IFakeProgressCreator>());
+
+                await exporter.ExportLorvinoFileAsync(source);
+
+                using (var archive = ZipFile.OpenRead(archivePath))
+                using (var reader = new StreamReader(archive.GetEntry("Portable Lorvino/Lorvino.portable-v401/lorvino.xml").Open()))
+                {
+                    Assert.Equal(PezWorld.LorvinoXml.Replace("</zui-table>", Videos(".mp4") + "</zui-table>"), reader.ReadToEnd());
+                }
+            }
+        }
+
         private static CorePortableFileCreator CreatePortableFileCreator(PezWorld world)
         {
             var fileManager = world.Source.FileManager;

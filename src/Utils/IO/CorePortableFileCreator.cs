@@ -34,7 +34,7 @@ namespace Lorvino.Desktop.Utils.IO
 	{
 		private const string CORE_PORTABLE_PRODUCT_NAME = "Lorvino Desktop Windows";
 
-		private const string F4V_ASSET_REGEX = "<onlineAssetUrl>(?:\\s*)<string(?:\\s+)value(?:\\s*)=(?:\\s*)\\\"(.*)\\.f4v\\\"(?:\\s*)\\/>(?:\\s*)<\\/onlineAssetUrl>";
+		private const string F4V_ASSET_REGEX = "<onlineAssetUrl>(?:\\s*)<string(?:\\s+)value(?:\\s*)=(?:\\s*)\\\"([^\"]*)\\.f4v\\\"(?:\\s*)\\/>(?:\\s*)<\\/onlineAssetUrl>";
 
 		private const string F4V_MP4_REPLACEMENT = "<onlineAssetUrl><string value=\"$1.mp4\"/></onlineAssetUrl>";
 
@@ -154,9 +154,9 @@ namespace Lorvino.Desktop.Utils.IO
 			}
 			string exportPath = Path.Combine(State.ContentFolder, "Portable Lorvino\\Lorvino.portable-v401");
 			string lorvinoXmlPath = Path.Combine(exportPath, "lorvino.xml");
-			// Rewrites only .f4v URLs inside onlineAssetUrl elements to .mp4. The (.*) group is
-			// greedy, so a single line holding several such elements can be merged into one match.
-			string renamedLorvinoXmlContent = Regex.Replace(State.ConvertedLorvinoXml, "<onlineAssetUrl>(?:\\s*)<string(?:\\s+)value(?:\\s*)=(?:\\s*)\\\"(.*)\\.f4v\\\"(?:\\s*)\\/>(?:\\s*)<\\/onlineAssetUrl>", "<onlineAssetUrl><string value=\"$1.mp4\"/></onlineAssetUrl>");
+			// Rewrites only .f4v URLs inside onlineAssetUrl elements to .mp4. The group stops at
+			// the value's closing quote, so each element on a line is matched on its own.
+			string renamedLorvinoXmlContent = Regex.Replace(State.ConvertedLorvinoXml, "<onlineAssetUrl>(?:\\s*)<string(?:\\s+)value(?:\\s*)=(?:\\s*)\\\"([^\"]*)\\.f4v\\\"(?:\\s*)\\/>(?:\\s*)<\\/onlineAssetUrl>", "<onlineAssetUrl><string value=\"$1.mp4\"/></onlineAssetUrl>");
 			// If the regex changed nothing, there are no .f4v assets to rename and the exported
 			// files stay as they are.
 			if (State.ConvertedLorvinoXml == renamedLorvinoXmlContent)
