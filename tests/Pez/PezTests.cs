@@ -20,6 +20,7 @@ using JalleRio.Windows.Core.Models;
 using JalleRio.Windows.Core.Models.Dialog;
 using JalleRio.Windows.Core.Models.Lorvino;
 using JalleRio.Windows.Core.Utils.Localization;
+using JalleRio.Windows.Core.ViewModels;
 using JalleRio.Windows.Core.ViewModels.LorvinoStatus;
 using JalleRio.Windows.Desktop.Utils;
 using JalleRio.Windows.Desktop.Utils.IO;
@@ -50,7 +51,7 @@ namespace Lorvino.Desktop.Tests.Pez
         }
 
         [Fact]
-        public async Task ExportedLorvino_ImportsIntoAnotherStoreWithItsContentMediaAndTitle()
+        public async Task ExportedLorvino_ImportsIntoAnotherStoreWithItsContentMediaAndTitle_AndIsSyncedAfterTheSuccessAnimation()
         {
             using (var world = new PezWorld())
             {
@@ -76,6 +77,9 @@ namespace Lorvino.Desktop.Tests.Pez
                     Assert.Contains(PezWorld.LocalHost + Path.GetFileName(importedFile), xml);
                     Assert.Contains(PezWorld.LocalHost + Path.GetFileName(importedFile), world.XmlProcessor.CollectMediaObjects(xml).Select(entity => entity.Url));
                 }
+
+                world.Timer.AdvanceBy(LorvinoCardViewModel.SuccessAnimationDuration + LorvinoCardViewModel.ProgressAnimationDuration);
+                Assert.Same(imported, StoreFake.Behind(world.SyncManager).CallsOf("AddPrioritySynchronizationAsync").Single()[0]);
             }
         }
 

@@ -72,6 +72,13 @@ namespace Lorvino.Desktop.Tests.Pez
 
         public ImportStatusDisplayer ImportStatuses { get; } = new ImportStatusDisplayer();
 
+        public ISyncManager SyncManager { get; } = StoreFake.Of<ISyncManager>();
+
+        /// <summary>
+        /// The importer's timer, which the tests move on.
+        /// </summary>
+        public HistoricalScheduler Timer { get; } = new HistoricalScheduler();
+
         public string PezFilePath => Path.Combine(Source.Root, "exported.pez");
 
         public static string MediaLibrary(StoreWorld world, Lid lid)
@@ -110,11 +117,11 @@ namespace Lorvino.Desktop.Tests.Pez
         public PezFileImporter CreateImporter()
         {
             var offline = StoreFake.Of<IConnectionHealthChecker>();
-            var schedulers = StoreFake.Of<ISchedulerHelper>(fake => fake.Returns("get_TimerScheduler", DefaultScheduler.Instance));
+            var schedulers = StoreFake.Of<ISchedulerHelper>(fake => fake.Returns("get_TimerScheduler", Timer));
             var structureImporter = new PezStructureImporter(Target.Paths, Target.Preferences, XmlProcessor, Target.FileManager, new SerializationHelper(), TargetStore,
                                                              Target.Thumbnails, offline, StoreFake.Of<IPdomServiceProvider>(), StoreFake.Of<IFontUpdater>(), MediaManager);
             return new PezFileImporter(new CompressionLibrary(), Target.Paths, Capabilities, XmlProcessor, Target.FileManager, new SerializationHelper(), TargetStore,
-                                       Target.Thumbnails, offline, StoreFake.Of<IFontUpdater>(), StoreFake.Of<ISyncManager>(), Dialogs, StoreFake.Of<IViewManager>(),
+                                       Target.Thumbnails, offline, StoreFake.Of<IFontUpdater>(), SyncManager, Dialogs, StoreFake.Of<IViewManager>(),
                                        Target.Logging, MediaManager, ImportStatuses, Opener, structureImporter, new KeyGenerator(), Target.Counts, Target.Counts,
                                        Target.I18n, schedulers, StoreFake.Of<IFakeProgressCreator>());
         }

@@ -9,6 +9,7 @@ using JalleRio.Windows.Common.Interfaces.IO;
 using JalleRio.Windows.Common.Logging.Interfaces;
 using JalleRio.Windows.Common.Logging.Models.LogFields;
 using JalleRio.Windows.Common.Models;
+using JalleRio.Windows.Common.Utils;
 using JalleRio.Windows.Core.Interfaces;
 using JalleRio.Windows.Core.Interfaces.Platform;
 using JalleRio.Windows.Core.Interfaces.Lorvino;
@@ -276,8 +277,8 @@ namespace Lorvino.Desktop.Utils.IO
             // give 4.
             var startSyncAt = (int)(LorvinoCardViewModel.SuccessAnimationDuration.TotalMilliseconds / LorvinoCardViewModel.ProgressAnimationDuration.TotalMilliseconds);
 
-            // Ticks 0 and 1 drive the two switch cases; tick startSyncAt reaches the subscriber
-            // but matches no case, so it changes nothing.
+            // Ticks 0 and 1 drive the two switch cases; tick startSyncAt, when the success
+            // animation has played, starts the sync of the imported presentation.
             Observable
                 .Interval(LorvinoCardViewModel.ProgressAnimationDuration, schedulerHelper.TimerScheduler).Take(startSyncAt + 1)
                 .Where(t => t == 0 || t == 1 || t == startSyncAt)
@@ -292,6 +293,9 @@ namespace Lorvino.Desktop.Utils.IO
                         case successStartEvent:
                             importStatusViewModel.IsDisplayingSuccessAnimation = true;
                             importStatusViewModel.ImportState = FunctionalityProgressState.None;
+                            break;
+                        default:
+                            syncManager.AddPrioritySynchronizationAsync(importStatusViewModel.LorvinoDescriptor).Forget();
                             break;
                     }
                 });
