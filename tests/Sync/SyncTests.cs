@@ -106,6 +106,28 @@ namespace Lorvino.Desktop.Tests.Sync
             Assert.Equal(CoreCoeditConflictState.Conflict, await checker.CheckForOnlineChanges(presentation));
         }
 
+        [Fact]
+        public async Task ADownloadWhoseConvertedVideoIsNotUploadedKeepsTheHashOfItsStoredContent()
+        {
+            var presentation = await this.here.CreateLocalPresentationAsync(syncIt: true);
+            await this.here.SyncAsync(presentation);
+            await this.there.DescriptorSync.SyncLorvinoDescriptorsAsync();
+            var copy = this.there.Store.LorvinoDescriptors.Single();
+            using (var cancellation = new CancellationTokenSource())
+            {
+                this.there.ConvertVideos = () =>
+                {
+                    cancellation.Cancel();
+                    return new Dictionary<string, UploadMediaEntity> { ["http://media.example/clip.flv"] = new UploadMediaEntity { Url = "http://media.example/clip.mp4" } };
+                };
+
+                await (await this.there.Manager.CreateSyncCommandAsync(copy)).ExecuteAsync(cancellation.Token);
+            }
+
+            Assert.Contains("<hash>" + copy.Hash + "</hash>", await this.there.Store.GetLorvinoXmlContent(copy.Lid));
+            Assert.Equal(SyncAction.None, await this.there.Manager.DetermineSyncActionAsync(copy));
+        }
+
         public void Dispose()
         {
             this.here.World.Dispose();
@@ -163,6 +185,11 @@ namespace Lorvino.Desktop.Tests.Sync
             public CoreMediaStore MediaStore { get; }
 
             /// <summary>
+            /// The videos a download converts, by their old URL; none unless a test sets them.
+            /// </summary>
+            public Func<Dictionary<string, UploadMediaEntity>> ConvertVideos { get; set; } = () => new Dictionary<string, UploadMediaEntity>();
+
+            /// <summary>
             /// A presentation with a photo from the media library; unless it is to be synced it stays local.
             /// </summary>
             public async Task<LorvinoDescriptor> CreateLocalPresentationAsync(bool syncIt)
@@ -205,8 +232,7 @@ namespace Lorvino.Desktop.Tests.Sync
             private CoreDownloadCommand CreateDownloadCommand(LorvinoDescriptor presentation)
             {
                 var lorvinoXmlService = OnlineServiceAt.Folder<LorvinoXmlService>(this.serviceRoot);
-                var flvConverter = StoreFake.Of<ICoreFlvConverter>(fake => fake.Returns("ConvertAllToMp4Async",
-                    Task.FromResult(new Dictionary<string, UploadMediaEntity>())));
+                var flvConverter = StoreFake.Of<ICoreFlvConverter>(fake => fake.Answer("ConvertAllToMp4Async", arguments => Task.FromResult(ConvertVideos())));
                 return new CoreDownloadCommand(lorvinoXmlService, Store, new CorePdomServiceProvider(Processor), this.mediaManager, World.Logging, new KeyGenerator(),
                     new LorvinoSyncUtility(lorvinoXmlService, new CompressionLibrary()), flvConverter, Processor, World.FileManager, presentation);
             }

@@ -122,12 +122,16 @@ namespace Lorvino.Desktop.Utils.Sync
         {
             // New media properties change the content, so a new hash is written into the XML. The
             // state then takes the media list and hash from that XML, keeping the same revision.
+            // The descriptor keeps its previous hash, the one of the stored XML, until the new XML
+            // is uploaded.
             var newXml = this.lorvinoXmlProcessor.UpdateMediaProperties(this.State.LorvinoXml.Xml, convertedVideos);
+            var previousHash = this.LorvinoDescriptor.Hash;
             newXml = this.lorvinoXmlProcessor.UpdateLorvinoXmlWithNewHash(this.LorvinoDescriptor, newXml);
             this.State.MediaEntities = this.lorvinoXmlProcessor.CollectMediaObjects(newXml).Cast<MediaEntity>().ToArray();
             this.State.LorvinoXml = new LorvinoXml(newXml, this.State.LorvinoXml.Revision, this.LorvinoDescriptor.Hash);
+            this.LorvinoDescriptor.Hash = previousHash;
 
-            var uploadResult = await this.lorvinoSyncUtility.UploadXmlAsync(this.State.LorvinoXml.Xml, this.LorvinoDescriptor.Oid, this.LorvinoDescriptor.Hash, this.CancellationToken);
+            var uploadResult = await this.lorvinoSyncUtility.UploadXmlAsync(this.State.LorvinoXml.Xml, this.LorvinoDescriptor.Oid, this.State.LorvinoXml.Hash, this.CancellationToken);
 
             if (!uploadResult.IsValidResult())
             {
@@ -138,6 +142,7 @@ namespace Lorvino.Desktop.Utils.Sync
             
             // UploadedHash equals Hash after upload, so the sync manager does not detect a pending
             // upload.
+            this.LorvinoDescriptor.Hash = this.State.LorvinoXml.Hash;
             this.LorvinoDescriptor.UploadedHash = this.LorvinoDescriptor.Hash;
             await this.lorvinoStore.SaveLorvinoXmlAsync(this.LorvinoDescriptor.Lid, this.State.LorvinoXml.Xml);
         }      
