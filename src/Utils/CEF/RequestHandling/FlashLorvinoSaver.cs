@@ -250,10 +250,10 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
 				// online copies agree.
 				var lorvinoXml = lorvinoXmlProcessor.CreateLorvinoXml(lorvinoXmlBase64, uploadResult.Content.Version);
 
-				LorvinoDescriptor.Hash = lorvinoXml.Hash;
 				var saveSpzSuccessful = await lorvinoStore.SaveLorvinoXmlAsync(LorvinoDescriptor.Lid, lorvinoXml.Xml);
 				if (saveSpzSuccessful)
 				{
+					LorvinoDescriptor.Hash = lorvinoXml.Hash;
 					LorvinoDescriptor.LorvinoState.SaveNeededByCollabCommand = false;
 					// The descriptor is written with the new version and hash only after the XML
 					// file has been stored, so metadata never points at an unsaved file.
