@@ -220,6 +220,7 @@ namespace Lorvino.Desktop.Utils.Update
                     else if (latestUpdateInfo == null || currentUpdateInfo?.UpdateVersion > latestUpdateInfo.UpdateVersion)
                     {
                         latestUpdateInfo = currentUpdateInfo;
+                        this.ReleaseNotesHtmlFilePath = Path.Combine(updateDir, MetadataFolderName, ChangeLogFileName);
                     }
                 }
                 catch (Exception ex)
@@ -243,8 +244,6 @@ namespace Lorvino.Desktop.Utils.Update
                 // Check if there is only a single file in the directory (that is the updater)
                 if (files.Count == 1)
                 {
-                    this.ReleaseNotesHtmlFilePath = Path.Combine(metadataFolderPath, ChangeLogFileName);
-
                     return new CoreUpdateInfo
                     {
                         InstalledVersion = this.InstalledVersion,
