@@ -110,8 +110,7 @@ namespace Lorvino.Desktop.Utils
                 // The returned task is neither awaited nor forgotten, so the blocking
                 // DisplayDialog call can start before initialization has finished.
                 viewModel.InitializeShareDialogAsync(lorvinoDescriptor, true, section);
-                var shareDialogResult = this.DisplayDialog(viewModel);
-                return shareDialogResult;
+                return this.DisplayDialog(viewModel);
             }
         }
 

@@ -21,8 +21,7 @@ namespace Lorvino.Desktop.Utils
         /// </summary>
         protected override async Task<LorvinoUserContactList> GetLorvinoUserContactList()
         {
-            var contactList = await shareService.GetLorvinoUserContactListAsync(false, false);
-            return contactList;
+            return await shareService.GetLorvinoUserContactListAsync(false, false);
         }
     }
 }

@@ -99,8 +99,7 @@ namespace Lorvino.Desktop.Utils.IO
         private async Task<string> ConvertFlvToMp4Async(Lid lid, UploadMediaEntity flvMediaEntity, CancellationToken cancellationToken, IObserver<double> progressObserver)
         {
             var flvMediaContentPath = Path.Combine(mediaStore.GetMediaLibraryPath(lid), flvMediaEntity.FileName);
-            var convertedFilePath = await flvConverter.ConvertToMp4Async(flvMediaContentPath, cancellationToken, progressObserver);
-            return convertedFilePath;
+            return await flvConverter.ConvertToMp4Async(flvMediaContentPath, cancellationToken, progressObserver);
         }
 
         private bool IsFlv(MediaEntity mediaEntity)

@@ -67,8 +67,7 @@ namespace Lorvino.Desktop.Utils.IO
         {
             try
             {
-                var creationResult = await TryCreatingPezFile(lorvinoDescriptor, pezFilePath, ignoreMissingContents);
-                return creationResult;
+                return await TryCreatingPezFile(lorvinoDescriptor, pezFilePath, ignoreMissingContents);
             }
             catch (UnauthorizedAccessException)
             {

@@ -112,7 +112,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
                 content = await this.binaryDownloaderService.DownloadBytesAsync(url);
                 // The write is awaited before responding, so the file is complete by the time the
                 // content is returned.
-                var saveToFileNotAwaited = await this.fileManager.WriteFileAsync(cachedFilePath, content);
+                await this.fileManager.WriteFileAsync(cachedFilePath, content);
             }
 
             return content.ToResponse();
