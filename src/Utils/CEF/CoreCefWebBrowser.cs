@@ -54,7 +54,7 @@ namespace Lorvino.Desktop.Utils.Cef
         }
 
         public override bool HandleKeyDownEvent(
-            System.Windows.Input.Key key1,
+            System.Windows.Input.Key key,
             Xilium.CefGlue.CefEventFlags modifiers)
         {
             return false;

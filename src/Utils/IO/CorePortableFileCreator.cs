@@ -179,11 +179,11 @@ namespace Lorvino.Desktop.Utils.IO
 			// so the suffix is cut by length instead: "a.f4v.jpg" becomes "a" and then
 			// "a.mp4.jpg".
 			files = fileManager.GetFiles(videoFolder, "*" + origPreviewExtension);
-			foreach (string file2 in files)
+			foreach (string previewFile in files)
 			{
-				string oldPreviewName = file2.Substring(0, file2.Length - origPreviewExtension.Length);
+				string oldPreviewName = previewFile.Substring(0, previewFile.Length - origPreviewExtension.Length);
 				string newPreviewName = oldPreviewName + newPreviewExtension;
-				fileManager.MoveFile(file2, newPreviewName);
+				fileManager.MoveFile(previewFile, newPreviewName);
 			}
 			return TaskExtensions.CompletedTask;
 		}

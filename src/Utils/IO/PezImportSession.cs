@@ -124,8 +124,8 @@ namespace Lorvino.Desktop.Utils.IO
                     // The package file name, without extension, is the title given when the
                     // package's descriptor has none; the descriptor always gets a new unique lid,
                     // so the conflict check finds a presentation here by its oid.
-                    var lid = System.IO.Path.GetFileNameWithoutExtension(filePath);
-                    lorvinoDescriptor = pezStructureImporter.LoadAndUpdateLorvinoDescriptor(temporaryPath, xmlConvertResult, lid, false);
+                    var title = System.IO.Path.GetFileNameWithoutExtension(filePath);
+                    lorvinoDescriptor = pezStructureImporter.LoadAndUpdateLorvinoDescriptor(temporaryPath, xmlConvertResult, title, false);
                     // Must run before FinalizeImport, because it may replace the descriptor's lid
                     // or abort the import by throwing OperationCanceledException.
                     await CheckForConflictWithExistingLorvino(temporaryPath, xmlConvertResult, lorvinoDescriptor);

@@ -65,9 +65,9 @@ namespace JalleRio.Windows.Desktop.Utils.CEF
         /// <summary>
         /// Escape leaves full screen.
         /// </summary>
-        public virtual bool HandleKeyDownEvent(Key key1, CefEventFlags modifiers)
+        public virtual bool HandleKeyDownEvent(Key key, CefEventFlags modifiers)
         {
-            if (key1 == Key.Escape && this.isFullscreen)
+            if (key == Key.Escape && this.isFullscreen)
             {
                 this.HandleFullscreen(false);
                 return true;

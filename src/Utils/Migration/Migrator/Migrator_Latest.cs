@@ -33,11 +33,11 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
         {
             var userIdString = userAccount.UserId.Value;
             var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userIdString);
-            var case269PosIndicatorFilePath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot,
+            var prezDescriptorPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot,
                 userIdString, "prezis", "prezis.json");
             // Skips users who still have the prezis.json index, because Migrator_507_508 handles
             // those.
-            return fileManager.DirectoryExists(lorvinoFolderPath) && !fileManager.FileExists(case269PosIndicatorFilePath);
+            return fileManager.DirectoryExists(lorvinoFolderPath) && !fileManager.FileExists(prezDescriptorPath);
         }
 
         public string[] GetLorvinoFoldersToMigrate(UserAccount userAccount)
