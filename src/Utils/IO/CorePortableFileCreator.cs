@@ -58,7 +58,7 @@ namespace Lorvino.Desktop.Utils.IO
 		{
 			get
 			{
-				return "Lorvino Desktop Windows";
+				return CORE_PORTABLE_PRODUCT_NAME;
 			}
 		}
 
@@ -156,7 +156,7 @@ namespace Lorvino.Desktop.Utils.IO
 			string lorvinoXmlPath = Path.Combine(exportPath, "lorvino.xml");
 			// Rewrites only .f4v URLs inside onlineAssetUrl elements to .mp4. The group stops at
 			// the value's closing quote, so each element on a line is matched on its own.
-			string renamedLorvinoXmlContent = Regex.Replace(State.ConvertedLorvinoXml, "<onlineAssetUrl>(?:\\s*)<string(?:\\s+)value(?:\\s*)=(?:\\s*)\\\"([^\"]*)\\.f4v\\\"(?:\\s*)\\/>(?:\\s*)<\\/onlineAssetUrl>", "<onlineAssetUrl><string value=\"$1.mp4\"/></onlineAssetUrl>");
+			string renamedLorvinoXmlContent = Regex.Replace(State.ConvertedLorvinoXml, F4V_ASSET_REGEX, F4V_MP4_REPLACEMENT);
 			// If the regex changed nothing, there are no .f4v assets to rename and the exported
 			// files stay as they are.
 			if (State.ConvertedLorvinoXml == renamedLorvinoXmlContent)

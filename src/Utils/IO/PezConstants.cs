@@ -18,12 +18,12 @@ namespace Lorvino.Desktop.Utils.IO
 
 		public const string AssetsFolderName = "repo";
 
-		public static readonly string LorvinoDescriptorPath = Path.Combine("lorvino", "descriptor.json");
+		public static readonly string LorvinoDescriptorPath = Path.Combine(RootFolderName, DescriptorName);
 
-		public static readonly string LorvinoXmlPath = Path.Combine("lorvino", "content.xml");
+		public static readonly string LorvinoXmlPath = Path.Combine(RootFolderName, LorvinoXmlName);
 
-		public static readonly string ThumbnailPath = Path.Combine("lorvino", "preview.png");
+		public static readonly string ThumbnailPath = Path.Combine(RootFolderName, ThumbnailName);
 
-		public static readonly string AssetsFolderPath = Path.Combine("lorvino", "repo");
+		public static readonly string AssetsFolderPath = Path.Combine(RootFolderName, AssetsFolderName);
 	}
 }

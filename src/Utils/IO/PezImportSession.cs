@@ -281,7 +281,7 @@ namespace Lorvino.Desktop.Utils.IO
             // animation has played, starts the sync of the imported presentation.
             Observable
                 .Interval(LorvinoCardViewModel.ProgressAnimationDuration, schedulerHelper.TimerScheduler).Take(startSyncAt + 1)
-                .Where(t => t == 0 || t == 1 || t == startSyncAt)
+                .Where(t => t == progressBarEvent || t == successStartEvent || t == startSyncAt)
                 .Subscribe(step =>
                 {
                     switch (step)

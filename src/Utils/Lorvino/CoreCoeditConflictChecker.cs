@@ -38,7 +38,7 @@ namespace Lorvino.Desktop.Utils.Lorvino
                     lorvinoDescriptor.OnlineVersion = onlineVersionResult.Content.Version;
                 }
 
-                return (CoreCoeditConflictState) ((hasLocalChanges ? 2 : 0) | (hasNewerVersionInBackend ? 1 : 0));
+                return (hasLocalChanges ? CoreCoeditConflictState.UploadOfflineVersion : CoreCoeditConflictState.NoConflict) | (hasNewerVersionInBackend ? CoreCoeditConflictState.DownloadOnlineVersion : CoreCoeditConflictState.NoConflict);
             }
 
             return CoreCoeditConflictState.NoConflict;

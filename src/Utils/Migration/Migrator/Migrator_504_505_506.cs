@@ -42,12 +42,12 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
             // Looks for any folder named "prezis", compared case-insensitively, directly
             // under the root. The check does not depend on the user, so it is true for every
             // account while the shared folder exists.
-            return fileManager.GetSubFolders(migrationPathProvider.LorvinoWorkspaceRoot).Any(t => migrationPathProvider.GetLastDirectory(t).ToLower() == "prezis");
+            return fileManager.GetSubFolders(migrationPathProvider.LorvinoWorkspaceRoot).Any(t => migrationPathProvider.GetLastDirectory(t).ToLower() == MigrationPathProvider.PrezisFolderName);
         }
 
         public string[] GetLorvinoFoldersToMigrate(UserAccount userAccount)
         {
-            var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, "prezis");
+            var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, MigrationPathProvider.PrezisFolderName);
 
             var descriptors = GetDescriptorList(lorvinoFolderPath);
             if (descriptors == null || descriptors.Count == 0)

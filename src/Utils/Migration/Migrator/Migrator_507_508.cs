@@ -43,13 +43,13 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
             var userId = userAccount.UserId;
             // The presence of the per-user index file is the sole test; Migrator_Latest uses the
             // same file to decide it should not run.
-            var prezDescriptorPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userId.Value, "prezis", "prezis.json");
+            var prezDescriptorPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userId.Value, MigrationPathProvider.PrezisFolderName, "prezis.json");
             return fileManager.FileExists(prezDescriptorPath);
         }
 
         public string[] GetLorvinoFoldersToMigrate(UserAccount userAccount)
         {
-            var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userAccount.UserId.Value, "prezis");
+            var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userAccount.UserId.Value, MigrationPathProvider.PrezisFolderName);
 
             var descriptors = GetDescriptorList(lorvinoFolderPath);
             if (descriptors == null || descriptors.Count == 0) {
@@ -136,7 +136,7 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
             // The whole per-user folder is renamed to "Migrated-<id>", and after that
             // IsMigrationNeeded finds no index for this step.
             var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userId.Value);
-            var migratedFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, ("Migrated-" + userId.Value));
+            var migratedFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, (MigrationPathProvider.MigrationPrefix + userId.Value));
             fileManager.MoveFolder(lorvinoFolderPath, migratedFolderPath);
         }
     }

@@ -34,7 +34,7 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
             var userIdString = userAccount.UserId.Value;
             var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userIdString);
             var prezDescriptorPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot,
-                userIdString, "prezis", "prezis.json");
+                userIdString, MigrationPathProvider.PrezisFolderName, "prezis.json");
             // Skips users who still have the prezis.json index, because Migrator_507_508 handles
             // those.
             return fileManager.DirectoryExists(lorvinoFolderPath) && !fileManager.FileExists(prezDescriptorPath);
@@ -42,7 +42,7 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
 
         public string[] GetLorvinoFoldersToMigrate(UserAccount userAccount)
         {
-            var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userAccount.UserId.Value, "prezis");
+            var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userAccount.UserId.Value, MigrationPathProvider.PrezisFolderName);
             return migrationPathProvider.GetNonMigratedOrCorruptedFolders(lorvinoFolderPath).ToArray();
         }
 
@@ -53,7 +53,7 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
             {
                 // A folder without a descriptor gets a "Corrupted-" prefix, which keeps it out of
                 // the next scan and also leaves the data in place.
-                fileManager.AddPrefixToFolderName(sourceLorvinoFolderPath, "Corrupted-");
+                fileManager.AddPrefixToFolderName(sourceLorvinoFolderPath, MigrationPathProvider.CorruptionPrefix);
                 return false;
             }
 
@@ -67,7 +67,7 @@ namespace Lorvino.Desktop.Utils.Migration.Migrator
             var lorvinoFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, userId.Value);
             // This relies on UserId.ToString producing the same text as Value, because the 507
             // step builds the name from Value.
-            var migratedFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, "Migrated-" + userId);
+            var migratedFolderPath = Path.Combine(migrationPathProvider.LorvinoWorkspaceRoot, MigrationPathProvider.MigrationPrefix + userId);
             fileManager.MoveFolder(lorvinoFolderPath, migratedFolderPath);
         }
     }
