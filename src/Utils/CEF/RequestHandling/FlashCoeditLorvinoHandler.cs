@@ -149,7 +149,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
             return GetEmptyResponse();
         }
         
-        private CefRequestResponse MakeACopyAndOpenIt(CefRequest arg)
+        private CefRequestResponse MakeACopyAndOpenIt(CefRequest request)
         {
             // Fire-and-forget: the browser gets its empty response immediately while the copy runs
             // in the background.
@@ -159,14 +159,14 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
         }
 
 
-        private CefRequestResponse MakeACopyDownloadChangesAndOpenCopy(CefRequest arg)
+        private CefRequestResponse MakeACopyDownloadChangesAndOpenCopy(CefRequest request)
         {
             MakeACopyDownloadChangesAndOpenCopyAsync().Forget();
 
             return GetEmptyResponse();
         }
 
-        private CefRequestResponse DiscardMyChanges(CefRequest arg)
+        private CefRequestResponse DiscardMyChanges(CefRequest request)
         {
             // The discard starts 333 ms after this request has been answered, not before the
             // response is returned.

@@ -167,7 +167,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
         /// Dialogs are queued on the UI thread and the request returns at once, so the page does
         /// not wait for the dialog to close.
         /// </summary>
-        private CefRequestResponse ShowShareDialogOnCollab(CefRequest arg)
+        private CefRequestResponse ShowShareDialogOnCollab(CefRequest request)
         {
             this.ExecuteOnUIThreadAsync(this.ShowCollaboratorsInShareDialog);
             return GetEmptyResponse();
@@ -178,7 +178,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
             this.lorvinoShareFunctionality.ShareLorvinoInEditor(this.LorvinoDescriptor, ShareSection.Collaborators);
         }
 
-        private CefRequestResponse ShowShareDialog(CefRequest arg)
+        private CefRequestResponse ShowShareDialog(CefRequest request)
         {
             this.ExecuteOnUIThreadAsync(this.ShowPrivacyInShareDialog);
             return GetEmptyResponse();
@@ -189,7 +189,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
             this.lorvinoShareFunctionality.ShareLorvinoInEditor(this.LorvinoDescriptor, ShareSection.Privacy);
         }
 
-        private CefRequestResponse ShowPresentDialog(CefRequest arg)
+        private CefRequestResponse ShowPresentDialog(CefRequest request)
         {
             this.ExecuteOnUIThreadAsync(
                 () =>

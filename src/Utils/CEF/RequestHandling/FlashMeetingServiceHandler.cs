@@ -74,7 +74,7 @@ namespace Lorvino.Desktop.Utils.Cef.RequestHandling
                    };
         }
 
-        private async Task<CefRequestResponse> GetLorvinoVersionAsync(CefRequest arg1, String[] matchedGroups)
+        private async Task<CefRequestResponse> GetLorvinoVersionAsync(CefRequest request, String[] matchedGroups)
         {
             var result = await this.lorvinoXmlService.GetOnlineLorvinoXmlVersionAsync(LorvinoDescriptor.Oid);
             return result.ContentAsString.ToResponse();
