@@ -27,7 +27,7 @@ namespace Lorvino.Desktop.ViewModels
     /// </summary>
     public class CoreEditorViewModel : CefEditorViewModel, ICoreEditorViewModel
     {
-        private readonly ICoreCoeditConflictChecker coeditConflictResolver;
+        private readonly ICoreCoeditConflictChecker coeditConflictChecker;
         private readonly IConnectionHealthChecker connectionHealthChecker;
         private readonly ICoreEditorStateMachine editorStateMachine;
         private readonly ILorvinoStore lorvinoStore;
@@ -38,10 +38,10 @@ namespace Lorvino.Desktop.ViewModels
 
         public bool IsReloadNeeded { get; set; }
 
-        public CoreEditorViewModel(IEditorClosingHandler<ICoreEditorViewModel> editorClosingHandler, IDialogDisplayer dialogDisplayer, IViewManager viewManager, ICoreCoeditConflictChecker coeditConflictResolver, IConnectionHealthChecker connectionHealthChecker, ICoreEditorStateMachine editorStateMachine, ILorvinoStore lorvinoStore, ILorvinoListViewModel lorvinoListViewModel, ISyncManager syncManager, IStructuredLogging structuredLogging, IThumbnailImageCache thumbnailImageCache, IDialogStackViewModel dialogStackViewModel, ISchedulerHelper schedulerHelper)
+        public CoreEditorViewModel(IEditorClosingHandler<ICoreEditorViewModel> editorClosingHandler, IDialogDisplayer dialogDisplayer, IViewManager viewManager, ICoreCoeditConflictChecker coeditConflictChecker, IConnectionHealthChecker connectionHealthChecker, ICoreEditorStateMachine editorStateMachine, ILorvinoStore lorvinoStore, ILorvinoListViewModel lorvinoListViewModel, ISyncManager syncManager, IStructuredLogging structuredLogging, IThumbnailImageCache thumbnailImageCache, IDialogStackViewModel dialogStackViewModel, ISchedulerHelper schedulerHelper)
             : base(editorClosingHandler, dialogDisplayer, viewManager, connectionHealthChecker, thumbnailImageCache, dialogStackViewModel, schedulerHelper)
         {
-            this.coeditConflictResolver = coeditConflictResolver;
+            this.coeditConflictChecker = coeditConflictChecker;
             this.connectionHealthChecker = connectionHealthChecker;
             this.editorStateMachine = editorStateMachine;
             this.syncManager = syncManager;
@@ -144,7 +144,7 @@ namespace Lorvino.Desktop.ViewModels
             // Asks the editor to save first so pending local edits are part of what the conflict
             // check compares.
             SaveLorvinoIfNeeded();
-            var result = await coeditConflictResolver.CheckForOnlineChanges(LorvinoDescriptor);
+            var result = await coeditConflictChecker.CheckForOnlineChanges(LorvinoDescriptor);
             switch (result)
             {
                 case CoreCoeditConflictState.NoConflict:

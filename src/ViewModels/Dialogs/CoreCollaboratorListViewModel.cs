@@ -248,8 +248,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
 
         public override async System.Threading.Tasks.Task<bool> RemoveCollaboratorServiceCallAsync(LorvinoCollaboratorItem collaborator)
         {
-            var result = await this.shareService.RemoveCollaboratorAsync(this.LorvinoDescriptor.Oid, collaborator.Id);
-            return result;
+            return await this.shareService.RemoveCollaboratorAsync(this.LorvinoDescriptor.Oid, collaborator.Id);
         }
 
         private void LogInviteCollaborator(string email, bool canEdit, bool isContact, bool? isLorvinoUser, UserId contactId, bool isSucceeded)

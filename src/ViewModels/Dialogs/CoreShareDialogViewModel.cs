@@ -89,7 +89,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
             {
                 CollaboratorListViewModel.FirstCoeditCollaboratorInvited.Subscribe(_ => EnableEditorForCollaborationIfOpened()),
                 CollaboratorListViewModel.SharingInformationAcquired.Subscribe(HandleSharingInformationAcquired),
-                ((ICollaboratorListViewModel<SharingInformation>)CollaboratorListViewModel).CurrentUserRemovedFromLorvino.Subscribe(_ => HandleCurrentUserRemovedFromLorvino()),
+                CollaboratorListViewModel.CurrentUserRemovedFromLorvino.Subscribe(_ => HandleCurrentUserRemovedFromLorvino()),
                 CollaboratorListViewModel.OnPropertyChanges(x => x.IsNetworkErrorVisible).NotifyPropertyChanges(this, () => IsNetworkErrorVisible),
                 connectionHealthChecker.StatusChanged.NotifyPropertyChanges(this, () => IsOffline),
                 childWindowStatusMonitor.ChildWindowOpened.Subscribe(HandleEditorOpenStateChange),
@@ -160,7 +160,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
         /// Combines the collaborator list's network error with this dialog's own privacy-change
         /// error. The view only needs to bind to one flag.
         /// </summary>
-        public bool IsNetworkErrorVisible => ((ICollaboratorListViewModel) CollaboratorListViewModel).IsNetworkErrorVisible || PrivacyAndCopyrightChangeFailedErrorMessageVisible;
+        public bool IsNetworkErrorVisible => CollaboratorListViewModel.IsNetworkErrorVisible || PrivacyAndCopyrightChangeFailedErrorMessageVisible;
 
         public bool IsEditorReloading
         {
@@ -264,7 +264,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
             using (var timeMeasure = schedulerHelper.StartTimeMeasure())
             {
                 var sharingInfo = await shareService.GetSharingInformationAsync(LorvinoDescriptor.Oid);
-                isSucceeded = await ((ICollaboratorListViewModel<SharingInformation>)CollaboratorListViewModel).InitializeCollaboratorList(lorvinoDescriptor, showInEditorWindow, sharingInfo);
+                isSucceeded = await CollaboratorListViewModel.InitializeCollaboratorList(lorvinoDescriptor, showInEditorWindow, sharingInfo);
 
                 await timeMeasure.EnsureMinimumLoadingTimePassed();
             }
@@ -337,7 +337,7 @@ namespace Lorvino.Desktop.ViewModels.Dialogs
                 SelectedOnlinePrivacy = AppliedOnlinePrivacyLevel;
                 SelectedCopyright = AppliedCopyright;
 
-                ((ICollaboratorListViewModel)CollaboratorListViewModel).ShowMessageUntilUserInputOrTimeSpan(applyNewPrivacyAndCopyrightStream, () => PrivacyAndCopyrightChangeFailedErrorMessageVisible);
+                CollaboratorListViewModel.ShowMessageUntilUserInputOrTimeSpan(applyNewPrivacyAndCopyrightStream, () => PrivacyAndCopyrightChangeFailedErrorMessageVisible);
             }
         }
 
